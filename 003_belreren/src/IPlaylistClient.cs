@@ -1,0 +1,270 @@
+using libmpv.HttpWeb;
+using belreren.M3U;
+using belreren.M3U.Models;
+using System.Threading;
+using System.Threading.Tasks;
+
+/// <summary>
+/// Defines the <see cref="IPlaylistClient" />
+/// </summary>
+public interface IPlaylistClient
+{
+  /// <summary>
+  /// The SetRequestMethod
+  /// </summary>
+  /// <param name="method">The method<see cref="HttpRequestMethods"/></param>
+  void SetRequestMethod(HttpRequestMethods method);
+
+  /// <summary>
+  /// The SetSecureConnection
+  /// </summary>
+  /// <param name="value">The value<see cref="bool"/></param>
+  void SetSecureConnection(bool value);
+
+  /// <summary>
+  /// The GetServerAddress
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetServerAddress();
+
+  /// <summary>
+  /// The SetServerAddress
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetServerAddress(string value);
+
+  /// <summary>
+  /// The GetUsername
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetUsername();
+
+  /// <summary>
+  /// The SetUsername
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetUsername(string value);
+
+  /// <summary>
+  /// The GetPassword
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetPassword();
+
+  /// <summary>
+  /// The SetPassword
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetPassword(string value);
+
+  /// <summary>
+  /// The GetOutputFolder
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetOutputFolder();
+
+  /// <summary>
+  /// The SetOutputFolder
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetOutputFolder(string value);
+
+  /// <summary>
+  /// The GetUserAgent
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetUserAgent();
+
+  /// <summary>
+  /// The SetUserAgent
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetUserAgent(string value);
+
+  /// <summary>
+  /// The GetDeviceName
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetDeviceName();
+
+  /// <summary>
+  /// The SetDeviceName
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetDeviceName(string value);
+
+  /// <summary>
+  /// The GetCategoryName
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetCategoryName();
+
+  /// <summary>
+  /// The SetCategoryName
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetCategoryName(string value);
+
+  /// <summary>
+  /// The GetStreamFormat
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetStreamFormat();
+
+  /// <summary>
+  /// The SetStreamFormat
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetStreamFormat(string value);
+
+  /// <summary>
+  /// The GetProxyAddress
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetProxyAddress();
+
+  /// <summary>
+  /// The SetProxyAddress
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetProxyAddress(string value);
+
+  /// <summary>
+  /// The GetApiVersion
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetApiVersion();
+
+  /// <summary>
+  /// The SetApiVersion
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetApiVersion(string value);
+
+  /// <summary>
+  /// The GetLanguageCode
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetLanguageCode();
+
+  /// <summary>
+  /// The SetLanguageCode
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetLanguageCode(string value);
+
+  /// <summary>
+  /// The GetPlaylistName
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetPlaylistName();
+
+  /// <summary>
+  /// The SetPlaylistName
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetPlaylistName(string value);
+
+  /// <summary>
+  /// The GetContentType
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetContentType();
+
+  /// <summary>
+  /// The SetContentType
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetContentType(string value);
+
+  /// <summary>
+  /// The GetOutputPath
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetOutputPath();
+
+  /// <summary>
+  /// The SetOutputPath
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetOutputPath(string value);
+
+  /// <summary>
+  /// The GetReferrer
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetReferrer();
+
+  /// <summary>
+  /// The SetReferrer
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetReferrer(string value);
+
+  /// <summary>
+  /// The GetCacheKey
+  /// </summary>
+  /// <returns>The <see cref="string"/></returns>
+  string GetCacheKey();
+
+  /// <summary>
+  /// The SetCacheKey
+  /// </summary>
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetCacheKey(string value);
+
+  /// <summary>
+  /// The SetCredentialsPair
+  /// </summary>
+  /// <param name="username">The username<see cref="string"/></param>
+  /// <param name="password">The password<see cref="string"/></param>
+  void SetCredentialsPair(string username, string password);
+
+  /// <summary>
+  /// The LoadPlaylistAsync
+  /// </summary>
+  /// <param name="id">The id<see cref="string"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadPlaylistAsync(string id, CancellationToken ct);
+
+  /// <summary>
+  /// The ResolvePlayEntryAsync
+  /// </summary>
+  /// <param name="type">The type<see cref="UrlTypeEnum"/></param>
+  /// <param name="id">The id<see cref="string"/></param>
+  /// <param name="strType">The strType<see cref="string"/></param>
+  /// <param name="extension">The extension<see cref="string"/></param>
+  /// <param name="recording">The recording<see cref="string"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlayEntry}"/></returns>
+  Task<PlayEntry> ResolvePlayEntryAsync(UrlTypeEnum type, string id, string strType, string extension, string recording, CancellationToken ct);
+
+  /// <summary>
+  /// The LoadPlaylistPageAsync
+  /// </summary>
+  /// <param name="categoryId">The categoryId<see cref="string"/></param>
+  /// <param name="limit">The limit<see cref="int"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadPlaylistPageAsync(string categoryId, int limit, CancellationToken ct);
+
+  /// <summary>
+  /// The LoadFilteredPlaylistAsync
+  /// </summary>
+  /// <param name="action">The action<see cref="string"/></param>
+  /// <param name="tvStreamId">The tvStreamId<see cref="string"/></param>
+  /// <param name="filter">The filter<see cref="string"/></param>
+  /// <param name="limit">The limit<see cref="int"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadFilteredPlaylistAsync(string action, string tvStreamId, string filter, int limit, CancellationToken ct);
+
+  /// <summary>
+  /// The LoadPlaylistByIdAsync
+  /// </summary>
+  /// <param name="id">The id<see cref="string"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadPlaylistByIdAsync(string id, CancellationToken ct);
+}

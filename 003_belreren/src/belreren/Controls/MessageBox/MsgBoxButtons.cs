@@ -1,0 +1,10 @@
+namespace belreren.Controls.MessageBox
+{
+	/// <summary>
+	/// Button sets a message box can show.
+	/// </summary>
+	public enum MsgBoxButtons
+	{
+		YesNoCancel
+	}
+}

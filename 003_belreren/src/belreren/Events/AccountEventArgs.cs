@@ -1,0 +1,22 @@
+using System;
+using System.Windows;
+using belreren.Classes;
+
+namespace belreren.Events
+{
+    /// <summary>
+    /// Element stays null when the raiser passes no UI element.
+    /// </summary>
+    public class AccountEventArgs : EventArgs
+    {
+        public AccountEventArgs(Account account, FrameworkElement element = null)
+        {
+            Acc = account;
+            Element = element;
+        }
+
+        public Account Acc { get; private set; }
+
+        public FrameworkElement Element { get; private set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace belreren.M3U.Models;
+
+/// <summary>
+/// How a portal is reached; None means no portal type.
+/// </summary>
+public enum PortalType
+{
+	Mac,
+	UserPass,
+	Playlist,
+	None
+}

@@ -1,0 +1,785 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using AppSettings;
+using libmpv.Extensions;
+using belreren.Classes;
+using belreren.Controls.MessageBox;
+using belreren.Controls.OpenDialog;
+using belreren.Extensions;
+using belreren.Helpers;
+using belreren.M3U;
+using belreren.M3U.Models;
+using belreren.M3U.Xtream.Entities;
+using belreren.Pages.Other;
+
+namespace belreren.Pages.VideoPlayer
+{
+	public partial class LocalPlayer : Page, INotifyPropertyChanged, IComponentConnector
+	{
+		private sealed partial class VodLoadContext
+		{
+			internal partial struct VodLoadStateMachine : IAsyncStateMachine
+			{
+				/// <summary>
+				/// Advance returns true while suspended. On false or on an exception the machine
+				/// ends in state -2, and Result is cleared so the holder is released.
+				/// </summary>
+				void IAsyncStateMachine.MoveNext()
+				{
+					LocalPlayer.VodLoadContext context = this.Context;
+					try
+					{
+						if (this.Advance(context))
+						{
+							return;
+						}
+					}
+					catch (Exception exception)
+					{
+						this.State = -2;
+						this.Result = null;
+						this.Builder.SetException(exception);
+						return;
+					}
+					this.State = -2;
+					this.Result = null;
+					this.Builder.SetResult();
+				}
+
+				/// <summary>
+				/// Each state is a resume point. 0 follows the cache-hit delay, 1 and 2 the
+				/// playlist fetch, 3 the UI update, 4 the load-token cancel delay, 5 the logo
+				/// update and 6 the logo cancel delay. Any other state means first entry.
+				/// </summary>
+				private bool Advance(LocalPlayer.VodLoadContext context)
+				{
+					switch (this.State)
+					{
+					case 0:
+						this.ResumeDelay().GetResult();
+						return this.ShowPlaylist(context);
+					case 1:
+					case 2:
+						this.Result.Playlist = this.ResumePlaylist().GetResult();
+						return this.ShowPlaylist(context);
+					case 3:
+						this.ResumeDelay().GetResult();
+						return this.StopLoading(context);
+					case 4:
+						this.ResumeDelay().GetResult();
+						context.cak._magCancelToken.Dispose();
+						context.cak._magCancelToken = null;
+						return this.RefreshLogos(context);
+					case 5:
+						this.ResumeDelay().GetResult();
+						return false;
+					case 6:
+						this.ResumeDelay().GetResult();
+						context.cak._logoCancelToken.Dispose();
+						context.cak._logoCancelToken = null;
+						return false;
+					default:
+						return this.LoadPlaylist(context);
+					}
+				}
+
+				private bool LoadPlaylist(LocalPlayer.VodLoadContext context)
+				{
+					this.Result = new LocalPlayer.PlaylistHolder();
+					this.Result.Context = context;
+					// Only a non-empty cached list is reused. A missing, null or empty entry for
+					// this key leads to a fresh fetch.
+					if (context.cak._vodDict.TryGetValue(context.cam, out this.Result.Entries) && this.Result.Entries != null && this.Result.Entries.Count > 0)
+					{
+						this.Result.Playlist = new PlaylistData(null, this.Result.Entries, null, null, null, context.cak.AccountType, null, null);
+						TaskAwaiter taskAwaiter = Task.Delay(50).GetAwaiter();
+						if (this.Suspend(ref taskAwaiter, 0))
+						{
+							return true;
+						}
+						taskAwaiter.GetResult();
+						return this.ShowPlaylist(context);
+					}
+					TaskAwaiter<PlaylistData> playlistAwaiter;
+					int state;
+					if (context.cak.AccountType == PortalType.UserPass)
+					{
+						// _magCancelToken must be non-null here, because its Token is read without
+						// a check.
+						playlistAwaiter = PortalClient.GetInstance().LoadPlaylistFromUrlAsync(context.can, context.cak._magCancelToken.Token).GetAwaiter();
+						state = 1;
+					}
+					else
+					{
+						playlistAwaiter = bt.yv().__nd92603a7a0a77a5e30d0ce33(context.can, context.cao, context.cak._magCancelToken.Token).GetAwaiter();
+						state = 2;
+					}
+					if (!playlistAwaiter.IsCompleted)
+					{
+						this.State = state;
+						this.PlaylistAwaiter = playlistAwaiter;
+						this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter<PlaylistData>, LocalPlayer.VodLoadContext.VodLoadStateMachine>(ref playlistAwaiter, ref this);
+						return true;
+					}
+					this.Result.Playlist = playlistAwaiter.GetResult();
+					return this.ShowPlaylist(context);
+				}
+
+				private bool ShowPlaylist(LocalPlayer.VodLoadContext context)
+				{
+					// The update runs through the dispatcher because WPF-bound collections must be
+					// changed on the UI thread.
+					TaskAwaiter taskAwaiter = DispatcherHelper.InvokeAsyncOnUI(new Action(this.Result.ccv)).GetAwaiter();
+					if (this.Suspend(ref taskAwaiter, 3))
+					{
+						return true;
+					}
+					taskAwaiter.GetResult();
+					return this.StopLoading(context);
+				}
+
+				private bool StopLoading(LocalPlayer.VodLoadContext context)
+				{
+					// The token is cancelled first and then given 100 ms before Dispose, so
+					// running work can observe the cancellation. Reading Token from a disposed
+					// source throws ObjectDisposedException.
+					if (context.cak._magCancelToken != null && !context.cak._magCancelToken.IsCancellationRequested)
+					{
+						context.cak._magCancelToken.Cancel(false);
+						TaskAwaiter taskAwaiter = Task.Delay(100).GetAwaiter();
+						if (this.Suspend(ref taskAwaiter, 4))
+						{
+							return true;
+						}
+						taskAwaiter.GetResult();
+						context.cak._magCancelToken.Dispose();
+						context.cak._magCancelToken = null;
+					}
+					return this.RefreshLogos(context);
+				}
+
+				private bool RefreshLogos(LocalPlayer.VodLoadContext context)
+				{
+					if (context.cak.IsLogoEnabled && context.cak._logoCancelToken != null && !context.cak._logoCancelToken.IsCancellationRequested)
+					{
+						TaskAwaiter taskAwaiter = context.cak.UpdateLogo(UrlTypeEnum.Vod, context.cak._logoCancelToken.Token).GetAwaiter();
+						if (this.Suspend(ref taskAwaiter, 5))
+						{
+							return true;
+						}
+						taskAwaiter.GetResult();
+						// After a completed logo update the logo token stays alive. It is disposed
+						// only on the paths below.
+						return false;
+					}
+					// Another path may already have disposed and cleared the logo token.
+					if (context.cak._logoCancelToken == null)
+					{
+						return false;
+					}
+					if (!context.cak._logoCancelToken.IsCancellationRequested)
+					{
+						context.cak._logoCancelToken.Cancel(false);
+						TaskAwaiter taskAwaiter = Task.Delay(100).GetAwaiter();
+						if (this.Suspend(ref taskAwaiter, 6))
+						{
+							return true;
+						}
+						taskAwaiter.GetResult();
+					}
+					context.cak._logoCancelToken.Dispose();
+					context.cak._logoCancelToken = null;
+					return false;
+				}
+
+				/// <summary>
+				/// Returns false when the awaiter is already complete, so the caller continues
+				/// synchronously. Otherwise it records the state to resume at and schedules
+				/// MoveNext.
+				/// </summary>
+				private bool Suspend(ref TaskAwaiter taskAwaiter, int state)
+				{
+					if (taskAwaiter.IsCompleted)
+					{
+						return false;
+					}
+					this.State = state;
+					this.DelayAwaiter = taskAwaiter;
+					this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, LocalPlayer.VodLoadContext.VodLoadStateMachine>(ref taskAwaiter, ref this);
+					return true;
+				}
+
+				/// <summary>
+				/// The awaiter is cleared and the state set to -1 before GetResult. A rethrown
+				/// exception then reaches the catch, which sets -2.
+				/// </summary>
+				private TaskAwaiter ResumeDelay()
+				{
+					TaskAwaiter taskAwaiter = this.DelayAwaiter;
+					this.DelayAwaiter = default(TaskAwaiter);
+					this.State = -1;
+					return taskAwaiter;
+				}
+
+				private TaskAwaiter<PlaylistData> ResumePlaylist()
+				{
+					TaskAwaiter<PlaylistData> playlistAwaiter = this.PlaylistAwaiter;
+					this.PlaylistAwaiter = default(TaskAwaiter<PlaylistData>);
+					this.State = -1;
+					return playlistAwaiter;
+				}
+
+				[DebuggerHidden]
+				void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+				{
+					this.Builder.SetStateMachine(stateMachine);
+				}
+			}
+		}
+
+		private sealed class LogoLoadContext
+		{
+			internal async Task LoadLogoAsync()
+			{
+				// A download that yields null falls back to the not-available bitmap. Logo is then
+				// non-null, so later calls do not retry it.
+				if (this.Entry.Logo == null)
+				{
+					M3UEntry entry = this.Entry;
+					ImageSource result = await BitmapExtensions.DownloadRemoteImageAsync(this.Entry.LogoUrl, this.Owner.bxn._stbUserAgent, this.CancelToken, 0);
+					entry.Logo = (result ?? this.Owner.bxn._notAvailableBitmapLogo);
+				}
+			}
+
+			public M3UEntry Entry;
+
+			public CancellationToken CancelToken;
+
+			public LocalPlayer.LogoContext Owner;
+		}
+
+		private sealed class SubTrackClickContext
+		{
+			internal void UpdateChecked(object c)
+			{
+				MenuItem menuItem = c as MenuItem;
+				if (menuItem != null)
+				{
+					// Exactly the items whose header equals Label become checked and all others
+					// unchecked. Headers must be strings for this cast.
+					menuItem.IsChecked = ((string)menuItem.Header).EqualsFast(this.Label);
+				}
+			}
+
+			public string Label;
+		}
+
+		private sealed class FileDropContext2
+		{
+			internal void OnFileDropped(string c)
+			{
+				LocalPlayer.ChosenFile droppedFile = new LocalPlayer.ChosenFile();
+				droppedFile.cdj = this;
+				droppedFile.cdh = c;
+				droppedFile.cdi = droppedFile.cdh.SafeExtension().FastToUpper();
+				LocalPlayer.DropContext dropContext = new LocalPlayer.DropContext();
+				dropContext.bmu = droppedFile;
+				// The first two extensions take the loading path at the bottom. The next four are
+				// treated as subtitles, and anything in DropFormats as a media file. Other files
+				// are ignored.
+				if (!(droppedFile.cdi == LocalizedText.alh(-147259449)) && !(droppedFile.cdi == LocalizedText.alh(-147259440)))
+				{
+					if (droppedFile.cdi == LocalizedText.alh(-147267247) || droppedFile.cdi == LocalizedText.alh(-147267238) || droppedFile.cdi == LocalizedText.alh(-147267225) || droppedFile.cdi == LocalizedText.alh(-147267216))
+					{
+						if (this.Player._player.IsMediaLoaded)
+						{
+							this.Player._player.RemoveSubtitle();
+							this.Player._player.AddSubtitle(droppedFile.cdh);
+							this.Player.NotificationMessage = this.Player._playerContextMenuSubtitle + LocalizedText.alh(-147260569) + droppedFile.cdh.SafeFileName();
+							this.Player.LoadAllTracks();
+						}
+						// The drop counts as handled even with no media loaded, in which case the
+						// subtitle is dropped silently.
+						this.Handled = true;
+						return;
+					}
+					if (Constants.DropFormats.AnyEnumerable(new Func<string, bool>(droppedFile.cdk)))
+					{
+						string text = droppedFile.cdh.SafeFileName();
+						// The list is cleared only once per drop context, so several files dropped
+						// together collect into one list.
+						if (!this.CollectionCleared)
+						{
+							this.Player._liveCollectionEntry.Clear();
+							this.CollectionCleared = true;
+						}
+						// Index is 1-based. With two entries already present, the next one gets 3.
+						int num = this.Player._liveCollectionEntry.Count + 1;
+						this.Player._liveCollectionEntry.Add(new M3UEntry
+						{
+							Index = num,
+							Title = text,
+							Url = droppedFile.cdh,
+							LogoUrl = null,
+							LogoSize = ConfigMng.Instance.LogoSize,
+							Logo = this.Player._notAvailableBitmapLogo,
+							LogoVisible = (this.Player.IsLogoEnabled ? Visibility.Visible : Visibility.Collapsed),
+							Id = null,
+							Series = null,
+							StreamType = null,
+							Description = null,
+							GenreId = null,
+							UseHttpTmpLink = 0,
+							UrlType = UrlTypeEnum.Clipboard
+						});
+						// Playback starts when the count reaches PlayIndex and always plays the
+						// first entry. With PlayIndex 1, the first file added plays at once.
+						if (num == this.PlayIndex)
+						{
+							this.Player.PlayAsync(this.Player._liveCollectionEntry[0]);
+							return;
+						}
+					}
+					return;
+				}
+				this.Player._liveCollectionEntry.Clear();
+				this.Player._magCancelToken = new CancellationTokenSource();
+				(dropContext.bmt = new PleaseWait()).CancelClick += new RoutedEventHandler(dropContext.bmv);
+				this.Player.AddPage(dropContext.bmt);
+				this.Player._isDroped = true;
+				this.Player.VodTabItem.Visibility = Visibility.Collapsed;
+				this.Player.SeriesTabItem.Visibility = Visibility.Collapsed;
+				this.Player.FavoriteTabItem.Visibility = Visibility.Collapsed;
+				// The token only stops the task from starting if it is already cancelled when
+				// Task.Run schedules it.
+				Task.Run(new Func<Task>(dropContext.cft), this.Player._magCancelToken.Token);
+			}
+
+			internal bool IsHandled()
+			{
+				return this.Handled;
+			}
+
+			public LocalPlayer Player;
+
+			public bool Handled;
+
+			public bool CollectionCleared;
+
+			public int PlayIndex;
+		}
+
+		private sealed class SubtitleApplyContext
+		{
+			internal void ApplySubtitle()
+			{
+				this.Owner.bvw.bsu._player.RemoveSubtitle();
+				this.Owner.bvw.bsu._player.AddSubtitle(this.SubtitlePath);
+				this.Owner.bvw.bsu.NotificationMessage = this.Owner.bvw.bsu._playerContextMenuSubtitle + LocalizedText.alh(-147260569) + this.Owner.bvw.bsw.SafeFileName();
+				this.Owner.bvw.bsu.LoadAllTracks();
+			}
+
+			public string SubtitlePath;
+
+			public LocalPlayer.SubtitleOwnerContext Owner;
+		}
+
+		[StructLayout(LayoutKind.Auto)]
+		private struct CategoryOpenStateMachine : IAsyncStateMachine
+		{
+			void IAsyncStateMachine.MoveNext()
+			{
+				LocalPlayer localPlayer = this.Owner;
+				try
+				{
+					if (this.Advance(localPlayer))
+					{
+						return;
+					}
+				}
+				catch (Exception exception)
+				{
+					this.State = -2;
+					this.Context = null;
+					this.Builder.SetException(exception);
+					return;
+				}
+				this.State = -2;
+				this.Context = null;
+				this.Builder.SetResult();
+			}
+
+			private bool Advance(LocalPlayer localPlayer)
+			{
+				switch (this.State)
+				{
+				case 0:
+					this.ResumeLoad().GetResult();
+					// The null check is needed because another path may clear the logo token
+					// during the delay.
+					if (localPlayer._logoCancelToken != null)
+					{
+						localPlayer._logoCancelToken.Dispose();
+						localPlayer._logoCancelToken = null;
+					}
+					return this.CheckPin(localPlayer);
+				case 1:
+					return this.ApplyPinResult(localPlayer, this.ResumePin().GetResult());
+				case 2:
+					this.ResumeLoad().GetResult();
+					localPlayer._magCancelToken.Dispose();
+					localPlayer._magCancelToken = null;
+					return this.ShowCategory(localPlayer);
+				case 3:
+					this.ResumeLoad().GetResult();
+					return false;
+				default:
+					return this.Start(localPlayer);
+				}
+			}
+
+			private bool Start(LocalPlayer localPlayer)
+			{
+				this.Context = new LocalPlayer.PageContext();
+				this.Context.bsa = this.Owner;
+				this.Context.bsc = this.Genre;
+				if (localPlayer._logoCancelToken != null && !localPlayer._logoCancelToken.IsCancellationRequested)
+				{
+					localPlayer._logoCancelToken.Cancel(false);
+					TaskAwaiter taskAwaiter = Task.Delay(100).GetAwaiter();
+					if (this.Suspend(ref taskAwaiter, 0))
+					{
+						return true;
+					}
+					taskAwaiter.GetResult();
+					if (localPlayer._logoCancelToken != null)
+					{
+						localPlayer._logoCancelToken.Dispose();
+						localPlayer._logoCancelToken = null;
+					}
+				}
+				return this.CheckPin(localPlayer);
+			}
+
+			private bool CheckPin(LocalPlayer localPlayer)
+			{
+				// An empty genre is replaced by the default label, which always requires the PIN
+				// when one is set.
+				if (this.Context.bsc.IsEmpty())
+				{
+					this.Context.bsc = LocalizedText.alh(-147267255);
+				}
+				if (localPlayer.FilterText.IsNotEmpty())
+				{
+					localPlayer.SearchBoxClear();
+				}
+				string parentalControlPin = ConfigMng.ParentalControlPin;
+				// The PIN is asked only when one is set and either the category is the default
+				// label or GenreName contains any of the listed words, ignoring case. An empty PIN
+				// always opens the category directly.
+				if (!parentalControlPin.IsNotEmpty() || (!(this.Context.bsc == LocalizedText.alh(-147267255)) && this.GenreName.IndexOfAnyArrayInsensitive(new string[] { LocalizedText.alh(-147266932), LocalizedText.alh(-147266922), LocalizedText.alh(-147266907), LocalizedText.alh(-147266897), LocalizedText.alh(-147266885), LocalizedText.alh(-147291781) }) == -1))
+				{
+					return this.OpenCategory(localPlayer);
+				}
+				TaskAwaiter<MsgBoxResult> pinAwaiter = PinDialog.Show(parentalControlPin, localPlayer).GetAwaiter();
+				if (!pinAwaiter.IsCompleted)
+				{
+					this.State = 1;
+					this.PinAwaiter = pinAwaiter;
+					this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter<MsgBoxResult>, LocalPlayer.CategoryOpenStateMachine>(ref pinAwaiter, ref this);
+					return true;
+				}
+				return this.ApplyPinResult(localPlayer, pinAwaiter.GetResult());
+			}
+
+			private bool ApplyPinResult(LocalPlayer localPlayer, MsgBoxResult result)
+			{
+				// Yes opens the category and No shows the PIN error. Any other result returns
+				// without a message.
+				if (result != MsgBoxResult.Yes)
+				{
+					if (result == MsgBoxResult.No)
+					{
+						localPlayer.NotificationMessage = localPlayer._playerPinErrorMessage;
+					}
+					return false;
+				}
+				return this.OpenCategory(localPlayer);
+			}
+
+			private bool OpenCategory(LocalPlayer localPlayer)
+			{
+				if (!this.GenreName.IsEmpty())
+				{
+					localPlayer.NotificationMessage = (localPlayer._playerGenreString + LocalizedText.alh(-147275033) + this.GenreName);
+				}
+				// A previous load is cancelled, given 100 ms, then disposed before a new source
+				// replaces it.
+				if (localPlayer._magCancelToken != null && !localPlayer._magCancelToken.IsCancellationRequested)
+				{
+					localPlayer._magCancelToken.Cancel(false);
+					TaskAwaiter taskAwaiter = Task.Delay(100).GetAwaiter();
+					if (this.Suspend(ref taskAwaiter, 2))
+					{
+						return true;
+					}
+					taskAwaiter.GetResult();
+					localPlayer._magCancelToken.Dispose();
+					localPlayer._magCancelToken = null;
+				}
+				return this.ShowCategory(localPlayer);
+			}
+
+			private bool ShowCategory(LocalPlayer localPlayer)
+			{
+				// Both token sources are recreated on every open, so earlier cancellations do not
+				// carry over.
+				localPlayer._magCancelToken = new CancellationTokenSource();
+				localPlayer._logoCancelToken = new CancellationTokenSource();
+				(this.Context.bsb = new PleaseWait()).CancelClick += new RoutedEventHandler(this.Context.bsf);
+				localPlayer.AddPage(this.Context.bsb);
+				localPlayer._liveCollectionEntry.Clear();
+				localPlayer.LiveSourceCollectionView.Refresh();
+				// These values are read on the UI thread before Task.Run, so the background work
+				// uses a snapshot.
+				this.Context.bse = (localPlayer._favoriteCollectionEntry.Count > 0);
+				this.Context.bsd = (localPlayer._isDroped ? Visibility.Collapsed : Visibility.Visible);
+				TaskAwaiter taskAwaiter = Task.Run(new Func<Task>(this.Context.cfv), localPlayer._magCancelToken.Token).GetAwaiter();
+				if (this.Suspend(ref taskAwaiter, 3))
+				{
+					return true;
+				}
+				taskAwaiter.GetResult();
+				return false;
+			}
+
+			private bool Suspend(ref TaskAwaiter taskAwaiter, int state)
+			{
+				if (taskAwaiter.IsCompleted)
+				{
+					return false;
+				}
+				this.State = state;
+				this.LoadAwaiter = taskAwaiter;
+				this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, LocalPlayer.CategoryOpenStateMachine>(ref taskAwaiter, ref this);
+				return true;
+			}
+
+			private TaskAwaiter ResumeLoad()
+			{
+				TaskAwaiter taskAwaiter = this.LoadAwaiter;
+				this.LoadAwaiter = default(TaskAwaiter);
+				this.State = -1;
+				return taskAwaiter;
+			}
+
+			private TaskAwaiter<MsgBoxResult> ResumePin()
+			{
+				TaskAwaiter<MsgBoxResult> pinAwaiter = this.PinAwaiter;
+				this.PinAwaiter = default(TaskAwaiter<MsgBoxResult>);
+				this.State = -1;
+				return pinAwaiter;
+			}
+
+			[DebuggerHidden]
+			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+			{
+				this.Builder.SetStateMachine(stateMachine);
+			}
+
+			public int State;
+
+			public AsyncVoidMethodBuilder Builder;
+
+			public LocalPlayer Owner;
+
+			public string Genre;
+
+			private LocalPlayer.PageContext Context;
+
+			public string GenreName;
+
+			private TaskAwaiter LoadAwaiter;
+
+			private TaskAwaiter<MsgBoxResult> PinAwaiter;
+		}
+
+		[StructLayout(LayoutKind.Auto)]
+		private struct LoadingPageStateMachine : IAsyncStateMachine
+		{
+			void IAsyncStateMachine.MoveNext()
+			{
+				int num = this.State;
+				LocalPlayer localPlayer = this.Owner;
+				try
+				{
+					TaskAwaiter taskAwaiter;
+					if (num != 0)
+					{
+						PleaseWait pleaseWait = new PleaseWait();
+						pleaseWait.CancelButton.Visibility = Visibility.Collapsed;
+						this.LoadingPage = pleaseWait;
+						localPlayer.AddPage(this.LoadingPage);
+						Storyboard storyboardResource = localPlayer.GetStoryboardResource<Storyboard>(LocalizedText.alh(-147266667));
+						if (storyboardResource != null)
+						{
+							// The storyboard is cloned so the shared resource itself is not
+							// started or changed. The animation is skipped when the resource is
+							// missing.
+							storyboardResource.Clone().Begin(localPlayer.ReloadPathAcc);
+						}
+						taskAwaiter = bt.yv().__nd92603a7a0a77a5e30d0ce33(CancellationToken.None).GetAwaiter();
+						if (!taskAwaiter.IsCompleted)
+						{
+							num = (this.State = 0);
+							this.Awaiter = taskAwaiter;
+							this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, LocalPlayer.LoadingPageStateMachine>(ref taskAwaiter, ref this);
+							return;
+						}
+					}
+					else
+					{
+						taskAwaiter = this.Awaiter;
+						this.Awaiter = default(TaskAwaiter);
+						num = (this.State = -1);
+					}
+					// An exception from the load skips RemovePage and goes to the builder.
+					taskAwaiter.GetResult();
+					this.LoadingPage.IsArcsActive = false;
+					localPlayer.RemovePage();
+				}
+				catch (Exception exception)
+				{
+					this.State = -2;
+					this.LoadingPage = null;
+					this.Builder.SetException(exception);
+					return;
+				}
+				this.State = -2;
+				this.LoadingPage = null;
+				this.Builder.SetResult();
+			}
+
+			[DebuggerHidden]
+			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+			{
+				this.Builder.SetStateMachine(stateMachine);
+			}
+
+			public int State;
+
+			public AsyncVoidMethodBuilder Builder;
+
+			public LocalPlayer Owner;
+
+			private PleaseWait LoadingPage;
+
+			private TaskAwaiter Awaiter;
+		}
+
+		private sealed class SelectedEntryContext
+		{
+			public M3UEntry Entry;
+		}
+
+		private sealed class CategoryLoadContext
+		{
+			internal void ScheduleLoad()
+			{
+				// Send is the highest dispatcher priority.
+				global::belreren.Helpers.DispatcherHelper.InvokeOnUI(new global::System.Action(this.LoadCategories), global::System.Windows.Threading.DispatcherPriority.Send);
+			}
+
+			internal void LoadCategories()
+			{
+				LocalPlayer.CategoryItemContext itemContext = new LocalPlayer.CategoryItemContext();
+				(itemContext.blo = this).Owner._vodCollectionEntry.Clear();
+				itemContext.blm = ConfigMng.Instance.LogoSize;
+				itemContext.bln = Visibility.Visible;
+				if (this.Owner.AccountType == PortalType.UserPass)
+				{
+					// The element type of Categories must match AccountType: XtreamCategory for
+					// UserPass, MagCategory otherwise.
+					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<XtreamCategory>(this.Categories, new Action<XtreamCategory, int>(itemContext.blp), 1, default(CancellationToken));
+				}
+				else
+				{
+					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<MagCategory>(this.Categories, new Action<MagCategory, int>(itemContext.blp), 1, default(CancellationToken));
+				}
+				// ToList makes a separate list, so clearing the collection later does not change
+				// _vodCategory. An empty collection gives an empty list, never null.
+				this.Owner._vodCategory = ((this.Owner._vodCollectionEntry.Count > 0) ? this.Owner._vodCollectionEntry.ToList<M3UEntry>() : new List<M3UEntry>());
+				this.Owner.BackVodCategory.IsEnabled = true;
+			}
+
+			public LocalPlayer Owner;
+
+			public global::System.Collections.IList Categories;
+		}
+
+		private sealed class FavoritesSaveContext
+		{
+			internal async Task SaveFavoritesAsync()
+			{
+				// The whole Channels list is written on each save.
+				await global::belreren.Classes.Database.WriteFavoritesToFileAsync(this.Owner.buz, this.Channels);
+			}
+
+			internal void AddChannel(M3UEntry c)
+			{
+				// Only these fields are copied, and other MagChannel fields keep their defaults.
+				this.Channels.Add(new MagChannel
+				{
+					name = c.Title,
+					cmd = c.Url,
+					logo = c.LogoUrl,
+					id = c.Id,
+					tv_genre_id = c.GenreId,
+					use_http_tmp_link = c.UseHttpTmpLink
+				});
+			}
+
+			public List<MagChannel> Channels;
+
+			public LocalPlayer.FavoritesContext Owner;
+		}
+
+		private sealed class LiveViewContext
+		{
+			internal void ApplyLiveState()
+			{
+				// The VOD tab stays disabled while the live view is shown.
+				this.Owner.cac.bve.bxf.BackLiveCategory.Visibility = (this.LiveVisible ? Visibility.Visible : Visibility.Collapsed);
+				this.Owner.cac.bve.bxf.VodTabItem.IsEnabled = false;
+				this.Owner.cac.bve.bxf.LiveSourceCollectionView.Refresh();
+			}
+
+			public bool LiveVisible;
+
+			public LocalPlayer.LiveContext Owner;
+		}
+
+		private sealed partial class PlaylistHolder
+		{
+			public PlaylistData Playlist;
+
+			public List<M3UEntry> Entries;
+
+			public LocalPlayer.VodLoadContext Context;
+		}
+	}
+}

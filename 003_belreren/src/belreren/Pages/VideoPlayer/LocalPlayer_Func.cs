@@ -1,0 +1,836 @@
+using libmpv.Collections;
+using libmpv.Extensions;
+using libmpv.Player;
+using belreren.Classes;
+using belreren.Helpers;
+using belreren.M3U;
+using belreren.M3U.Models;
+using belreren.M3U.Xtream;
+using belreren.M3U.Xtream.Entities;
+using belreren.Playlist;
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace belreren.Pages.VideoPlayer
+{
+    // Holds the bindable playlist data put into the view.
+    public partial class LocalPlayer
+    {
+        #region [Fields]
+
+        private int _modeSeries;
+        private int _modeVod;
+        private readonly object _screenshotSyncLock = new object();
+        private readonly object _openeningSyncLock = new object();
+        private readonly object _userinfoSyncLock = new object();
+        private Visibility _mediaLoadedVisibility;
+        private double _durationPlayer;
+        private string _positionTime;
+        private string _durationTime;
+        private double _playerFont;
+        private string _notificationMessage;
+        private int _tabControlPrevIndex;
+        private int _tabControlCurrIndex;
+        private readonly TimeSpan _opacityDuration;
+        private readonly TimeSpan _translateXDuration;
+        private readonly TimeSpan _translateYDuration;
+
+        #endregion
+
+        #region [Properties]
+
+        private string AccountName { get; set; }
+
+        private string CurrentVodName { get; set; }
+
+        private string CurrentSeriesName { get; set; }
+
+        private PortalType AccountType { get; set; }
+
+        private RepeatModeType RepeatMode { get; set; }
+
+        private MagUserInfo AccountInfo { get; set; }
+
+        private M3UEntry CurrentEntry { get; set; }
+
+        private M3UEntry RecallEntry { get; set; }
+
+        private ISafeDictionary<UrlTypeEnum, ISafeDictionary<int, M3UEntry>> LastEntry { get; set; }
+
+        private bool IsRepeatEnabled { get; set; }
+
+        private bool IsLogoEnabled { get; set; }
+
+        private bool IsInstallEvent { get; set; }
+
+        public string HttpProxy { get; set; }
+
+        public IRelayCommand FavoriteClickCommand { get; }
+
+        public IRelayCommand SearchBoxClearCommand { get; }
+
+        public IMpvPlayer Player
+        {
+            get { return _player; }
+            set
+            {
+                _player = value;
+                RaisePropertyChanged(nameof(Player));
+            }
+        }
+
+        private bool IsCaptureInProgress
+        {
+            get
+            {
+                // The flag is read and written under its own lock, because background tasks and
+                // the UI thread both touch it.
+                lock (_screenshotSyncLock)
+                {
+                    return _isCaptureInProgress;
+                }
+            }
+            set
+            {
+                lock (_screenshotSyncLock)
+                {
+                    _isCaptureInProgress = value;
+                }
+            }
+        }
+
+        private bool IsUserInfoOpen
+        {
+            get
+            {
+                lock (_userinfoSyncLock)
+                {
+                    return _isUserInfoOpen;
+                }
+            }
+            set
+            {
+                lock (_userinfoSyncLock)
+                {
+                    _isUserInfoOpen = value;
+                }
+            }
+        }
+
+        private bool IsOpeneningUrl
+        {
+            get
+            {
+                lock (_openeningSyncLock)
+                {
+                    return _isOpeneningUrl;
+                }
+            }
+            set
+            {
+                lock (_openeningSyncLock)
+                {
+                    _isOpeneningUrl = value;
+                }
+            }
+        }
+
+        public ICollectionView LiveSourceCollectionView
+        {
+            get { return _liveSourceCollectionView; }
+            set
+            {
+                // Any view given here must be a ListCollectionView; other ICollectionView types
+                // fail this cast.
+                _liveSourceCollectionView = (ListCollectionView)value;
+                RaisePropertyChanged(nameof(LiveSourceCollectionView));
+            }
+        }
+
+        public ICollectionView VodSourceCollectionView
+        {
+            get { return _vodSourceCollectionView; }
+            set
+            {
+                _vodSourceCollectionView = (ListCollectionView)value;
+                RaisePropertyChanged(nameof(VodSourceCollectionView));
+            }
+        }
+
+        public ICollectionView SeriesSourceCollectionView
+        {
+            get { return _seriesSourceCollectionView; }
+            set
+            {
+                _seriesSourceCollectionView = (ListCollectionView)value;
+                RaisePropertyChanged(nameof(SeriesSourceCollectionView));
+            }
+        }
+
+        public ICollectionView FavoriteSourceCollectionView
+        {
+            get { return _favoriteSourceCollectionView; }
+            set
+            {
+                _favoriteSourceCollectionView = (ListCollectionView)value;
+                RaisePropertyChanged(nameof(FavoriteSourceCollectionView));
+            }
+        }
+
+        public string FilterText
+        {
+            get { return _filterText; }
+            set
+            {
+                _filterText = value;
+
+                // An empty filter clears the filter only on the view whose tab is selected; other
+                // tabs keep whatever filter they had.
+                if (libmpv.Extensions.StringExtensions.IsEmpty(_filterText))
+                {
+                    if (LiveTabItem.IsSelected)
+                    {
+                        LiveSourceCollectionView.Filter = null;
+                    }
+                    else if (VodTabItem.IsSelected)
+                    {
+                        VodSourceCollectionView.Filter = null;
+                    }
+                    else if (SeriesTabItem.IsSelected)
+                    {
+                        SeriesSourceCollectionView.Filter = null;
+                    }
+                    else
+                    {
+                        FavoriteSourceCollectionView.Filter = null;
+                    }
+                }
+                else if (LiveTabItem.IsSelected)
+                {
+                    // The lambda reads the _filterText field when it runs, not a captured copy, so
+                    // later text changes are seen on the next refresh. Each entry is cast to
+                    // M3UEntry, so a view holding any other item type would throw here.
+                    LiveSourceCollectionView.Filter = o => libmpv.Extensions.StringExtensions.FastIndexOfIgnoreCase(((M3UEntry)o).Title, _filterText) != -1;
+                }
+                else if (VodTabItem.IsSelected)
+                {
+                    VodSourceCollectionView.Filter = o => libmpv.Extensions.StringExtensions.FastIndexOfIgnoreCase(((M3UEntry)o).Title, _filterText) != -1;
+                }
+                else if (SeriesTabItem.IsSelected)
+                {
+                    SeriesSourceCollectionView.Filter = o => libmpv.Extensions.StringExtensions.FastIndexOfIgnoreCase(((M3UEntry)o).Title, _filterText) != -1;
+                }
+                else
+                {
+                    FavoriteSourceCollectionView.Filter = o => libmpv.Extensions.StringExtensions.FastIndexOfIgnoreCase(((M3UEntry)o).Title, _filterText) != -1;
+                }
+
+                RaisePropertyChanged(nameof(FilterText));
+            }
+        }
+
+        public bool ToggleFullscreenState
+        {
+            get { return _toggleFullscreenState; }
+            set
+            {
+                _toggleFullscreenState = value;
+                RaisePropertyChanged(nameof(ToggleFullscreenState));
+            }
+        }
+
+        public bool TogglePlaylist
+        {
+            get { return _togglePlaylist; }
+            set
+            {
+                _togglePlaylist = value;
+                RaisePropertyChanged(nameof(TogglePlaylist));
+            }
+        }
+
+        public bool ToggleIsPlaying
+        {
+            get { return _toggleIsPlaying; }
+            set
+            {
+                _toggleIsPlaying = value;
+                RaisePropertyChanged(nameof(ToggleIsPlaying));
+            }
+        }
+
+        public Visibility MediaLoadedVisibility
+        {
+            get { return _mediaLoadedVisibility; }
+            set
+            {
+                _mediaLoadedVisibility = value;
+                RaisePropertyChanged(nameof(MediaLoadedVisibility));
+            }
+        }
+
+        public bool ToggleIsMuted
+        {
+            get { return _toggleIsMuted; }
+            set
+            {
+                _toggleIsMuted = value;
+                RaisePropertyChanged(nameof(ToggleIsMuted));
+            }
+        }
+
+        public double PositionPlayer
+        {
+            get { return _positionPlayer; }
+            set
+            {
+                _positionPlayer = value;
+                RaisePropertyChanged(nameof(PositionPlayer));
+            }
+        }
+
+        public double DurationPlayer
+        {
+            get { return _durationPlayer; }
+            set
+            {
+                _durationPlayer = value;
+                RaisePropertyChanged(nameof(DurationPlayer));
+            }
+        }
+
+        public string PositionTime
+        {
+            get { return _positionTime; }
+            set
+            {
+                _positionTime = value;
+                RaisePropertyChanged(nameof(PositionTime));
+            }
+        }
+
+        public string DurationTime
+        {
+            get { return _durationTime; }
+            set
+            {
+                _durationTime = value;
+                RaisePropertyChanged(nameof(DurationTime));
+            }
+        }
+
+        public double MaxVolume
+        {
+            get { return _maxVolume; }
+            set
+            {
+                _maxVolume = value;
+
+                // The player's own limit is updated only when a player exists; VolumePlayer reads
+                // _maxVolume, so a new limit affects the next volume set, not the current one.
+                if (_player != null)
+                {
+                    _player.MaxVolume = _maxVolume;
+                }
+
+                RaisePropertyChanged(nameof(MaxVolume));
+            }
+        }
+
+        public double VolumePlayer
+        {
+            get { return _volumePlayer; }
+            set
+            {
+                _volumePlayer = value;
+
+                // The volume is clamped to the range 0 to MaxVolume before it reaches the player
+                // or the saved settings; for example 150 with a MaxVolume of 130 becomes 130, and
+                // -5 becomes 0.
+                if (_volumePlayer < 0d)
+                {
+                    _volumePlayer = 0d;
+                }
+                else if (_volumePlayer > _maxVolume)
+                {
+                    _volumePlayer = _maxVolume;
+                }
+
+                // Without a player the clamped value is still saved to the settings, but no notice
+                // is shown.
+                if (_player != null)
+                {
+                    _player.Volume = _volumePlayer;
+                    // The notice shows the volume cut to an integer, so 57.8 is shown as 57.
+                    NotificationMessage = libmpv.Extensions.StringExtensions.FastConcat(new string[] { _playerVolumeString, "", ((int)_volumePlayer).ToString(), "" });
+                }
+
+                // The clamped volume is written to the settings even when no player is attached
+                // yet.
+                AppSettings.ConfigMng.Instance.Volume = _volumePlayer;
+                RaisePropertyChanged(nameof(VolumePlayer));
+            }
+        }
+
+        public double PlayerFont
+        {
+            get { return _playerFont; }
+            set
+            {
+                _playerFont = value;
+
+                // Any size below 8 is replaced by 12.667 rather than raised to 8; for example 5
+                // becomes 12.667 and 9 stays 9.
+                if (_playerFont < 8d)
+                {
+                    _playerFont = 12.667;
+                }
+
+                RaisePropertyChanged(nameof(PlayerFont));
+            }
+        }
+
+        public string NotificationMessage
+        {
+            get { return _notificationMessage; }
+            set
+            {
+                _notificationMessage = value;
+                // The storyboards and the NotificationPlayerInfo element belong to the UI thread,
+                // so this work is sent there; the property change is raised there too.
+                DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                {
+                    // An empty message hides the notice at once, and no property change is raised
+                    // for it.
+                    if (libmpv.Extensions.StringExtensions.IsEmpty(_notificationMessage))
+                    {
+                        NotificationPlayerInfo.Opacity = 0d;
+                        return;
+                    }
+
+                    // While the account info panel is open, a different storyboard is used for the
+                    // notice.
+                    if (IsUserInfoOpen)
+                    {
+                        // A clone of the storyboard is started each time, so a new notice does not
+                        // reuse a shared running instance.
+                        _sbAcountNotification.Clone().Begin(NotificationPlayerInfo);
+                    }
+                    else
+                    {
+                        _sbShowNotification.Clone().Begin(NotificationPlayerInfo);
+                    }
+
+                    RaisePropertyChanged(nameof(NotificationMessage));
+                });
+            }
+        }
+
+        public ObservableCollectionEx<MagEpgItem> EpgListItems
+        {
+            get { return _epgListItems; }
+            set
+            {
+                _epgListItems = value;
+                RaisePropertyChanged(nameof(EpgListItems));
+            }
+        }
+
+        public bool IsBuffering
+        {
+            get { return _isBuffering; }
+            set
+            {
+                // The change is raised only when the value actually differs, so repeated buffering
+                // reports do not re-notify bindings.
+                if (_isBuffering != value)
+                {
+                    _isBuffering = value;
+                    RaisePropertyChanged(nameof(IsBuffering));
+                }
+            }
+        }
+
+        #endregion
+
+        #region [Public Methods]
+
+        public void InitializePlaylist(System.Collections.Generic.List<M3UEntry> data, bool isGroup, bool isFavorite = false, bool isInitialize = false)
+        {
+            // A null or empty list does nothing, so no background work is started and LastEntry is
+            // left as it is.
+            if (data == null || data.Count == 0)
+            {
+                return;
+            }
+
+            // The work runs in the background and is not awaited, so the caller returns before the
+            // lists are filled and any error there is not seen by the caller.
+            _ = Task.Run(async () =>
+            {
+                async Task Initialize()
+                {
+                    await Task.Run(() =>
+                    {
+                        if (IsInstallEvent == false)
+                        {
+                            IsInstallEvent = true;
+                        }
+
+                        if (isInitialize)
+                        {
+                            // Full account details are loaded only once, for an Xtream account
+                            // with known info, while the account grid is still empty.
+                            if (AccountInfoGrid.Children.Count == 0 && AccountType == PortalType.Xtream && AccountInfo != null)
+                            {
+                                LoadXTreamWithFullData(AccountInfo, AccountName, AccountInfo.password, AccountInfo.password);
+                            }
+
+                            if (LastEntry == null)
+                            {
+                                LastEntry = new SafeDictionary<UrlTypeEnum, ISafeDictionary<int, M3UEntry>>();
+                            }
+
+                            // The first key reflects the grid state: All when no account details
+                            // are shown, otherwise Live. Favourite loads never add it.
+                            if (LastEntry.Count == 0 && isFavorite == false)
+                            {
+                                LastEntry.Add(AccountInfoGrid.Children.Count == 0 ? UrlTypeEnum.All : UrlTypeEnum.Live, new SafeDictionary<int, M3UEntry>());
+                            }
+
+                            // Movie and series entries are recorded only for non-live accounts
+                            // when random play is off.
+                            if (AccountType != PortalType.Live && IsRandomEnabled == false)
+                            {
+                                if (!LastEntry.TryGetValue(UrlTypeEnum.Series, out var seriesEntries))
+                                {
+                                    seriesEntries = new SafeDictionary<int, M3UEntry>();
+                                    LastEntry.Add(UrlTypeEnum.Series, seriesEntries);
+                                }
+
+                                if (!LastEntry.TryGetValue(UrlTypeEnum.Vod, out var vodEntries))
+                                {
+                                    vodEntries = new SafeDictionary<int, M3UEntry>();
+                                    LastEntry.Add(UrlTypeEnum.Vod, vodEntries);
+                                }
+
+#pragma warning disable CS8602 // Dereference of a possibly null reference.
+                                // Each entry is keyed by the dictionary's current count, so keys
+                                // run 0, 1, 2 in the order of the data. Any entry that is not Vod,
+                                // Live ones included, goes into the series dictionary.
+                                foreach (var entry in from q in data
+                                       where q != null
+                                       select q)
+                                {
+                                    if (entry.UrlType == UrlTypeEnum.Vod)
+                                    {
+                                        vodEntries.Add(vodEntries.Count, entry);
+                                    }
+                                    else
+                                    {
+                                        seriesEntries.Add(seriesEntries.Count, entry);
+                                    }
+                                }
+                            }
+                        }
+
+                        // For grouped data the matching view is filled from its own source only
+                        // when that view is still empty, so calling again does not add duplicates.
+                        if (isGroup)
+                            switch (AccountType)
+                            {
+                                case PortalType.Live:
+                                    {
+                                        var collectionView = _liveSourceCollectionView;
+                                        var sourceCollection = collectionView!.SourceCollection!;
+
+                                        if (collectionView.Count == 0)
+                                        {
+                                            foreach (var source in from q in (ISafeList)sourceCollection
+                                                                   where q != null
+                                                                   select q)
+                                            {
+                                                // Each item is committed right after it is added,
+                                                // since a ListCollectionView cannot start a new add
+                                                // while another is pending.
+                                                collectionView.AddNewItem(source);
+                                                collectionView.CommitNew();
+                                            }
+                                        }
+                                    
+#pragma warning restore CS8602 // Dereference of a possibly null reference.
+                                        break;
+                                    }
+                                case PortalType.Series:
+                                    {
+                                        var sourceCollection = SeriesSourceCollectionView.SourceCollection;
+                                        var vodCount = SeriesSourceCollectionView.SourceCollection.TryGetCountFaster();
+
+                                        if (vodCount == 0)
+                                        {
+                                            foreach (var source in from q in (ISafeList)sourceCollection
+                                                                   where q != null
+                                                                   select q)
+                                            {
+                                                _seriesSourceCollectionView.AddNewItem(source);
+                                                _seriesSourceCollectionView.CommitNew();
+                                            }
+
+                                            // The mode is set only when this pass filled the view.
+                                            _modeSeries = 300;
+                                        }
+                                        break;
+                                    }
+                                default:
+                                    {
+                                        var sourceCollection = VodSourceCollectionView.SourceCollection;
+                                        var vodCount = VodSourceCollectionView.SourceCollection.TryGetCountFaster();
+
+                                        if (vodCount == 0)
+                                        {
+                                            foreach (var source in from q in (ISafeList)sourceCollection
+                                                                   where q != null
+                                                                   select q)
+                                            {
+                                                _vodSourceCollectionView.AddNewItem(source);
+                                                _vodSourceCollectionView.CommitNew();
+                                            }
+
+                                            _modeVod = 300;
+                                        }
+                                        break;
+                                    }
+                            }
+                    });
+                }
+
+                // The priority of the pool thread running this task is taken and passed on, so the
+                // inner work runs at that level.
+                var execPrio = Thread.CurrentThread.Priority;
+                await Initialize().RunOnProcessPriority(execPrio);
+            });
+        }
+
+
+        /// <summary>
+        /// A null list does nothing; an empty one starts a task that adds nothing.
+        /// </summary>
+        public void InitializeFavoriteEntry(IList favorite)
+        {
+            if (favorite == null)
+            {
+                return;
+            }
+
+            _ = Task.Run(async () =>
+            {
+                var execPrio = Thread.CurrentThread.Priority;
+
+                async Task Initialize()
+                {
+                    // The items loaded here are added one by one to the favourites view, each add
+                    // committed before the next.
+                    foreach (var item in await LoadFavorite(favorite))
+                    {
+                        _favoriteSourceCollectionView.AddNewItem(item);
+                        _favoriteSourceCollectionView.CommitNew();
+                    }
+                }
+
+                await Initialize().RunOnProcessPriority(execPrio);
+            });
+        }
+
+        public void InitializeLiveGenres(IList genres)
+        {
+            if (genres == null)
+            {
+                return;
+            }
+
+            _ = Task.Run(() =>
+            {
+                var execPrio = Thread.CurrentThread.Priority;
+
+                async Task Initialize()
+                {
+                    // When the setting is on, the whole list is added to the source on the view's
+                    // dispatcher thread and the view is refreshed once, instead of adding items
+                    // one at a time.
+                    if (Properties.Settings.Default.EnabledColectChannel)
+                    {
+                        await Task.Run(() =>
+                            _liveSourceCollectionView.Dispatcher.InvokeAsync(() =>
+                            {
+                                LiveSourceCollectionView.SourceCollection.AddRange(genres);
+                                DispatchIfNecessary(() => LiveSourceCollectionView.RaiseRefresh());
+                            }).Task);
+                    }
+                    else
+                    {
+                        foreach (var item in await LoadLiveGenre(genres))
+                        {
+                            _liveSourceCollectionView.AddNewItem(item);
+                            _liveSourceCollectionView.CommitNew();
+                        }
+                    }
+                }
+
+                // The returned task is not awaited, so this background task ends at once and
+                // failures are not observed here.
+                Initialize().RunOnProcessPriority(execPrio);
+            });
+        }
+
+        public void InitializeVodCategories(IList categories)
+        {
+            if (categories == null)
+            {
+                return;
+            }
+
+            _ = Task.Run(() =>
+            {
+                var execPrio = Thread.CurrentThread.Priority;
+
+                async Task Initialize()
+                {
+                    if (Properties.Settings.Default.EnabledColectChannel)
+                    {
+                        await Task.Run(() =>
+                            _vodSourceCollectionView.Dispatcher.InvokeAsync(() =>
+                            {
+                                VodSourceCollectionView.SourceCollection.AddRange(categories);
+                                DispatchIfNecessary(() => VodSourceCollectionView.RaiseRefresh());
+                            }).Task);
+                    }
+                    else
+                    {
+                        foreach (var item in await LoadVodCategories(categories))
+                        {
+                            _vodSourceCollectionView.AddNewItem(item);
+                            _vodSourceCollectionView.CommitNew();
+                        }
+                    }
+                }
+
+                Initialize().RunOnProcessPriority(execPrio);
+            });
+        }
+
+        public void InitializeSeriesCategories(IList categories)
+        {
+            if (categories == null)
+            {
+                return;
+            }
+
+            _ = Task.Run(() =>
+            {
+                var execPrio = Thread.CurrentThread.Priority;
+
+                async Task Initialize()
+                {
+                    if (Properties.Settings.Default.EnabledColectChannel)
+                    {
+                        await Task.Run(() =>
+                            _seriesSourceCollectionView.Dispatcher.InvokeAsync(() =>
+                            {
+                                SeriesSourceCollectionView.SourceCollection.AddRange(categories);
+                                DispatchIfNecessary(() => SeriesSourceCollectionView.RaiseRefresh());
+                            }).Task);
+                    }
+                    else
+                    {
+                        foreach (var item in await LoadSeriesCategories(categories))
+                        {
+                            _seriesSourceCollectionView.AddNewItem(item);
+                            _seriesSourceCollectionView.CommitNew();
+                        }
+                    }
+                }
+
+                Initialize().RunOnProcessPriority(execPrio);
+            });
+        }
+        #endregion
+
+        #region [Base Methods]
+
+        public async void FavoriteClick(M3UEntry entry)
+        {
+            if (entry == null)
+            {
+                return;
+            }
+
+            // Entries with no stream id in either form cannot be stored as favourites and are
+            // ignored.
+            if (entry.XtreamStreamIdInfo.stream_id == 0L && entry.M3UXtreamStreamIdInfo.stream_id == 0)
+            {
+                return;
+            }
+
+            // The Xtream id wins when it is positive; otherwise the M3U id is used. The id as text
+            // is the key in the favourites store.
+            var hashCode = (entry.XtreamStreamIdInfo.stream_id > 0 ? entry.XtreamStreamIdInfo.stream_id : entry.M3UXtreamStreamIdInfo.stream_id).ToString().Trim();
+            var item = await PlaylistManager.ReadFavorite(hashCode, 2);
+
+            // No stored record means this click adds the favourite; otherwise it removes it.
+            if (item == null || item.Count == 0)
+            {
+                await PlaylistManager.WriteLineMyPlaylisFavorite(hashCode, entry);
+                // When the source is not an ISafeCollection or is empty, the entry is put into the
+                // source directly on the UI thread and the view refreshed; otherwise it goes
+                // through the view's add and commit.
+                if (FavoriteSourceCollectionView.SourceCollection is not ISafeCollection item2 || item2.TryGetLatestCountFaster() == 0)
+                {
+                    DispatchIfNecessary(() => FavoriteSourceCollectionView.SourceCollection.Add(entry));
+                    DispatchIfNecessary(() => FavoriteSourceCollectionView.RaiseRefresh());
+                }
+                else
+                {
+                    _favoriteSourceCollectionView.AddNewItem(entry);
+                    _favoriteSourceCollectionView.CommitNew();
+                }
+
+                entry.IsFavorite.SetIsLoaded(true);
+            }
+            else
+            {
+                // Removal, the flag change and the rewrite run together on the UI thread, so the
+                // saved list is built from the collection after the entry has left it.
+                DispatchIfNecessary(async () =>
+                {
+                    _favoriteSourceCollectionView.Remove(entry);
+
+                    entry.IsFavorite.SetIsLoaded(false);
+                    // The whole favourites list is rewritten from what is left in the source,
+                    // rather than deleting a single record.
+                    await PlaylistManager.WriteMyPlaylistFavorite(FavoriteSourceCollectionView.SourceCollection.Cast<M3UEntry>().ToArray(), true);
+                    FavoriteSourceCollectionView.RaiseRefresh();
+                });
+            }
+        }
+
+        /// <summary>
+        /// FindResource throws when the key is not found, so a wrong key fails here rather than
+        /// returning null.
+        /// </summary>
+        private T GetStoryboardResource<T>(string resourceKey)
+        {
+#pragma warning disable CS8602 // Dereference of a possibly null reference.
+            return (T)this.FindResource(resourceKey); 
+#pragma warning restore CS8602 // Dereference of a possibly null reference.
+        }
+        #endregion
+    }
+}

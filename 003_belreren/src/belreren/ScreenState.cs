@@ -1,0 +1,11 @@
+namespace belreren;
+
+/// <summary>
+/// Display mode of the player window.
+/// </summary>
+public enum ScreenState
+{
+	PiP,
+	Fullscreen,
+	Normal
+}
