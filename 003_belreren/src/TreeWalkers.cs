@@ -27,7 +27,7 @@ public static partial class TreeWalkers
         // Unlike Ancestors, a null element raises ArgumentNullException instead of reaching dke.
         if (element == null)
         {
-            throw new ArgumentNullException(bg.va(1357504329));
+            throw new ArgumentNullException(LocalizedText.alh(1357504329));
         }
         current = element;
         while ((current = dke(current)) != null)

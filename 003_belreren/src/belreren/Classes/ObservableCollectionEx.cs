@@ -89,11 +89,11 @@ namespace belreren.Classes {
         /// <summary>
         /// Event name passed to OnPropertyChanged for the item count after ReplaceRange.
         /// </summary>
-        private readonly string _countString = dr.ate(-212899173);
+        private readonly string _countString = LocalizedText.alh(-212899173);
         /// <summary>
         /// Event name passed to OnPropertyChanged for the indexer after ReplaceRange.
         /// </summary>
-        private readonly string _indexerName = dr.ate(-212899097);
+        private readonly string _indexerName = LocalizedText.alh(-212899097);
         #endregion Fields
     }
 }

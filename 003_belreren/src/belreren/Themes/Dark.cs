@@ -6,7 +6,7 @@ namespace belreren.Themes
     {
         public Dark()
         {
-            Name = bg.va(1357498596);
+            Name = LocalizedText.alh(1357498596);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace belreren.Pages.VideoPlayer
                                   {
                                       FullChannelName.Text = libmpv.Extensions.StringExtensions.Empty;
                                       NotificationMessage = _playbackFinishedString;
-                                      AppSettings.Log.Write(dp.alh(-147264616));
+                                      AppSettings.Log.Write(LocalizedText.alh(-147264616));
                                       ResetPlayer();
                                   });
             }

@@ -1,0 +1,8 @@
+namespace libthemes.Interactivity.Internal
+{
+	internal enum RelativeVerticalMousePosition
+	{
+		Top,
+		Middle
+	}
+}
