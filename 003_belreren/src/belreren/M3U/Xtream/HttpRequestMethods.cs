@@ -5,7 +5,7 @@ namespace belreren.M3U.Xtream
         /// <summary>
         /// Get is zero, so an unassigned field or default value means GET.
         /// </summary>
-        Get = 0,
-        Post = 1
+        GET = 0,
+        POST = 1
     }
 }

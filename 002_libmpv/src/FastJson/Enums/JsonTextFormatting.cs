@@ -1,0 +1,8 @@
+namespace libmpv.FastJson.Enums
+{
+    public enum JsonTextFormatting
+    {
+        None = 0,
+        Indented = 1
+    }
+}
