@@ -8,7 +8,7 @@ namespace libmpv.Extensions
         /// <summary>Checks if two double values are almost equal within a margin of 0.001.</summary>
         /// <param name="value1">The first double value.</param>
         /// <param name="value2">The second double value.</param>
-        public static bool AboutEquals(double value1, double value2) => Math.Abs(value1 - value2) <= .001;
+        public static bool AboutEquals(this double value1, double value2) => Math.Abs(value1 - value2) <= .001;
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         /// <summary>Divides two numbers and rounds up the result if there is a remainder.</summary>
@@ -345,7 +345,7 @@ namespace libmpv.Extensions
         {
             // Empty input returns 0 before pinning. The same holds for every string entry below,
             // so "no number" and 0 cannot be told apart.
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             // Pinning stops the collector from moving the string while the pointer walks it. The
@@ -359,7 +359,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static uint FastUIntParse(string src)
         {
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -371,7 +371,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static long FastLongParse(string src)
         {
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -383,7 +383,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static ulong FastULongParse(string src)
         {
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -395,7 +395,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static short FastShortParse(string src)
         {
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -407,7 +407,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static ushort FastUShortParse(string src)
         {
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -419,7 +419,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static double FastDoubleParse(string src)
         {
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -431,7 +431,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static float FastFloatParse(string src)
         {
-            if (src.IsNullOrEmpty())
+            if (src.IsEmpty())
                 return 0;
 
             fixed (char* text = src)

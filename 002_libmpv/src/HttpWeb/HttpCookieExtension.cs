@@ -1,6 +1,8 @@
 using libmpv.Extensions;
 
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 
@@ -17,9 +19,9 @@ namespace libmpv.HttpWeb
 
         /// <summary>Extracts cookies from a cookie header string.</summary>
         /// <param name="cookieHeader">Raw http cookie header string.</param>
-        public static CookieCollection GetHttpCookiesFromHeader(this string cookieHeader, string host)
+        public static List<Cookie> GetHttpCookiesFromHeader(this string cookieHeader, string host)
         {
-            var cookies = new CookieCollection();
+            var cookies = new List<Cookie>();
             try
             {
                 // Expires dates contain a comma ("Wed, 09 Jun 2021 ..."), which would split one
@@ -67,7 +69,7 @@ namespace libmpv.HttpWeb
                             var domainValue = parts[i].Groups["value"].Value.TrimFast();
                             // An empty domain attribute falls back to the given host, as an empty
                             // path falls back to "/".
-                            if (domainValue.IsNullOrEmpty()) { domainValue = host; }
+                            if (domainValue.IsEmpty()) { domainValue = host; }
                             cookie.Domain = domainValue;
                             break;
                         case "expires":
@@ -76,7 +78,7 @@ namespace libmpv.HttpWeb
                             break;
                         case "path":
                             var pathValue = parts[i].Groups["value"].Value.TrimFast();
-                            if (pathValue.IsNullOrEmpty()) { pathValue = "/"; }
+                            if (pathValue.IsEmpty()) { pathValue = "/"; }
                             cookie.Path = pathValue;
                             break;
                         case "secure":

@@ -154,7 +154,7 @@ namespace belreren.Pages.VideoPlayer
                         {
                             Header = d.Name,
                             Uid = d.Name,
-                            IsChecked = currentDevice.EqualFast(d.Name)
+                            IsChecked = currentDevice.EqualsFast(d.Name)
                         };
                         ToolTipService.SetToolTip(menuItem, d.Description);
                         AudioDeviceMenu.Items.Add(menuItem);
