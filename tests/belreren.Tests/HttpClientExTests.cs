@@ -31,7 +31,7 @@ namespace belreren.Tests
             {
                 using var client = new HttpClientEx { UserAgent = "VLC/3.0", Referer = "http://panel.example/", Timeout = 5000 };
                 client.AddHeader("X-Token: abc".ParseHttpHeaders());
-                client.AddCookie(new List<Cookie> { new Cookie("sid", "42", "/", "127.0.0.1") });
+                client.AddCookie("sid=42".GetHttpCookiesFromHeader("127.0.0.1"));
                 reply = method == "GET"
                     ? await client.GetJsonAsync<XtreamServerInfo>(url + "?action=a", CancellationToken.None)
                     : await client.PostJsonAsync<XtreamServerInfo>(url, "username=u&password=p", CancellationToken.None);

@@ -1,3 +1,4 @@
+using libmpv.Extensions;
 using libmpv.FastJson;
 
 using System;
@@ -45,7 +46,7 @@ namespace libmpv.HttpWeb
             set
             {
                 field = value;
-                if (!string.IsNullOrEmpty(value)) _handler.Proxy = new WebProxy(value);
+                if (!value.IsEmpty()) _handler.Proxy = new WebProxy(value);
             }
         }
 
@@ -101,7 +102,7 @@ namespace libmpv.HttpWeb
         private void SetHeader(string name, string value)
         {
             _client.DefaultRequestHeaders.Remove(name);
-            if (!string.IsNullOrEmpty(value)) _client.DefaultRequestHeaders.TryAddWithoutValidation(name, value);
+            if (!value.IsEmpty()) _client.DefaultRequestHeaders.TryAddWithoutValidation(name, value);
         }
 
         public void Dispose()
