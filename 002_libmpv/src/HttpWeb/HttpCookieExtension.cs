@@ -61,7 +61,7 @@ namespace libmpv.HttpWeb
                 // The first match is always taken as the cookie's own name and value; later
                 // matches are attributes. No matches makes parts[0] throw, and the method yields
                 // null.
-                var cookie = new Cookie(parts[0].Groups["name"].Value.TrimFast(), parts[0].Groups["value"].Value.TrimFast(), /*Value can not contain any semicolon*/host);
+                var cookie = new Cookie(parts[0].Groups["name"].Value.TrimFast(), parts[0].Groups["value"].Value.TrimFast(), /*Value can not contain any semicolon*/"/", host);
                 for (int i = 1; i < parts.Count; i++)
                     switch (parts[i].Groups["name"].Value.TrimFast().FastToLower())
                     {
