@@ -1,5 +1,7 @@
 using System.Windows;
+using belreren.Classes;
 using belreren.Helpers;
+using belreren.Language;
 
 namespace belreren
 {
@@ -12,10 +14,20 @@ namespace belreren
             Instance = this;
         }
 
-        protected override void OnStartup(StartupEventArgs e)
+        protected override async void OnStartup(StartupEventArgs e)
         {
             DispatcherHelper.Initialize();
             base.OnStartup(e);
+            AppSettings.ConfigMng.Load();
+            LanguageManager.SetAppLanguage(null, AppSettings.ConfigMng.Instance.Language);
+            await Database.LoadDatabaseAsync();
+            new MainWindow().Show();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            AppSettings.ConfigMng.Save();
+            base.OnExit(e);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace belreren.Extensions
                         httpClient.Timeout = timeout;
                     }
 
-                    httpClient.HttpProxy = Setting.GetHttpProxy();
+                    httpClient.HttpProxy = AppSettings.Instance.GetWebProxy();
 
                     var imgBytes = await httpClient.GetBytesAsync(url, ct);
 

@@ -42,6 +42,15 @@ namespace belreren.Extensions
                 File.Delete(fileName);
         }
 
+        /// <summary>
+        /// Overwrites the destination; a missing source copies nothing.
+        /// </summary>
+        public static void FileCopy(this string sourceFileName, string destFileName)
+        {
+            if (File.Exists(sourceFileName))
+                File.Copy(sourceFileName, destFileName, true);
+        }
+
         public static void FileRename(this string oldName, string newName)
         {
             if (File.Exists(oldName))

@@ -63,7 +63,7 @@ namespace belreren.Language
 					var resource = new ResourceDictionary { Source = file };
 					isChanged = ChangeLanguage(oldLang, resource);
 				}
-				else
+				else if (!Languages.Contains("en-us"))
 				{
 					Languages.Add("en-us");
 				}
@@ -97,7 +97,7 @@ namespace belreren.Language
 			{
 				foreach (var rd in resource.MergedDictionaries)
 				{
-					var path = rd?.Source.AbsolutePath;
+					var path = rd?.Source?.OriginalString;
 					if (path != null && path.FastContains(oldResourceString))
 					{
 						resourceDictionary = rd;

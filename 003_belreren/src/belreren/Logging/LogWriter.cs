@@ -25,9 +25,8 @@ namespace belreren.Logging
 			{
 				bool isAppend = false;
 				var date = System.DateTime.Now;
-				// The base directory is joined without a separator and must end with one; the date
-				// gives one file per local day.
-				var path = _baseDirectory + @"Logs\SFLog" + date.ToString("yyyyMMdd") + ".txt";
+				// The date gives one file per local day.
+				var path = System.IO.Path.Combine(_baseDirectory, "Logs", "SFLog" + date.ToString("yyyyMMdd") + ".txt");
 				System.IO.FileStream fs;
 				if (!System.IO.File.Exists(path))
 				{

@@ -16,7 +16,6 @@ using libmpv.HttpWeb;
 using libmpv.NetCore;
 using belreren.M3U.Models;
 using belreren.M3U.Xtream.Entities;
-using belreren.XtreamAPI;
 
 namespace belreren.M3U
 {
@@ -198,7 +197,9 @@ namespace belreren.M3U
             var tag = new ParsedTag { Group = defaultGroup };
             try
             {
-                var matches = TagRegex.Matches(text.UnsafeSubstring(startIndex, endIndex - startIndex));
+                text = text.UnsafeSubstring(startIndex, endIndex - startIndex);
+                var matches = TagRegex.Matches(text);
+                var lastAttributeEnd = 0;
                 for (var i = 0; i < matches.Count; i++)
                 {
                     var match = matches[i];
@@ -208,9 +209,9 @@ namespace belreren.M3U
                     }
                     var attrName = match.Groups[1].Value.TrimFast();
                     var attrValue = match.Groups[2].Value.TrimFast();
-                    // Attributes are picked by their first letter only: group-title sets the group
-                    // and any name starting with 't' (tvg-id, tvg-name, tvg-logo) overwrites the
-                    // title, so the last such attribute on the line wins.
+                    lastAttributeEnd = match.Index + match.Length;
+                    // Attributes are picked by their first letter: group-title sets the group and
+                    // tvg-name the title, which the display name after the comma then replaces.
                     switch (attrName.FirstOrDefault())
                     {
                         case 'g':
@@ -218,10 +219,16 @@ namespace belreren.M3U
                             // blanking it.
                             tag.Group = attrValue.IfEmpty(defaultGroup);
                             break;
-                        case 't':
+                        case 't' when attrName == "tvg-name":
                             tag.Title = attrValue.TrimFast();
                             break;
                     }
+                }
+                var separator = text.IndexOf(AttributeSeparator, lastAttributeEnd);
+                var displayName = separator == -1 ? null : text.Substring(separator + 1).TrimFast();
+                if (displayName.IsNotEmpty())
+                {
+                    tag.Title = displayName;
                 }
             }
             catch
@@ -246,12 +253,12 @@ namespace belreren.M3U
                     // to that entry.
                     if (!entry.UserAgent.IsEmpty())
                     {
-                        writer.WriteLine(string.Concat(OptUserAgent, entry.UserAgent));
+                        writer.WriteLine(string.Concat(OptUserAgent, "=", entry.UserAgent));
                     }
                     var sb = new StringBuilder(512);
                     sb.Append(TagIdentifier);
                     sb.Append(M3UTag.Extended);
-                    sb.Append(TagIdentifier);
+                    sb.Append(":-1 ");
                     sb.Append("tvg-id=\"");
                     sb.Append(entry.TvgId);
                     sb.Append("\" ");

@@ -9,9 +9,6 @@ namespace belreren.Properties
 	{
 		private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
 
-		public static Settings GetDefault()
-		{
-			return defaultInstance;
-		}
+		public static Settings Default => defaultInstance;
 	}
 }

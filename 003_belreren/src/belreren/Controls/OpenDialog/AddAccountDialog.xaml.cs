@@ -126,7 +126,7 @@ namespace belreren.Controls.OpenDialog
         /// OkClick is raised only after validation passes and carries the newly built Account.
         /// CancelClick comes from both the close glyph and No.
         /// </summary>
-        public event AccountEventHandler OkClick;
+        public event belreren.Events.AccountEventHandler OkClick;
         private string PosterPath { get; set; }
 
         public void NameBoxClear()
@@ -264,7 +264,7 @@ namespace belreren.Controls.OpenDialog
                 HttpProxy = tbHttpProxy.Text,
                 RequestMethod=requestMethod
             };
-            OkClick?.Invoke(this, new AccountEventArgs(account, null));
+            OkClick?.Invoke(this, new belreren.Events.AccountEventArgs(account, null));
         }
 
         private void No_Click(object sender, System.Windows.RoutedEventArgs e)

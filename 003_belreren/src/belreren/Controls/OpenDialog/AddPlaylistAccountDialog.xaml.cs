@@ -80,9 +80,9 @@ namespace belreren.Controls.OpenDialog
             remove => CancelClickEvent -= value;
         }
 
-        private event AccountEventHandler OkClickEvent;
+        private event belreren.Events.AccountEventHandler OkClickEvent;
 
-        public event AccountEventHandler OkClick
+        public event belreren.Events.AccountEventHandler OkClick
         {
             add => OkClickEvent += value;
             remove => OkClickEvent -= value;
@@ -211,7 +211,7 @@ namespace belreren.Controls.OpenDialog
                 RequestMethod = "GET"
             };
 
-            OkClickEvent?.Invoke(this, new AccountEventArgs(account, null));
+            OkClickEvent?.Invoke(this, new belreren.Events.AccountEventArgs(account, null));
         }
 
         private void No_Click(object sender, RoutedEventArgs e)

@@ -62,6 +62,19 @@ namespace belreren.M3U.Models
 
         public UrlTypeEnum UrlType { get; set; }
 
+        /// <summary>
+        /// The M3U fields. Link is the stream's Url and ImageUrl its LogoUrl under their M3U names.
+        /// </summary>
+        public string Group { get; set; }
+        public string Link { get => Url; set => Url = value; }
+        public string ImageUrl { get => LogoUrl; set => LogoUrl = value; }
+        public string TvgId { get; set; }
+        public string TvgName { get; set; }
+        public string EpgUrl { get; set; }
+        public string CatchupType { get; set; }
+        public string CatchupDays { get; set; }
+        public string CatchupSource { get; set; }
+
         public Visibility FavoriteVisibility
         {
             get => _favoriteVisibility;

@@ -1,0 +1,7 @@
+namespace belreren.Themes
+{
+    public class Theme
+    {
+        public string Name { get; set; }
+    }
+}
