@@ -54,7 +54,7 @@ namespace belreren.Tests
         }
 
         /// <summary>Answers one request on 127.0.0.1 and returns what the server saw of it.</summary>
-        private static async Task<List<string>> ServeAsync(int status, string reply, Func<string, Task> call)
+        internal static async Task<List<string>> ServeAsync(int status, string reply, Func<string, Task> call)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
