@@ -78,6 +78,7 @@ namespace IptvStandIn
         {
             return path switch
             {
+                _ when path.StartsWith("/osdb/") => Subtitles(path.Substring("/osdb/".Length)),
                 _ => NotFound()
             };
         }

@@ -2,6 +2,7 @@ using System.Windows;
 using belreren.Classes;
 using belreren.Helpers;
 using belreren.Language;
+using libmpv.OSDB;
 
 namespace belreren
 {
@@ -19,6 +20,7 @@ namespace belreren
             DispatcherHelper.Initialize();
             base.OnStartup(e);
             AppSettings.ConfigMng.Load();
+            OsdbClient.ServerUrl = AppSettings.ConfigMng.Instance.SubtitlesServer;
             LanguageManager.SetAppLanguage(null, AppSettings.ConfigMng.Instance.Language);
             await Database.LoadDatabaseAsync();
             new MainWindow().Show();

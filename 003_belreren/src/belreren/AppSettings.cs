@@ -50,6 +50,7 @@ namespace belreren
             public string Pin { get; set; } = string.Empty;
             public string Language { get; set; } = "en-us";
             public string HttpProxy { get; set; } = string.Empty;
+            public string SubtitlesServer { get; set; } = "https://rest.opensubtitles.org/";
             public bool IsLogging { get; set; }
             public bool IsLogo { get; set; } = true;
             public double LogoSize { get; set; } = 40;

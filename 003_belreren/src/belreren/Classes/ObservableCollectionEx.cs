@@ -54,6 +54,23 @@ namespace belreren.Classes {
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
+        public void AddRange(IEnumerable<T> collection) {
+
+            // Added silently, then announced with one Reset, as in ReplaceRange.
+            IsObserving = true;
+
+            IList<T> items = Items;
+            foreach (T item in collection) {
+                items.Add(item);
+            }
+
+            IsObserving = false;
+
+            OnPropertyChanged(new PropertyChangedEventArgs(_countString));
+            OnPropertyChanged(new PropertyChangedEventArgs(_indexerName));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
         public void CopyTo(IList<T> list) {
             IList<T> itms = Items;
             if (itms.Count > 0) {

@@ -206,18 +206,9 @@ namespace belreren.Controls.Subtitles
                 {
                     await belreren.Helpers.DispatcherHelper.RunAsyncOnUI(() =>
                     {
+                        // Only listed: an entry is downloaded when its button is clicked
+                        // (SubDownloadButtonOnClick), not every hit at once.
                         SubtitleList.AddRange(tempList);
-
-                        //Sort out downloadable files
-                        var list = SubtitleList;
-                        // Holds SyncRoot while enumerating, so code that takes the same lock
-                        // cannot change the list while each entry fetches its file content.
-                        var locker = SubtitleList.SyncRoot;
-
-                        lock (locker)
-                        {
-                            list.ForEachEnumerable(x => x.FetchFileContent());
-                        }
                     });
 
                     // Checked again after the UI work, since the cancel button may have cleared
@@ -253,6 +244,12 @@ namespace belreren.Controls.Subtitles
             using (OsdbClient osdb = new OsdbClient())
             {
                 os = await osdb.SearchSubtitlesFromQueryAsync(selectedCode, query);
+            }
+
+            // Null (no answer from the server) is passed on, so the status can say so.
+            if (os == null)
+            {
+                return null;
             }
 
             // BucketLinks gets its own list copy; Directory joins the same links for display, so
@@ -295,6 +292,22 @@ namespace belreren.Controls.Subtitles
         {
             //We need to bubble the event to the parent control manually
             RaiseEvent(new DownloadedSubEventArgs(OkDownloadedEvent, filePath));
+        }
+
+        /// <summary>
+        /// Downloads the entry whose button was clicked; it reports through OnDownloaded, and a
+        /// failure becomes the status text.
+        /// </summary>
+        private async void SubDownloadButtonOnClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                await ((SubtitleEntry)((FrameworkElement)sender).DataContext).FetchFileContent();
+            }
+            catch (Exception ex)
+            {
+                StatusText = ex.Message;
+            }
         }
 
         private void SubCancelButtonOnClick(object sender, RoutedEventArgs e)
