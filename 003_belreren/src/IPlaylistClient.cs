@@ -1,4 +1,5 @@
 using libmpv.HttpWeb;
+using belreren.M3U.Xtream;
 using belreren.M3U;
 using belreren.M3U.Models;
 using System.Threading;

@@ -78,6 +78,7 @@ namespace IptvStandIn
         {
             return path switch
             {
+                "/stalker_portal/server/load.php" or "/server/load.php" => Stalker(parameters, request),
                 _ => NotFound()
             };
         }
