@@ -1,6 +1,8 @@
 using libmpv.HttpWeb;
 using belreren.M3U;
 using belreren.M3U.Models;
+using belreren.M3U.Xtream;
+using belreren.M3U.Xtream.Entities;
 using libmpv.Collections;
 using System.Collections.Generic;
 using System.Threading;
@@ -20,121 +22,117 @@ internal interface IRefreshable
 }
 
 /// <summary>
-/// Defines the <see cref="IPlaylistProvider" />
+/// Defines the <see cref="IPlaylistProvider" />: the Xtream client, PortalClient, as callers reach
+/// it through PortalClient.GetInstance().
 /// </summary>
 public interface IPlaylistProvider
 {
   /// <summary>
-  /// The SetRequestMethod
+  /// GET sends the parameters in the query string; POST sends them as a form.
   /// </summary>
-  /// <param name="method">The method<see cref="HttpRequestMethods"/></param>
-  void SetRequestMethod(HttpRequestMethods method);
+  HttpRequestMethods RequestMethod { get; set; }
 
   /// <summary>
-  /// The GetPlaylistUrl
+  /// The panel address the requests and stream URLs use.
   /// </summary>
-  /// <returns>The <see cref="string"/></returns>
-  string GetPlaylistUrl();
+  string Url { get; }
 
   /// <summary>
-  /// The GetUserName
+  /// The Username
   /// </summary>
-  /// <returns>The <see cref="string"/></returns>
-  string GetUserName();
+  string Username { get; }
 
   /// <summary>
-  /// The GetAuthToken
+  /// The Password
   /// </summary>
-  /// <returns>The <see cref="string"/></returns>
-  string GetAuthToken();
+  string Password { get; }
 
   /// <summary>
-  /// The SetBaseUrl
+  /// The HttpProxy
   /// </summary>
-  /// <param name="value">The value<see cref="string"/></param>
-  void SetBaseUrl(string value);
+  string HttpProxy { get; set; }
 
   /// <summary>
-  /// The GetApiKey
+  /// Extra request headers, one "Name: value" a line.
   /// </summary>
-  /// <returns>The <see cref="string"/></returns>
-  string GetApiKey();
+  string Headers { get; set; }
 
   /// <summary>
-  /// The SetPlaylistUrl
+  /// The UserAgent
   /// </summary>
-  /// <param name="value">The value<see cref="string"/></param>
-  void SetPlaylistUrl(string value);
+  string UserAgent { get; set; }
 
   /// <summary>
-  /// The GetSessionId
+  /// The LoadCookies
   /// </summary>
-  /// <returns>The <see cref="string"/></returns>
-  string GetSessionId();
+  /// <param name="url">The url whose host the cookies are scoped to<see cref="string"/></param>
+  /// <param name="cookieHeader">The cookieHeader<see cref="string"/></param>
+  void LoadCookies(string url, string cookieHeader);
 
   /// <summary>
-  /// The SetUserName
+  /// Logs in and loads the live, film and series categories.
   /// </summary>
-  /// <param name="value">The value<see cref="string"/></param>
-  void SetUserName(string value);
+  /// <returns>The <see cref="Task{PlaylistData}"/>: null when the live categories fail to load</returns>
+  Task<PlaylistData> LoadPlaylistAsync(string url, string urlSuffix, string username, string password, CancellationToken token);
 
   /// <summary>
-  /// The SetCredentials
+  /// The live channels, grouped by category id.
   /// </summary>
-  /// <param name="username">The username<see cref="string"/></param>
-  /// <param name="password">The password<see cref="string"/></param>
-  void SetCredentials(string username, string password);
-
-  /// <summary>
-  /// The LoadPlaylistAsync
-  /// </summary>
-  /// <param name="title">The title<see cref="string"/></param>
-  /// <param name="cover">The cover<see cref="string"/></param>
-  /// <param name="id">The id<see cref="string"/></param>
-  /// <param name="categoryId">The categoryId<see cref="string"/></param>
-  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
-  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
-  Task<PlaylistData> LoadPlaylistAsync(string title, string cover, string id, string categoryId, CancellationToken ct);
-
-  /// <summary>
-  /// The LoadGroupedEntriesAsync
-  /// </summary>
-  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
   /// <returns>The <see cref="Task{ISafeDictionary{string, List{M3UEntry}}}"/></returns>
-  Task<ISafeDictionary<string, List<M3UEntry>>> LoadGroupedEntriesAsync(CancellationToken ct);
+  Task<ISafeDictionary<string, List<M3UEntry>>> LoadChannelGroupsAsync(CancellationToken token);
 
   /// <summary>
-  /// The LoadPlaylistPageAsync
+  /// The live channels of one category, or of all when categoryId is empty.
   /// </summary>
-  /// <param name="categoryId">The categoryId<see cref="string"/></param>
-  /// <param name="limit">The limit<see cref="int"/></param>
-  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
-  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
-  Task<PlaylistData> LoadPlaylistPageAsync(string categoryId, int limit, CancellationToken ct);
+  Task<PlaylistData> LoadPlaylistByUrlAsync(string categoryId, CancellationToken token);
 
   /// <summary>
-  /// The LoadPlaylistByNameAsync
+  /// The films, grouped by category id.
   /// </summary>
-  /// <param name="id">The id<see cref="string"/></param>
-  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
-  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
-  Task<PlaylistData> LoadPlaylistByNameAsync(string id, CancellationToken ct);
+  Task<ISafeDictionary<string, List<M3UEntry>>> LoadCategoryGroupsAsync(CancellationToken token);
 
   /// <summary>
-  /// The LoadPlaylistByIdAsync
+  /// The films of one category, or of all when categoryId is empty.
   /// </summary>
-  /// <param name="id">The id<see cref="string"/></param>
-  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
-  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
-  Task<PlaylistData> LoadPlaylistByIdAsync(string id, CancellationToken ct);
+  Task<PlaylistData> LoadPlaylistFromUrlAsync(string categoryId, CancellationToken token);
 
   /// <summary>
-  /// The BuildPlayUrl
+  /// Type 1: the series of a category; type 2: the episodes of a series.
   /// </summary>
-  /// <param name="id">The id<see cref="string"/></param>
-  /// <param name="type">The type<see cref="UrlTypeEnum"/></param>
-  /// <param name="strType">The strType<see cref="string"/></param>
+  Task<PlaylistData> LoadPlaylistByCategoryAsync(string id, int playlistType, CancellationToken token);
+
+  /// <summary>
+  /// The series of a category.
+  /// </summary>
+  Task<PlaylistData> LoadSeriesPlaylistAsync(string categoryId, CancellationToken token);
+
+  /// <summary>
+  /// The episodes of a series.
+  /// </summary>
+  Task<PlaylistData> LoadSeriesInfoPlaylistAsync(string seriesId, CancellationToken token);
+
+  /// <summary>
+  /// The user and server info of the login.
+  /// </summary>
+  Task<XtreamPlayerApi> GetPlayerApiAsync(CancellationToken token);
+
+  /// <summary>
+  /// The short programme guide of a channel.
+  /// </summary>
+  Task<XtreamEpgListings> LoadEpgAsync(string streamId, CancellationToken token);
+
+  /// <summary>
+  /// The full programme guide of a channel without the ended programmes, newest first.
+  /// </summary>
+  Task<XtreamEpgListings> LoadFilteredEpgAsync(string streamId, CancellationToken token);
+
+  /// <summary>
+  /// The BuildUrl
+  /// </summary>
+  /// <param name="id">The stream id<see cref="string"/></param>
+  /// <param name="urlType">The urlType<see cref="UrlTypeEnum"/></param>
+  /// <param name="typePath">The URL's type segment ("live", "movie", "series")<see cref="string"/></param>
   /// <param name="extension">The extension<see cref="string"/></param>
   /// <returns>The <see cref="string"/></returns>
-  string BuildPlayUrl(string id, UrlTypeEnum type, string strType, string extension);
+  string BuildUrl(string id, UrlTypeEnum urlType, string typePath, string extension);
 }

@@ -11,12 +11,13 @@ using libmpv.Extensions;
 using libmpv.HttpWeb;
 using belreren.M3U;
 using belreren.M3U.Models;
+using belreren.M3U.Xtream;
 using belreren.M3U.Xtream.Entities;
 
-public sealed partial class PortalClient : d
+public sealed partial class PortalClient : IPlaylistProvider
 {
-	private static d instance;
-	public static d GetInstance()
+	private static IPlaylistProvider instance;
+	public static IPlaylistProvider GetInstance()
 	{
 		var current = instance;
 		// Created on first call and reused afterwards.
@@ -315,7 +316,7 @@ public sealed partial class PortalClient : d
 	{
 		if (Url.IsEmpty()) return null;
 		XtreamEpgListings listings = await LoadEpgListingsAsync(streamId, token);
-		if (listings != null && listings.epg_listings.Count > 0)
+		if (listings?.epg_listings != null && listings.epg_listings.Count > 0)
 		{
 			var cutoff = UnixtimeExtensions.UnixTimestamp();
 			// Drops programmes that have already ended; the one now airing stays.
@@ -330,7 +331,7 @@ public sealed partial class PortalClient : d
 	public string BuildUrl(string id, UrlTypeEnum urlType, string typePath, string extension)
 	{
 		if (Url.IsEmpty()) return StringExtensions.Empty;
-		if (urlType == UrlTypeEnum.live)
+		if (urlType == UrlTypeEnum.Live)
 		{
 			// A live url without type path or extension has no type segment at all.
 			if (extension.IsEmpty() || typePath.IsEmpty()) return StringExtensions.FastConcat(new[] { Url, "/", Username, "/", Password, "/", id });

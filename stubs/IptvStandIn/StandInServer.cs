@@ -78,6 +78,7 @@ namespace IptvStandIn
         {
             return path switch
             {
+                "/player_api.php" => XtreamPlayerApi(parameters, request),
                 _ => NotFound()
             };
         }

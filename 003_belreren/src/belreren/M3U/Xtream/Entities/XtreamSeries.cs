@@ -15,5 +15,7 @@ namespace belreren.M3U.Xtream.Entities
         public string name { get; set; }
 
         public int series_id { get; set; }
+
+        public string cover { get; set; }
     }
 }
