@@ -80,6 +80,7 @@ namespace IptvStandIn
             {
                 "/player_api.php" => XtreamPlayerApi(parameters, request),
                 _ when path.StartsWith("/osdb/") => Subtitles(path.Substring("/osdb/".Length)),
+                "/stalker_portal/server/load.php" or "/server/load.php" => Stalker(parameters, request),
                 _ => NotFound()
             };
         }
