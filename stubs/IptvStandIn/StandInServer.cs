@@ -78,8 +78,9 @@ namespace IptvStandIn
         {
             return path switch
             {
-                "/stalker_portal/server/load.php" or "/server/load.php" => Stalker(parameters, request),
+                "/player_api.php" => XtreamPlayerApi(parameters, request),
                 _ when path.StartsWith("/osdb/") => Subtitles(path.Substring("/osdb/".Length)),
+                "/stalker_portal/server/load.php" or "/server/load.php" => Stalker(parameters, request),
                 _ => NotFound()
             };
         }
