@@ -23,7 +23,13 @@ namespace belreren
             OsdbClient.ServerUrl = AppSettings.ConfigMng.Instance.SubtitlesServer;
             LanguageManager.SetAppLanguage(null, AppSettings.ConfigMng.Instance.Language);
             await Database.LoadDatabaseAsync();
-            new MainWindow().Show();
+            var window = new MainWindow();
+            window.Show();
+            // A file or URL given on the command line opens straight in the player screen.
+            if (e.Args.Length > 0)
+            {
+                window.OpenArgument(e.Args[0]);
+            }
         }
 
         protected override void OnExit(ExitEventArgs e)

@@ -56,6 +56,38 @@ namespace belreren
             public double LogoSize { get; set; } = 40;
             public double Volume { get; set; } = 100;
             public double MaxVolume { get; set; } = 130;
+            // The player screen's settings.
+            public double Contrast { get; set; }
+            public double Brightness { get; set; }
+            public double Saturation { get; set; }
+            public double Hue { get; set; }
+            /// <summary>
+            /// 0 off, 1 repeat one, 2 shuffle, 3 repeat all.
+            /// </summary>
+            public int RepeatMode { get; set; }
+            public double PlaylistWidth { get; set; } = 360;
+            public bool AutohidePlaylist { get; set; }
+            public bool Deinterlace { get; set; }
+            public string AudioDevice { get; set; } = string.Empty;
+            /// <summary>
+            /// The index of the ratio in the player's aspect menu; 0 is the video's own.
+            /// </summary>
+            public int AspectRatio { get; set; }
+            /// <summary>
+            /// Seconds.
+            /// </summary>
+            public int NetworkTimeout { get; set; } = 30;
+            public double PlayerFontSize { get; set; } = 14;
+            public bool IsDigitalClock { get; set; }
+            /// <summary>
+            /// 0 top right, 1 bottom right, 2 top left, 3 bottom left.
+            /// </summary>
+            public int DigitalClockAlignment { get; set; }
+            public double DigitalClockFontSize { get; set; } = 40;
+            /// <summary>
+            /// Where snapshots and recordings go; empty until the first snapshot sets it.
+            /// </summary>
+            public string SnapshotsLocation { get; set; } = string.Empty;
 
             /// <summary>
             /// Keeps the defaults when the file is missing or unreadable.

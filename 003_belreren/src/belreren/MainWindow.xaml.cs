@@ -1,8 +1,12 @@
+using System.Collections.Generic;
 using System.Windows;
 using Microsoft.Win32;
+using libmpv.Collections;
 using belreren.Classes;
 using belreren.Controls.OpenDialog;
 using belreren.Controls.ParentalControls;
+using belreren.M3U.Models;
+using belreren.Pages.VideoPlayer;
 
 namespace belreren
 {
@@ -131,8 +135,36 @@ namespace belreren
             }
         }
 
-        private void Open_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Opens the selected account in the player screen, by its fields: a MAC is a MAG portal,
+        /// a username and password an Xtream panel, anything else a playlist file or URL.
+        /// </summary>
+        private async void Open_Click(object sender, RoutedEventArgs e)
         {
+            if (AccountList.SelectedItem is not Account account)
+            {
+                return;
+            }
+            PlaylistData data;
+            ISafeDictionary<string, List<M3UEntry>> liveData = null;
+            if (!string.IsNullOrEmpty(account.Mac))
+            {
+                data = await LoadMagAccountAsync(account);
+            }
+            else if (!string.IsNullOrEmpty(account.Username) && !string.IsNullOrEmpty(account.Password))
+            {
+                (data, liveData) = await LoadXtreamAccountAsync(account);
+                data = data == null ? null : await ReadAccountListsAsync(account, data);
+            }
+            else
+            {
+                liveData = await LoadPlaylistAsync(account.Address, account.UserAgent, account.Headers, account.Cookie);
+                data = liveData == null ? null : await ReadAccountListsAsync(account, new PlaylistData(null, null, null, null, null, PortalType.Playlist, null, liveData));
+            }
+            if (data != null)
+            {
+                ShowPage(new LocalPlayer(account, data, liveData));
+            }
         }
     }
 }

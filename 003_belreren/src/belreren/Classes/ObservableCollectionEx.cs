@@ -27,6 +27,8 @@ namespace belreren.Classes {
 
         public void Replace(T item, CancellationToken ct = default(CancellationToken)) { ReplaceRange(new T[] { item }, ct); }
 
+        public void ReplaceAt(int index, T item) { this[index] = item; }
+
         public void ReplaceRange(IEnumerable<T> collection, CancellationToken ct = default(CancellationToken)) {
 
             // A null collection leaves the list and its contents unchanged, and no events are

@@ -10,5 +10,13 @@ namespace belreren.Properties
 		private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
 
 		public static Settings Default => defaultInstance;
+
+		[UserScopedSetting]
+		[DefaultSettingValue("False")]
+		public bool EnabledColectChannel
+		{
+			get => (bool)this[nameof(EnabledColectChannel)];
+			set => this[nameof(EnabledColectChannel)] = value;
+		}
 	}
 }

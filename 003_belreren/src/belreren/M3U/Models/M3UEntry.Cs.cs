@@ -49,6 +49,10 @@ namespace belreren.M3U.Models
         public double LogoSize { get; set; }
         public string UserAgent { get; set; }
         public string Referrer { get; set; }
+        /// <summary>
+        /// A catch-up programme's end (Unix time), which picks its guide entry.
+        /// </summary>
+        public long StopTimeTimestamp { get; set; }
         public ImageSource Logo
         {
             get => _logo;

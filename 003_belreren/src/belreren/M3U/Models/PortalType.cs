@@ -8,5 +8,9 @@ public enum PortalType
 	Mac,
 	UserPass,
 	Playlist,
-	None
+	None,
+	// The same portals under the names the player screen uses.
+	Stalker = Mac,
+	MAG = Mac,
+	Xtream = UserPass
 }

@@ -35,7 +35,7 @@ namespace belreren.Pages.VideoPlayer
             {
                 switch (RepeatMode)
                 {
-                    case RepeatEnum.One:
+                    case RepeatModeKind.RepeatOne:
                         // Repeating one item needs a current entry; without one, nothing replays
                         // and no notice is shown.
                         if (CurrentEntry == null)
@@ -52,7 +52,7 @@ namespace belreren.Pages.VideoPlayer
                                               NotificationMessage = _repeatOneString;
                                           });
                         break;
-                    case RepeatEnum.All:
+                    case RepeatModeKind.Shuffle:
                         await Task.Delay(250);
                         await DispatcherHelper.RunAsyncOnUI(() =>
                                           {
@@ -60,7 +60,7 @@ namespace belreren.Pages.VideoPlayer
                                               NotificationMessage = _shuffleString;
                                           });
                         break;
-                    case RepeatEnum.Shuffle:
+                    case RepeatModeKind.Cycle:
                         await Task.Delay(250);
                         await DispatcherHelper.RunAsyncOnUI(() =>
                                           {

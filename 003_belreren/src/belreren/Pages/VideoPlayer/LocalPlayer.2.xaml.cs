@@ -21,9 +21,7 @@ using libmpv.Extensions;
 using libthemes.Interactivity;
 using belreren.M3U;
 using belreren.M3U.Models;
-using belreren.GlobalSearch;
 using belreren.EPGPopup;
-using PlayerBuffers = belreren.M3U.PlayerBuffers;
 namespace belreren.Pages.VideoPlayer
 {
     /// <summary>
@@ -157,6 +155,7 @@ namespace belreren.Pages.VideoPlayer
                             IsChecked = currentDevice.EqualsFast(d.Name)
                         };
                         ToolTipService.SetToolTip(menuItem, d.Description);
+                        menuItem.Click += AudioDevice_Click;
                         AudioDeviceMenu.Items.Add(menuItem);
 
                     }, device => device != null);
@@ -224,165 +223,25 @@ namespace belreren.Pages.VideoPlayer
             // Double click = fullscreen
             // One click = drag player window
 
-            Videoview.MouseDown += (o, args) => {
-                try {
-                    if (args.ChangedButton == MouseButton.Left)
-                    {
-                        if (args.ClickCount == 2)
-                        {
-                            belreren.Helpers.DispatcherHelper.CheckInvokeOnUI(delegate
-                            {
-                        
-                                ToggleFullscreen();
-                            
-                            });
-
-                        } else {
-                            if (TogglePlaylist && AppSettings.ConfigMng.Instance.AutohidePlaylist)
-                                belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(ToggleVisibilityOnPlay);
-
-
-                            if (_screenState != ScreenState.Fullscreen)
-                            {
-                                _lastMousePosition = args.GetPosition(this);
-
-                                libthemes.Shells.SysCommands.WindowDragMove(AppSettings.Main.HWnd); 
-                           
-
-                            }
-
-                        }
-                    }
-
-                 }
-            catch { }
-            };
-
-         
-            
+            Videoview.MouseDown += HandleWindowMouseDown;
 
             // Hide cursor after x seconds and no movements
             _lastMouseMoveTime = DateTime.UtcNow;
 
 
-            Videoview.MouseMove += (o, args) =>
-            {
-                try
-                {
-                    
-                    var point = args.GetPosition(this);
-                    if (!point.X.AboutEquals(_lastMousePosition.X) || !point.Y.AboutEquals(_lastMousePosition.Y))
-                    {
-                    
-                        _lastMouseMoveTime = DateTime.UtcNow;
-                    }
+            Videoview.MouseMove += OnPlayerMouseMove;
 
-                    _lastMousePosition = point;
-
-                    if (!_mouseMoveTimer.IsEnabled) _mouseMoveTimer.Start();
-
-                
-                }
-                catch
-                {
-
-                }
-
-            };
-
-            Videoview.MouseLeave += (o, args) =>
-            {
-                
-                try
-                {
-                    _lastMouseMoveTime = DateTime.UtcNow.Subtract(TimeSpan.FromSeconds(10));
-
-                } catch {}
-
-                _mouseMoveTimer.Start();
-            };
+            Videoview.MouseLeave += OnPlayerMouseLeave;
 
 
             _mouseMoveTimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromMilliseconds(200), IsEnabled = false };
-            _mouseMoveTimer.Tick += (o, ev) =>
-            {
-                try
-                {
-                    
-                    TimeSpan span = DateTime.UtcNow.Subtract(_lastMouseMoveTime);
-                    if (span.TotalMilliseconds >= 2000 && 
-                        !RightPanel.IsMouseOver && 
-                        !BottomBar.IsMouseOver && 
-                        !TopBar.IsMouseOver && 
-                        !LocalPlayerMenu.IsOpen &&
-                        !BorderShowList.IsMouseOver)
-                    {
-                     
-
-                        if (!BottomBar.Opacity.AboutEquals(0))
-                        {
-                            Storyboard sb = _sbOpacityDown.Clone();
-                            sb.Completed += delegate
-                            {
-                                BorderShowList.Visibility = Visibility.Collapsed;;
-                                this.Cursor = Cursors.None;
-                                Videoview.HideCursor();
-                            };
-                            sb.Begin(TopBar);
-                            sb.Begin(BottomBar);
-                            sb.Begin(BorderShowList);
-                            double margin = -40;
-                            ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0,0,margin,0),_thicknessDuration);
-                            BorderShowList.BeginAnimation(FrameworkElement.MarginProperty, animation);
-                            _mouseMoveTimer.Stop();
-                        }
-                        else
-                        {
-                            Videoview.HideCursor();
-                            this.Cursor = Cursors.None;
-                            _mouseMoveTimer.Stop();
-                        }
-                    }
-                    else if (!BottomBar.Opacity.AboutEquals(1))
-                    {
-
-                    
-                        this.Cursor = Cursors.Arrow;
-                        Videoview.ShowCursor();
-                    
-                        Storyboard sb = _sbOpacityUp.Clone();
-                        sb.Begin(TopBar);
-                        sb.Begin(BottomBar);
-                        if (RightPanel.Visibility != Visibility.Visible)
-                        {
-                            
-                            Storyboard sbr = _sbOpacityUpRightArrow.Clone();
-
-                            BorderShowList.Visibility = Visibility.Visible;
-                            sbr.Begin(BorderShowList);
-                            ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0), _thicknessDuration);
-
-                            BorderShowList.BeginAnimation(FrameworkElement.MarginProperty, animation);
-                        }
-
-                    }
-                }
-                catch
-                {
-                }
-            };
+            _mouseMoveTimer.Tick += OnMouseIdleTimerTick;
 
 
 
 
             _clockTtimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromSeconds(1), IsEnabled=false };
-            _clockTtimer.Tick += (o, ev) =>
-            {
-                DateTime now = DateTime.Now;
-                DigClock.Hours = now.Hour;
-                DigClock.Minutes = now.Minute;
-                DigClock.Seconds = now.Second;
-            };
+            _clockTtimer.Tick += OnClockTimerTick;
 
             if (AppSettings.ConfigMng.Instance.IsDigitalClock)
             {
@@ -392,7 +251,7 @@ namespace belreren.Pages.VideoPlayer
                 DigClock.Minutes = now.Minute;
                 DigClock.Seconds = now.Second;
  
-                Storyboard sb = base.GetStoryboardResource<Storyboard>("clock");
+                Storyboard sb = GetStoryboardResource<Storyboard>("clock");
                 sb = sb.Clone();
                 sb.Begin(DigClock);
 
@@ -466,11 +325,6 @@ namespace belreren.Pages.VideoPlayer
             FavoriteDataGrid.PreviewMouseDoubleClick +=  (FavoriteDataGrid_PreviewMouseDoubleClick);
 
         
-            LiveDataGrid.PreviewKeyDown += (PlayerPage_PreviewKeyDown);
-            VodDataGrid.PreviewKeyDown += (PlayerPage_PreviewKeyDown);
-            SeriesDataGrid.PreviewKeyDown += (PlayerPage_PreviewKeyDown);
-            FavoriteDataGrid.PreviewKeyDown += (PlayerPage_PreviewKeyDown);
-            Videoview.MediaPreviewKeyDown += (PlayerPage_PreviewKeyDown);
 
 
       
@@ -605,374 +459,17 @@ namespace belreren.Pages.VideoPlayer
 
         private void DropFiles(string[] files)
         {
-
-            if (files != null && files.Length > 0) {
-                
-                Size logo =  AppSettings.ConfigMng.Instance.LogoSize;
-                Visibility  visibility =  IsLogoEnabled? Visibility.Visible : Visibility.Collapsed;
-
-                _ = files.ForEachEnumerable( (path, index) =>
-                    {
-                        var entry = M3uParse.CreateM3UEntry(path, logo , visibility);
-                        entry.PgNum = _liveCollectionEntry.Count + 1;
-                        _liveCollectionEntry.Add(entry);
-                        if (entry != null && index == 0) PlayAsync(entry);
-                    }
-                    , _liveCollectionEntry.Count + 1
-                );
-
-    
-
-           
-            }      
-        }
-
-
-        private async void BackCategory_Click(object sender, RoutedEventArgs e)
-        {
-           
-            try {
-
-
-                PlayerBuffers.ResetTrackInfo();
-
-  
-
-                if (PlayerPage.CurrentViewMode == ViewModeOptions.Epg)
-                {
-                    PlayAsync(_selectedEntry);
-                    return;
-                }
-
-               
-                _isBackMove = true;
-
-                if (PlayerPage.CurrentViewMode == ViewModeOptions.SearchView)
-                {
-                    SearchResultRegress();
-                }
-
-                PlayerPage.CurrentViewMode = ViewModeOptions.Back;
-
-
-              
-                BackCategory.Visibility = Visibility.Collapsed;
-                BackHistory.Visibility = Visibility.Collapsed;
-     
-                HideTvGuide();
-                
-
-
-                switch (_tabSelected)
-                {
-                    case SelectedTabMenu.Live:
-                        
-
-                       if (PlayerBuffers.LiveMode == DataViewMode.GridView)
-                        {
-                            PlayerBuffers.LastGridLive(0, out string lastGenreId, out string lastGenreName);
-
-                            if (PlayerBuffers.CurrentlyLoadedLive != lastGenreId)
-                            {
-                                // Check if LastEntry Exist For Live.
-                                if (!LastEntry[UrlTypeEnum.Live].ContainsKey(PlayerBuffers.LastLiveSelectionIndex))
-                                {
-
-                                    M3UEntry entry = _liveCollectionEntry[PlayerBuffers.LastLiveSelectionIndex];
-                                    LastEntry[UrlTypeEnum.Live].Add(PlayerBuffers.LastLiveSelectionIndex, entry);
-                                }
-
-                               
-                                // Load Last Category Live
-                                ClearLive();
-                                _isLeaf = false;
-
-                                if (App.TestForLiveCache(lastGenreId.ToString(), out var liveCacheData))
-                                {
-
-                                    var localCacheData = new ObservableCollection<M3UEntry>(liveCacheData);
-
-                                    if (IsLogoEnabled && UrlResolver.ReplaceWithLocalM3UEntryLogo(localCacheData, false) > 0)
-                                    {
-                                        await UpdateLogo(UrlTypeEnum.Live, CancellationToken.None).ConfigureAwait(false);
-                                    }
-
-
-                                    App.LoadNotLeafLiveCollection(localCacheData);
-
-                                }
-                                else
-                                {
-
-                                    var result = await PlaylistParser.ParseLiveStreamAsync(lastGenreId, CancellationToken.None, AppSettings.ConfigMng.Instance.BookMarakData)
-                                        .ConfigureAwait(false);
-                                    _live = result;
-                                    if (IsLogoEnabled && result.EntriesList != null)
-                                    {
-                                        if (UrlResolver.ReplaceWithLocalM3UEntryLogo(result.EntriesList, false) > 0)
-                                        {
-                                            await UpdateLogo(UrlTypeEnum.Live, CancellationToken.None).ConfigureAwait(false);
-                                        }
-                                    }
-
-                                    App.LoadNotLeafLiveCollection(result.EntriesList);
-                                }
-
-                            }
-                        }
-                        else if(PlayerBuffers.LiveMode == DataViewMode.ListView) 
-                        {
-
-                            PlayerBuffers.LastListLive(0, out string lastGenreId, out string lastGenreName);
-                            // Check if LastEntry Exist For Live.
-                            if (!LastEntry[UrlTypeEnum.Live].ContainsKey(PlayerBuffers.LastLiveSelectionIndex))
-                            {
-
-                                M3UEntry entry = _liveCollectionEntry[PlayerBuffers.LastLiveSelectionIndex];
-                                LastEntry[UrlTypeEnum.Live].Add(PlayerBuffers.LastLiveSelectionIndex, entry);
-                            }
-                            // Load Last Category Live
-                            ClearLive();
-                            _isLeaf = false;
-
-                            if (App.TestForLiveCache(lastGenreId.ToString(), out var liveCacheData))
-                            {
-
-                                var localCacheData = new ObservableCollection<M3UEntry>(liveCacheData);
-
-                                if (IsLogoEnabled && UrlResolver.ReplaceWithLocalM3UEntryLogo(localCacheData, false) > 0)
-                                {
-                                    await UpdateLogo(UrlTypeEnum.Live, CancellationToken.None).ConfigureAwait(false);
-                                }
-
-
-                                App.LoadNotLeafLiveCollection(localCacheData);
-
-                            }
-                            else
-                            {
-
-                                var result = await PlaylistParser.ParseLiveStreamAsync(lastGenreId, CancellationToken.None, AppSettings.ConfigMng.Instance.BookMarakData)
-                                    .ConfigureAwait(false);
-                                _live = result;
-                                if (IsLogoEnabled && result.EntriesList != null)
-                                {
-                                    if (UrlResolver.ReplaceWithLocalM3UEntryLogo(result.EntriesList, false) > 0)
-                                    {
-                                        await UpdateLogo(UrlTypeEnum.Live, CancellationToken.None).ConfigureAwait(false);
-                                    }
-                                }
-
-                                App.LoadNotLeafLiveCollection(result.EntriesList);
-                            }
-
-                        }
-
-
-                        break;
-                    case SelectedTabMenu.Vod:
-                        if (PlayerBuffers.VodMode == DataViewMode.ListView)
-                        {
-                            PlayerBuffers.LastListVod(0, out string lastGenreId, out string lastGenreName,out int mode);
-                            // Check if LastEntry Exist For Vod.
-                            if (!LastEntry[UrlTypeEnum.Vod].ContainsKey(PlayerBuffers.LastVodSelectionIndex))
-                            {
-
-                                M3UEntry entry = _vodCollectionEntry[PlayerBuffers.LastVodSelectionIndex];
-                                LastEntry[UrlTypeEnum.Vod].Add(PlayerBuffers.LastVodSelectionIndex, entry);
-                            }
-
-                            ClearVod();
-                            _isLeaf = false;
-
-
-
-                            switch (mode)
-                            {
-                                case 0: {
-
-                                        var itemsPage = await App.LoadVodMovieByCategoryItemsAsync(lastGenreId, lastGenreName);
-
-                                        VideoSettings vs =  mode == 0 ? PlayerBuffers.GetVideoSettings(lastGenreId) : null;
-                                        if (IsLogoEnabled && itemsPage.Item1.EntriesList != null)
-                                        {
-
-                                            if (UrlResolver.ReplaceWithLocalM3UEntryLogo(itemsPage.Item1.EntriesList, false) > 0)
-                                            {
-                                                await UpdateLogo(UrlTypeEnum.Vod, CancellationToken.None).ConfigureAwait(false);
-                                            }
-                                        }
-                                       App.LoadNotLeafVodCollection(itemsPage.Item1.EntriesList, itemsPage.Item2,vs);
-
-                                    }
-                                    break;
-                                case 1:
-                                case 2: {
-
-
-                                        var itemsPage = await App.LoadSeriesVideoByCategoryItemsAsync(lastGenreId, lastGenreName,  false);
-
-                                        VideoSettings vs = mode == 1 ? PlayerBuffers.GetVideoSettings(lastGenreId) : null;
-                                        if (IsLogoEnabled && itemsPage.Item1.EntriesList != null)
-                                        {
-
-                                            if (UrlResolver.ReplaceWithLocalM3UEntryLogo(itemsPage.Item1.EntriesList, false) > 0)
-                                            {
-                                                await UpdateLogo(UrlTypeEnum.Vod, CancellationToken.None).ConfigureAwait(false);
-                                            }
-                                        }
-                                        App.LoadNotLeafVodCollection(itemsPage.Item1.EntriesList, itemsPage.Item2, vs,loadSeries: true);
-
-                                    }
-                                    break;
-                            }
-
-                        }
-
-
-
-                        break;
-                    case SelectedTabMenu.Series:
-                    {
-
-                        PlayerBuffers.LastListSeries(0, out string lastSerieId, out string lastSerieName,out string lastAction,  out string lastGenreId, out string lastGenreName);
-
-                        if (!LastEntry[UrlTypeEnum.Series].ContainsKey(PlayerBuffers.LastSeriesSelectionIndex))
-                        {
-
-                            M3UEntry entry = _seriesCollectionEntry[PlayerBuffers.LastSeriesSelectionIndex];
-                            LastEntry[UrlTypeEnum.Series].Add(PlayerBuffers.LastSeriesSelectionIndex, entry);
-                        }
-
-                        ClearSeries();
-                        _isLeaf = false;
-
-
-                        if (!IsLeaf) IsHierarchy = true;
-
-
-
-                        switch (lastAction)
-                        {
-                            // Back To Video By Category
-                            case "0":
-                            {
-
-                                    var itemsPage = await App.LoadSeriesVideoByCategoryItemsAsync(lastGenreId, lastGenreName,  false);
-                                    
-                                    if (IsLogoEnabled && itemsPage.Item1.EntriesList != null)
-                                    {
-
-                                        if (UrlResolver.ReplaceWithLocalM3UEntryLogo(itemsPage.Item1.EntriesList, false) > 0)
-                                        {
-                                            await UpdateLogo(UrlTypeEnum.Series, CancellationToken.None).ConfigureAwait(false);
-                                        }
-                                    }
-                                    App.LoadNotLeafVodCollection(itemsPage.Item1.EntriesList, itemsPage.Item2,null,PlayerPage.CurrentViewMode == ViewModeOptions.Category,true);
-
-
-                                }break;
-
-                            // Back to Season List
-                            case "1": 
-                            {
-
-                                    var itemsPage = await App.LoadSeasonsEpisodeOrVideoBySerieItems(lastSerieId.TryParseEx(),  lastSerieName, false);
-
-                                    if (IsLogoEnabled && itemsPage.Item1.EntriesList != null)
-                                    {
-
-
-                                        if (UrlResolver.ReplaceWithLocalM3UEntryLogo(itemsPage.Item1.EntriesList, false) > 0)
-                                        {
-                                            await UpdateLogo(UrlTypeEnum.Series, CancellationToken.None).ConfigureAwait(false);
-                                        }
-                                    }
-                                    App.LoadSeriesEpisodeOrSeasonCollection(itemsPage.Item1.EntriesList, itemsPage.Item2, PlayerPage.CurrentViewMode == ViewModeOptions.Category);
-
-
-                                }break;
-
-                            // Back to Episodes
-                            case "2":
-                            {
-
-                                    var itemsPage = await App.LoadEpisodesBySerieItems(lastSerieId.TryParseEx(), lastGenreId, lastSerieName,  false);
-                                    
-                                    if (IsLogoEnabled && itemsPage.Item1.EntriesList != null)
-                                    {
-
-                                        if (UrlResolver.ReplaceWithLocalM3UEntryLogo(itemsPage.Item1.EntriesList, false) > 0)
-                                        {
-                                            await UpdateLogo(UrlTypeEnum.Series, CancellationToken.None).ConfigureAwait(false);
-                                        }
-                                    }
-                                    App.LoadSeriesEpisodeOrSeasonCollection(itemsPage.Item1.EntriesList, itemsPage.Item2, PlayerPage.CurrentViewMode == ViewModeOptions.Category);
-
-                                }break;
-
-                            // Back to Episode info
-                            case "3": {
-
-                                    var result = await App.LoadSeriesEpisodeInfoItems(lastSerieId.TryParseEx(), lastGenreId, lastGenreName);
-                                    _selectedEntry = result.Item1;
-                                    if (IsLogoEnabled && _selectedEntry != null)
-                                    {
-
-                                        if (UrlResolver.ReplaceWithLocalM3UEntryLogo(_selectedEntry, false))
-                                        {
-                                            await UpdateLogo(UrlTypeEnum.Series, CancellationToken.None).ConfigureAwait(false);
-                                        }
-                                    }
-
-                                    App.LoadSeriesEpisodeInfoCollection(_selectedEntry, result.Item2, PlayerPage.CurrentViewMode == ViewModeOptions.Category);
-
-                                } break;
-
-                        }
-
-
-                        break;
-                    }
-                    case SelectedTabMenu.Favorite:
-                        ClearFavorite();
-
-                        PlayerBuffers.LastListFavorites(0, out string id, out string name);
-
-                        if (!LastEntry[UrlTypeEnum.Series].ContainsKey(PlayerBuffers.LastFavoriteSelectionIndex))
-                        {
-
-                            M3UEntry entry = _favoriteCollectionEntry[PlayerBuffers.LastFavoriteSelectionIndex];
-                            LastEntry[UrlTypeEnum.Favorite].Add(PlayerBuffers.LastFavoriteSelectionIndex, entry);
-                        }
-
-                        _isLeaf = false;
-
-                        switch (id)
-                        {
-                            case TorvizoStrings.FavoriteChannelsId:
-                                App.LoadFavoriteChannelsCollection();
-                                break;
-                            case TorvizoStrings.FavoriteVodId:
-                                App.LoadFavoriteVodCollection();
-                                break;
-                        }
-                       
-                        break;
-                    case SelectedTabMenu.Buffer:
-                        RemovePage();
-                        App.LoadBufferCollection();
-                        break;
-                }
-
-            }
-            catch (Exception exception)
+            if (files != null && files.Length > 0)
             {
-                belreren.Trace.Debug("BackCategory_Click Error while executing async void BackCategory_Click", exception);
-                
+                // Each file is taken by its extension: a playlist loads in the background, a
+                // subtitle is added to the playing media, media files are listed and the first
+                // one plays.
+                var dropContext = new FileDropContext2 { Player = this, PlayIndex = 1 };
+                files.ForEachEnumerable(dropContext.OnFileDropped);
             }
-
         }
+
+
 
 
 
@@ -1085,16 +582,16 @@ namespace belreren.Pages.VideoPlayer
 
         private async void PlayerOnMediaFinished(object sender, EventArgs e)
         {
-            _ = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 // Note MediaFinished happens before MediaUnloaded. Is also not in GUI Thread
-                return belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() => {
+                belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() => {
 
                     PositionPlayer = 0;
                     IsBuffering = false;
                     _player.HideText();
 
-                    TorvizoOnMediaFinished(PositionPlayer);
+                    LiveDataGrid_OnSelectionChanged(sender, null);
 
                 });
             })
@@ -1103,20 +600,20 @@ namespace belreren.Pages.VideoPlayer
 
         private async void PlayerOnMediaError(object sender, MpvErrorEventArgs e)
         {
-            _ = await Task.Run(() =>
+            await Task.Run(() =>
             {
 
                 System.Net.WebException v_e = e.ErrorException as System.Net.WebException;
                 if (v_e != null && v_e.Status == System.Net.WebExceptionStatus.ProtocolError)
                 {
-                    return belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() => StopAsync(true));
+                    belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() => StopButton_Click(null, new RoutedEventArgs()));
 
 
                 }
                 else
                 {
 
-                    return belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() => StopAsync(true));
+                    belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() => StopButton_Click(null, new RoutedEventArgs()));
                 }
 
                 
@@ -1126,35 +623,16 @@ namespace belreren.Pages.VideoPlayer
         private async void PlayerOnMediaLoaded(object sender, EventArgs e)
         {
             
-            _ = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 
-                  return (belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                  belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
-
-                        _player.DebugLog_MpvLogMessage += (msg) =>
-                        {
-#if DEBUG
-                            belreren.Trace.Debug("##Level: " + msg 
-                                + " - Component: " + msg.prefix
-                                + " - Message: " + msg.text);
-#endif
-                        };
-                     
-
-                        if (MediaInfo == null)
-                            PlayerOnMediaLoaded(sender, null); /* To be sure it's run */
-
-                        if (AudioCodecIcon.Visibility != Visibility.Visible) ApplyInfoAnimation(true);
-
-                        StartPlayerMonitor();
-
 
                         try {
                             _player.ReviewCropAndZoom(PlayerPage.ActualWidth, PlayerPage.ActualHeight);
                         } catch {}
                         IsBuffering = false;
-                        IsPauseForCache = false;
 
                         // Restore Colors
                         ContrastSlider.Value = AppSettings.ConfigMng.Instance.Contrast;
@@ -1162,8 +640,8 @@ namespace belreren.Pages.VideoPlayer
                         SaturationSlider.Value = AppSettings.ConfigMng.Instance.Saturation;
                         HueSlider.Value = AppSettings.ConfigMng.Instance.Hue;
 
-                        TorvizoOnMediaLoaded();
-                    })) ;
+                        OnMediaLoaded();
+                    }) ;
             }).ConfigureAwait(false);
             
         }

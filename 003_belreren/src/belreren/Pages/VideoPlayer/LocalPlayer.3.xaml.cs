@@ -1,4 +1,4 @@
-using AppSettings;
+using static belreren.AppSettings;
 using libmpv.Extensions;
 using libmpv.Player;
 using libthemes.Shells;
@@ -162,7 +162,7 @@ namespace belreren.Pages.VideoPlayer
             DigClock.Seconds = currentTime.Second;
         }
          
-        private void LoadTrackMenus()
+        private void LoadAllTracks()
         {
             // The menus are cleared first so that reloading doesn't duplicate entries.
             TrackInfoClear();
@@ -202,67 +202,6 @@ namespace belreren.Pages.VideoPlayer
                     SubTrackMenu.IsEnabled = true;
                 }
             }
-        }
-        private void OnPlaybackFinished()
-        {
-            FullChannelName.Text = StringExtensions.Empty;
-            NotificationMessage = _playbackFinishedString;
-            Log.Write("Playback Finished");
-            ResetPlayer();
-        }
-
-        private void OnRepeatOne()
-        {
-            PlayAsync(CurrentEntry);
-            NotificationMessage = _repeatOneString;
-        }
-
-        private void OnShuffle()
-        {
-            ShuffleCurrent(true);
-            NotificationMessage = _shuffleString;
-        }
-
-        private void OnRepeatAll()
-        {
-            // This stays disabled until OnMediaLoaded enables it again.
-            ItemSubDownload.IsEnabled = false;
-            MoveCurrent(true);
-            NotificationMessage = _repeatAllString;
-        }
-
-        private void OnMediaLoaded()
-        {
-            _player.HideLogo();
-            ItemSubDownload.IsEnabled = true;
-            MenuRecording.IsEnabled = true;
-            AspectMenu.IsEnabled = true;
-            CropMenu.IsEnabled = true;
-            MediaLoadedVisibility = Visibility.Visible;
-            if (_epgItemTemp != null)
-            {
-                EpgNotification = _epgItemTemp;
-            }
-
-            if (CurrentEntry != null)
-            {
-                // A clipboard entry has no title of its own, so it takes the media title once
-                // loaded.
-                if (CurrentEntry.UrlType == UrlTypeEnum.Clipboard)
-                {
-                    CurrentEntry.Title = _player.MediaTitle;
-                    FullChannelName.Text = _player.MediaTitle;
-                    // Index is 1-based, while ReplaceAt takes a 0-based position.
-                    _liveCollectionEntry.ReplaceAt(CurrentEntry.Index - 1, CurrentEntry.Clone());
-                }
-                if (!CurrentEntry.SubtitlePath.IsEmpty())
-                {
-                    _player.AddSubtitle(CurrentEntry.SubtitlePath);
-                }
-            }
-
-            NotificationMessage = _playerPlayingString + @": " + _player.MediaTitle;
-            Log.Write(@"MLoaded: " + _player.MediaTitle + @" | URL: " + _player.CurrentUrl + @" | ");
         }
     }
 }

@@ -5,9 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using AppSettings;
-using AppSettings.Helpers;
-using FontAwesome5;
 using libmpv.Extensions;
 using libmpv.Player;
 using libmpv.Player.AudioDevice;
@@ -15,13 +12,10 @@ using libmpv.Player.AudioDevice;
 using belreren.Classes;
 using belreren.Language;
 using belreren.M3U;
-using belreren.M3U.Extensions;
 using belreren.M3U.Models;
 using belreren.M3U.Xtream.Entities;
-using belreren.Pages.Auth;
 using belreren.Pages.Other;
 using belreren.Scheduling;
-using belreren.Utils;
 
 namespace belreren.Pages.VideoPlayer
 {
@@ -34,7 +28,7 @@ namespace belreren.Pages.VideoPlayer
         /// Saves the current hidden groups to this account's file, whose name comes from
         /// AccountName with characters unusable in file names replaced by '_'.
         /// </summary>
-        private async Task SaveHideGroup()
+        private async Task SaveHiddenGroupsAsync()
         {
             // Task.Run keeps the write off the calling thread, so the UI stays responsive while
             // the file is written.

@@ -12,75 +12,54 @@ using System.Windows.Media;
 namespace belreren.Pages.VideoPlayer;
 public partial class LocalPlayer : Page, INotifyPropertyChanged, IComponentConnector
 {
-	private partial class mz
+	private sealed partial class PlaylistHolder
 	{
 		internal void ccv()
 		{
 			// With no entries, or entries not held as a List, the on-demand mode falls back to 1
 			// and the list is left as it was.
-			if (ccs?.Entry != null && ccs.Entry.Count > 0)
+			if (Playlist?.Entry != null && Playlist.Entry.Count > 0)
 			{
-				if (ccs.Entry is List<M3UEntry> list)
+				if (Playlist.Entry is List<M3UEntry> list)
 				{
-					ccu.cak._vodCollectionEntry.ReplaceRange(list, ccu.cak._magCancelToken.Token);
-					if (ccu.cak.VodTabItem.IsSelected)
+					Context.cak._vodCollectionEntry.ReplaceRange(list, Context.cak._magCancelToken.Token);
+					if (Context.cak.VodTabItem.IsSelected)
 					{
-						ccu.cak.AnimationTabItem(ccu.cak.VodDataGrid);
+						Context.cak.AnimationTabItem(Context.cak.VodDataGrid);
 					}
 					// The copy is cached under the key only while the token is live, so a
 					// cancelled load never fills the cache.
-					if (ccu.cak._magCancelToken != null && !ccu.cak._magCancelToken.IsCancellationRequested)
+					if (Context.cak._magCancelToken != null && !Context.cak._magCancelToken.IsCancellationRequested)
 					{
-						if (!ccu.cak._vodDict.ContainsKey(ccu.cam))
+						if (!Context.cak._vodDict.ContainsKey(Context.cam))
 						{
-							ccu.cak._vodDict.Add(ccu.cam, new List<M3UEntry>(list));
+							Context.cak._vodDict.Add(Context.cam, new List<M3UEntry>(list));
 						}
-						else if (cct == null || cct.Count == 0)
+						else if (Entries == null || Entries.Count == 0)
 						{
-							ccu.cak._vodDict[ccu.cam] = new List<M3UEntry>(list);
+							Context.cak._vodDict[Context.cam] = new List<M3UEntry>(list);
 						}
 					}
-					ccu.cak.VodSourceCollectionView.Refresh();
+					Context.cak.VodSourceCollectionView.Refresh();
 					// Safe to index because the count was checked above to be greater than zero.
-					ccu.cak.VodDataGrid.ScrollIntoView(list[0]);
+					Context.cak.VodDataGrid.ScrollIntoView(list[0]);
 				}
 				else
 				{
-					ccu.cak._modeVod = 1;
+					Context.cak._modeVod = 1;
 				}
 			}
 			else
 			{
-				ccu.cak._modeVod = 1;
+				Context.cak._modeVod = 1;
 			}
 			// These steps run on every path, so the page closes and the playlist panel shows even
 			// when nothing was loaded.
-			ccu.cal.IsArcsActive = false;
-			ccu.cak.RemovePage();
-			if (ccu.cak.RightPanel.Visibility != Visibility.Visible)
+			Context.cal.IsArcsActive = false;
+			Context.cak.RemovePage();
+			if (Context.cak.RightPanel.Visibility != Visibility.Visible)
 			{
-				ccu.cak.ClickTogglePlaylist();
-			}
-		}
-	}
-
-	private class na
-	{
-		public M3UEntry ccw;
-
-		public CancellationToken ccx;
-
-		public ls ccy;
-
-		internal async Task ccz()
-		{
-			// The logo is fetched only once; a failed download leaves the fallback bitmap, so it
-			// is not fetched again.
-			if (ccw.Logo == null)
-			{
-				M3UEntry entry = ccw;
-				ImageSource logo = await ccw.LogoUrl.DownloadRemoteImageAsync(ccy.bxn._stbUserAgent, ccx);
-				entry.Logo = logo ?? ccy.bxn._notAvailableBitmapLogo;
+				Context.cak.ClickTogglePlaylist();
 			}
 		}
 	}
@@ -100,13 +79,13 @@ public partial class LocalPlayer : Page, INotifyPropertyChanged, IComponentConne
 		}
 	}
 
-	private class nd
+	private sealed class ChosenFile
 	{
 		public string cdh;
 
 		public string cdi;
 
-		public mp cdj;
+		public FileDropContext2 cdj;
 
 		internal bool cdk(string el)
 		{

@@ -8,20 +8,10 @@ using System.Windows;
 using System.Windows.Controls;
 using libmpv;
 using libmpv.Extensions;
-using libmpv.Models;
-using libmpv.Utils;
 using libthemes;
-using libthemes.Extensions;
-using libthemes.Resources;
-using belreren.CustomMessageBox;
-using belreren.Epg;
-using belreren.Epg.Server;
-using belreren.Epg.XMLTV;
-using belreren.Epg.XMLTV.Model;
 using belreren.Extensions;
 using belreren.M3U;
 using belreren.M3U.Models;
-using belreren.M3U.Stb.Entities;
 using belreren.M3U.Xtream.Entities;
 using DateTime = System.DateTime;
 using File = System.IO.File;
@@ -30,7 +20,7 @@ namespace belreren.Pages.VideoPlayer
 {
 	public partial class LocalPlayer : Page, INotifyPropertyChanged
 	{
-		public async Task PlayFromUrl(PlayList play)
+		public async Task PlayAsync(M3UEntry play)
 		{
 			// Re-entry guard: a call made while another is still opening returns at once and is
 			// not queued. The flag is cleared only in the finally block, so every path out of the
@@ -70,7 +60,9 @@ namespace belreren.Pages.VideoPlayer
 				this._positionUpdate.Stop();
 			}
 
-			if (this._player.IsPlaying)
+			// Loaded media is stopped even while paused: the player reports the end of the file it
+			// drops, and that report must arrive while IsOpeneningUrl still holds it off.
+			if (this._player.IsMediaLoaded)
 			{
 				this.ResetPlayer();
 				// The short pause gives the reset player time to settle before a new file is
@@ -129,13 +121,11 @@ namespace belreren.Pages.VideoPlayer
 						// uses the address as given.
 						case PortalType.UserPass when play.UrlType != UrlTypeEnum.Clipboard:
 						{
-							// Live items pass the "{start}:{duration}" placeholder in place of the
-							// id. Every other type passes play.Id.
-							url = M3UParser.GenerateLink(play.Url, play.UrlType, play.StreamType, play.UrlType == UrlTypeEnum.Live ? "{start}:{duration}" : play.Id);
+							// PortalClient built the entry's link (BuildUrl) when it listed it.
+							url = play.Url.TrimFast();
 							break;
 						}
 						case PortalType.UserPass:
-						case PortalType.MAG:
 						default:
 						{
 							url = play.Url.TrimFast();
@@ -325,10 +315,10 @@ namespace belreren.Pages.VideoPlayer
 							if (tvArchivePlayItem?.Epg != null && tvArchivePlayItem.Epg.Count > 0)
 							{
 								// For catch-up, the programme is found by matching its stop
-								// timestamp against the cached "now" list.
+								// timestamp against the cached list of the day shown in the timetable.
 								if (isArchived && this._epgDictionary.TryGetValue(play.Id, out var exists))
 								{
-									var now = exists.Value["now"]?.FirstOrDefaultEnumerable(item => item.Timestamp() == play.StopTimeTimestamp);
+									var now = exists.Value.TryGetValue(this.EpgTimeTableView.SelectedEpgData, out var day) ? day?.FirstOrDefaultEnumerable(item => item.Timestamp() == play.StopTimeTimestamp) : null;
 
 									if (now != null)
 									{
@@ -355,7 +345,7 @@ namespace belreren.Pages.VideoPlayer
 							{
 								// This request uses CancellationToken.None, so cancelling the play
 								// token does not stop it.
-								var epgdata = await XtreamClient.GetEpgInfo(play.Url, CancellationToken.None);
+								var epgdata = await PortalClient.GetInstance().LoadEpgAsync(play.Id, CancellationToken.None);
 
 								if (epgdata?.epg_listings != null && epgdata.epg_listings.Count > 0)
 								{
@@ -374,7 +364,7 @@ namespace belreren.Pages.VideoPlayer
 							// Films and episodes get a single guide entry built from their title
 							// and description.
 							this._epgItemTemp = new() { name = play.Title, descr = play.Description };
-							this.EpgListItems.ReplaceAll(this._epgItemTemp);
+							this.EpgListItems.Replace(this._epgItemTemp);
 						}
 
 						this._player.Volume = this.VolumePlayer;

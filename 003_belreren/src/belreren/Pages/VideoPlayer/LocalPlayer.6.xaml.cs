@@ -19,8 +19,8 @@ namespace belreren.Pages.VideoPlayer
 {
     public partial class LocalPlayer : Page, INotifyPropertyChanged
     {
-        #region METHODS: LoadSeries
-        private async void LoadSeries(string seriesTitle, int mode, string categoryName, string seriesName)
+        #region METHODS: SeriesItemSelected
+        private async void SeriesItemSelected(string seriesTitle, string seriesName, string categoryName, int mode)
         {
             SeriesLoadContext context = new SeriesLoadContext();
             context.blw = this;
@@ -92,100 +92,7 @@ namespace belreren.Pages.VideoPlayer
             // is called.
             await Task.Run(new Func<Task>(context.cfs), this._magCancelToken.Token);
         }
-        #endregion //METHODS: LoadSeries
-
-        #region CLASSES: FavoriteLoader
-        private sealed class FavoriteLoader
-        {
-            public LocalPlayer owner;
-            public IList channels;
-
-            internal async Task RefreshFavoritesAsync()
-            {
-                // The rebuild runs on the UI thread at Send priority because it clears and refills
-                // a collection bound to the view.
-                await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(new Func<Task>(this.LoadFavoriteListAsync), DispatcherPriority.Send, default(CancellationToken));
-            }
-
-            internal async Task LoadFavoriteListAsync()
-            {
-                LiveCategoryContext context = new LiveCategoryContext();
-                context.brr = this;
-                this.owner._favoriteCollectionEntry.Clear();
-                context.bro = AppSettings.ConfigMng.Instance.LogoSize;
-                // Logos are hidden when logos are turned off or when the account is a plain
-                // playlist.
-                context.brp = !this.owner.IsLogoEnabled || this.owner.AccountType == PortalType.Playlist ? Visibility.Collapsed : Visibility.Visible;
-                context.brq = Visibility.Visible;
-                AsyncEnumerableExtensions.ForEachEnumerable<MagChannel>(this.channels, new Action<MagChannel, int>(context.brs), 1, default(CancellationToken));
-
-                // This step can show the favourites tab but never hides it.
-                if (this.owner._favoriteCollectionEntry.Count > 0)
-                    this.owner.FavoriteTabItem.Visibility = Visibility.Visible;
-                this.owner.FavoriteSourceCollectionView.Refresh();
-
-                // Logos load only after the list is built and refreshed, at most _threadCount at a
-                // time. Any exception from that pass is discarded.
-                if (!this.owner.IsLogoEnabled)
-                    return;
-
-                try
-                {
-                    if (this.owner._favoriteCollectionEntry != null && this.owner._favoriteCollectionEntry.Count > 0)
-                        await AsyncEnumerableExtensions.ParallelForEachAsync<M3UEntry>(this.owner._favoriteCollectionEntry, new Func<M3UEntry, CancellationToken, Task>(this.LoadLogoAsync), this.owner._threadCount, default(CancellationToken)).ConfigureAwait(false);
-                }
-                catch
-                {
-                }
-            }
-
-            internal async Task LoadLogoAsync(M3UEntry entry, CancellationToken token)
-            {
-                // HTTP URLs are downloaded with the set-top-box user agent. Any other value is
-                // loaded as a local image. A null result uses the not-available bitmap.
-                if (entry.LogoUrl.IsHttp())
-                    entry.Logo = await BitmapExtensions.DownloadRemoteImageAsync(entry.LogoUrl, this.owner._stbUserAgent, token, 0) ?? this.owner._notAvailableBitmapLogo;
-                else
-                    entry.Logo = await BitmapExtensions.LoadImage(entry.LogoUrl) ?? this.owner._notAvailableBitmapLogo;
-            }
-        }
-        #endregion //CLASSES: FavoriteLoader
-
-        #region CLASSES: SeriesCategoryLoader
-        private sealed class SeriesCategoryLoader
-        {
-            public LocalPlayer owner;
-            public IList categories;
-
-            internal void QueueSeriesCategoriesUpdate()
-            {
-                DispatcherHelper.InvokeOnUI(new Action(this.ApplySeriesCategories), DispatcherPriority.Send);
-            }
-
-            internal void ApplySeriesCategories()
-            {
-                SeriesCategoryContext context = new SeriesCategoryContext();
-                context.brv = this;
-                this.owner._seriesCollectionEntry.Clear();
-                context.brt = AppSettings.ConfigMng.Instance.LogoSize;
-                context.bru = Visibility.Visible;
-
-                // UserPass accounts must supply XtreamCategory items, and all other account types
-                // must supply MagCategory items.
-                if (this.owner.AccountType == PortalType.UserPass)
-                    AsyncEnumerableExtensions.ForEachEnumerable<XtreamCategory>(this.categories, new Action<XtreamCategory, int>(context.brw), 1, default(CancellationToken));
-                else
-                    AsyncEnumerableExtensions.ForEachEnumerable<MagCategory>(this.categories, new Action<MagCategory, int>(context.brw), 1, default(CancellationToken));
-
-                // A copy is stored under the current mode only when at least one category was
-                // added.
-                if (this.owner._seriesCollectionEntry.Count > 0)
-                    this.owner._seriesCategoryDict.Add(this.owner._modeSeries, this.owner._seriesCollectionEntry.ToList());
-
-                this.owner.BackSeriesCategory.IsEnabled = true;
-            }
-        }
-        #endregion //CLASSES: SeriesCategoryLoader
+        #endregion //METHODS: SeriesItemSelected
 
         #region CLASSES: HidePlaylistHandler
         private sealed class HidePlaylistHandler

@@ -43,8 +43,8 @@ namespace belreren.Pages.VideoPlayer
                         _player.AddSubtitle(CurrentEntry.SubtitlePath);
                 }
 
-                NotificationMessage = StringExtensions.FastConcat(_playerPlayingString, "", _player.MediaTitle);
-                AppSettings.Log.Write(StringExtensions.FastConcat("", _player.MediaTitle, "", _player.CurrentUrl, ""));
+                NotificationMessage = StringExtensions.FastConcat(_playerPlayingString, ": ", _player.MediaTitle);
+                AppSettings.Log.Write(StringExtensions.FastConcat("MLoaded: ", _player.MediaTitle, " | URL: ", _player.CurrentUrl, " | "));
             });
 
             IsRepeatEnabled = true;
@@ -67,7 +67,7 @@ namespace belreren.Pages.VideoPlayer
             if (StringExtensions.IsNotEmpty(_player.CurrentUrl) &&
                 StringExtensions.FastIndexOfString(_player.CurrentUrl, "") == -1)
             {
-                userInfo = await UserInfoApi.Instance.GetUserInfoAsync(_player.CurrentUrl, CancellationToken.None);
+                userInfo = await M3U.M3UFile.Instance.GetUserInfoAsync(_player.CurrentUrl, _stbUserAgent, CancellationToken.None);
             }
 
             if (userInfo != null)
@@ -114,11 +114,7 @@ namespace belreren.Pages.VideoPlayer
 
         private async void WriteFavorites()
         {
-            // An empty list returns early, so an emptied favourites list is never written over the
-            // previous file.
-            if (_favoriteCollectionEntry.Count <= 0)
-                return;
-
+            // An emptied list is written too, so removing the last favourite lasts.
             // The account name goes through GetSafeFileName before it becomes part of a file name.
             // If the result is null or empty, nothing is saved.
             var flushAccountName = AccountName.GetSafeFileName('_');

@@ -4,19 +4,11 @@ using libmpv.Extensions;
 using libmpv.Player;
 using libthemes;
 using Microsoft.Win32;
-using belreren.Dialog;
 using belreren.Helpers;
 using belreren.M3U;
-using belreren.M3U.Mag.Entities;
-using belreren.M3U.Main;
-using belreren.M3U.Main.Entities;
 using belreren.M3U.Models;
 using belreren.M3U.Xtream.Entities;
-using belreren.Pages.PictureInPicture;
 using belreren.Properties;
-using belreren.Tmdb.Models;
-using belreren.Tmdb.Search;
-using belreren.UserControls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -34,7 +26,6 @@ using System.Windows.Interop;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Shell;
 using TextBlock = System.Windows.Controls.TextBlock;
-using Timer = System.Windows.Forms.Timer;
 
 namespace belreren.Pages.VideoPlayer
 {
@@ -46,11 +37,11 @@ namespace belreren.Pages.VideoPlayer
         #region Debounce Search
 
         /// <summary>
-        /// Runs on every text change. It cancels any pending list load, leaves the filter, and puts
-        /// the selected tab's list back to its current category, then reselects the last chosen
-        /// item.
+        /// Goes back one category level (the Back* buttons and Backspace). It cancels any pending
+        /// list load, leaves the filter, and puts the selected tab's list back to its current
+        /// category, then reselects the last chosen item.
         /// </summary>
-        async private void SearchBox_TextChanged(object sender, TextChangedEventArgs e)
+        async private void BackCategory_Click(object sender, RoutedEventArgs e)
         {
 
             // Waits 100 ms so a ReplaceRange still holding the old token sees the cancel before
@@ -92,8 +83,6 @@ namespace belreren.Pages.VideoPlayer
                             }
                         }
 
-                        // EntryDisplay is reset to Name only when hidden groups exist.
-                        resultFilterLive.ForEachEnumerable((value, _) => value.EntryDisplay = value.Name);
                     }
 
                     if (resultFilterLive.Count > 0)
@@ -193,97 +182,6 @@ namespace belreren.Pages.VideoPlayer
 
         #endregion
 
-        #region Events Status Changed
-
-        /// <summary>
-        /// Runs when playback stops or fails. It shows the controls and, if repeat is on, replays
-        /// the current item or moves on according to RepeatMode.
-        /// </summary>
-        async private void Vlc_StateChanged(object sender, MpvErrorEventArgs e)
-        {
-
-            // Events raised while a URL is being opened are ignored, so the start of a new stream
-            // does not trigger a repeat.
-            if (IsOpeneningUrl)
-                return;
-
-            // Stopping the position timer keeps it from pushing progress from the stopped stream.
-            _positionUpdate?.Stop();
-
-            await DispatcherHelper.RunAsyncOnUI(() => IsPlayerControlsVisible = true);
-
-            #region Repeat
-
-            if (IsRepeatEnabled)
-            {
-                switch (RepeatMode)
-                {
-                    // Repeat moves on to the next item, like RepeatList, but only when
-                    // CurrentEntry is set.
-                    case RepeatType.Repeat:
-                    {
-                        if (CurrentEntry != null)
-                        {
-                            // The short 250 ms pause lets the player settle before the next open.
-                            await Task.Delay(250);
-                            await DispatcherHelper.RunAsyncOnUI(() =>
-                            {
-                                if (LiveTabItem.IsSelected)
-                                {
-                                    NextLive();
-                                }
-                                else if (VodTabItem.IsSelected)
-                                {
-                                    NextVod();
-                                }
-                                else
-                                {
-                                    NextSeries();
-                                }
-                            });
-                        }
-                    }
-                        break;
-
-                    case RepeatType.RepeatOnce:
-                    {
-                        await Task.Delay(250);
-                        // RepeatOnce plays the current entry again instead of moving on.
-                        await DispatcherHelper.RunAsyncOnUI(PlayAsync);
-                    }
-                        break;
-
-                    case RepeatType.RepeatList:
-                    {
-                        await Task.Delay(250);
-
-                        await DispatcherHelper.RunAsyncOnUI(() =>
-                        {
-                            // The next item comes from whichever tab is selected now, not the tab
-                            // the item was played from. Series is the fallback for any other tab.
-                            if (LiveTabItem.IsSelected)
-                            {
-                                NextLive();
-                            }
-                            else if (VodTabItem.IsSelected)
-                            {
-                                NextVod();
-                            }
-                            else
-                            {
-                                NextSeries();
-                            }
-                        });
-                    }
-                        break;
-                }
-            }
-
-            #endregion
-        }
-
-        #endregion
-
         #region Load epgInfo
 
         /// <summary>
@@ -291,7 +189,7 @@ namespace belreren.Pages.VideoPlayer
         /// failed fetch leaves the view as it was. Day keys are "today", "yesterday",
         /// "after_yesterday" and "old_yesterday", which are dates 0 to 3 days back in UTC.
         /// </summary>
-        async private void LoadEpgInfo(M3UEntry entry, CancellationToken token)
+        async private void UpdateEpgTimeTable(M3UEntry entry, CancellationToken token)
         {
             try
             {
@@ -345,7 +243,7 @@ namespace belreren.Pages.VideoPlayer
 
                 // The four days are fetched one after another, and each request can be cancelled
                 // by the token.
-                var datatableToday = await XTreamProvider.GetProvider().FetchBodyEpgTableAsync(entry.Id, nowDateString, token);
+                var datatableToday = await MagClient.GetInstance().LoadEpgTableAsync(entry.Id, nowDateString, token);
 
                 // Days with no rows are left out of the result, so the view hides their tabs.
                 if (datatableToday != null && datatableToday.Count > 0)
@@ -356,7 +254,7 @@ namespace belreren.Pages.VideoPlayer
                 // Yesterday
                 {
                     var dateString = now.AddDays(-1).ToString("yyyy-MM-dd");
-                    var datatableYesterday = await XTreamProvider.GetProvider().FetchBodyEpgTableAsync(entry.Id, dateString, token);
+                    var datatableYesterday = await MagClient.GetInstance().LoadEpgTableAsync(entry.Id, dateString, token);
                     if (datatableYesterday != null && datatableYesterday.Count > 0)
                     {
                         result.Add("yesterday", datatableYesterday);
@@ -371,7 +269,7 @@ namespace belreren.Pages.VideoPlayer
                 // After Yesterday
                 {
                     var dateString = now.AddDays(-2).ToString("yyyy-MM-dd");
-                    var datatableAfterYesterday = await XTreamProvider.GetProvider().FetchBodyEpgTableAsync(entry.Id, dateString, token);
+                    var datatableAfterYesterday = await MagClient.GetInstance().LoadEpgTableAsync(entry.Id, dateString, token);
 
                     if (datatableAfterYesterday != null && datatableAfterYesterday.Count > 0)
                     {
@@ -389,7 +287,7 @@ namespace belreren.Pages.VideoPlayer
                 // Old Yesterday
                 {
                     var dateString = now.AddDays(-3).ToString("yyyy-MM-dd");
-                    var datatableOldYesterday = await XTreamProvider.GetProvider().FetchBodyEpgTableAsync(entry.Id, dateString, token);
+                    var datatableOldYesterday = await MagClient.GetInstance().LoadEpgTableAsync(entry.Id, dateString, token);
 
                     if (datatableOldYesterday != null && datatableOldYesterday.Count > 0)
                     {
@@ -412,7 +310,7 @@ namespace belreren.Pages.VideoPlayer
                 {
                     // If all four days are empty, EpgData keeps whatever it showed before.
                     EpgTimeTableView.EpgData = new SafeDictionary<string, List<MagEpgDataTableItem>>(result);
-                    _epgDictionary.Add(entry.Id, new KeyValuePair<string, SafeDictionary<string, List<MagEpgDataTableItem>>>(nowDateString, result));
+                    _epgDictionary.Add(entry.Id, new KeyValuePair<string, ISafeDictionary<string, List<MagEpgDataTableItem>>>(nowDateString, result));
                 }
             }        
             catch{ }

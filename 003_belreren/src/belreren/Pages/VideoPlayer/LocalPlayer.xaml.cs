@@ -9,7 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using AppSettings;
+using static belreren.AppSettings;
 using libmpv.Collections;
 using libmpv.Extensions;
 using libmpv.Player;
@@ -289,16 +289,16 @@ namespace belreren.Pages.VideoPlayer
                             {
                                 var l = new List<M3UEntry>(1024);
 
-                                // Ids are renumbered from 1 across all categories in enumeration
-                                // order. For example, categories of 3 and 2 entries get ids 1..5.
-                                // The entries are shared objects, so the new Id also shows in
+                                // Indexes are renumbered from 1 across all categories in enumeration
+                                // order. For example, categories of 3 and 2 entries get 1..5.
+                                // The entries are shared objects, so the new Index also shows in
                                 // their original category lists.
                                 var allId = 1;
                                 _liveDict.ForEach(x =>
                                 {
                                     foreach (var xValue in x.Value)
                                     {
-                                        xValue.Id = allId;
+                                        xValue.Index = allId;
                                         l.Add(xValue);
                                         allId += 1;
                                     }

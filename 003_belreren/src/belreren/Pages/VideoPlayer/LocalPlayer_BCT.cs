@@ -14,7 +14,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using AppSettings;
+using static belreren.AppSettings;
 using libmpv.Extensions;
 using belreren.Classes;
 using belreren.Controls.MessageBox;
@@ -125,7 +125,7 @@ namespace belreren.Pages.VideoPlayer
 					}
 					else
 					{
-						playlistAwaiter = bt.yv().__nd92603a7a0a77a5e30d0ce33(context.can, context.cao, context.cak._magCancelToken.Token).GetAwaiter();
+						playlistAwaiter = MagClient.GetInstance().LoadPlaylistPageAsync(context.can, 0, context.cak._magCancelToken.Token).GetAwaiter();
 						state = 2;
 					}
 					if (!playlistAwaiter.IsCompleted)
@@ -260,8 +260,8 @@ namespace belreren.Pages.VideoPlayer
 				if (this.Entry.Logo == null)
 				{
 					M3UEntry entry = this.Entry;
-					ImageSource result = await BitmapExtensions.DownloadRemoteImageAsync(this.Entry.LogoUrl, this.Owner.bxn._stbUserAgent, this.CancelToken, 0);
-					entry.Logo = (result ?? this.Owner.bxn._notAvailableBitmapLogo);
+					ImageSource result = await BitmapExtensions.DownloadRemoteImageAsync(this.Entry.LogoUrl, this.Owner._stbUserAgent, this.CancelToken, 0);
+					entry.Logo = (result ?? this.Owner._notAvailableBitmapLogo);
 				}
 			}
 
@@ -269,7 +269,7 @@ namespace belreren.Pages.VideoPlayer
 
 			public CancellationToken CancelToken;
 
-			public LocalPlayer.LogoContext Owner;
+			public LocalPlayer Owner;
 		}
 
 		private sealed class SubTrackClickContext
@@ -387,15 +387,15 @@ namespace belreren.Pages.VideoPlayer
 		{
 			internal void ApplySubtitle()
 			{
-				this.Owner.bvw.bsu._player.RemoveSubtitle();
-				this.Owner.bvw.bsu._player.AddSubtitle(this.SubtitlePath);
-				this.Owner.bvw.bsu.NotificationMessage = this.Owner.bvw.bsu._playerContextMenuSubtitle + LocalizedText.alh(-147260569) + this.Owner.bvw.bsw.SafeFileName();
-				this.Owner.bvw.bsu.LoadAllTracks();
+				this.Owner._player.RemoveSubtitle();
+				this.Owner._player.AddSubtitle(this.SubtitlePath);
+				this.Owner.NotificationMessage = this.Owner._playerContextMenuSubtitle + LocalizedText.alh(-147260569) + this.SubtitlePath.SafeFileName();
+				this.Owner.LoadAllTracks();
 			}
 
 			public string SubtitlePath;
 
-			public LocalPlayer.SubtitleOwnerContext Owner;
+			public LocalPlayer Owner;
 		}
 
 		[StructLayout(LayoutKind.Auto)]
@@ -642,7 +642,7 @@ namespace belreren.Pages.VideoPlayer
 							// missing.
 							storyboardResource.Clone().Begin(localPlayer.ReloadPathAcc);
 						}
-						taskAwaiter = bt.yv().__nd92603a7a0a77a5e30d0ce33(CancellationToken.None).GetAwaiter();
+						taskAwaiter = MagClient.StreamUpdateLink(CancellationToken.None).GetAwaiter();
 						if (!taskAwaiter.IsCompleted)
 						{
 							num = (this.State = 0);
@@ -694,83 +694,6 @@ namespace belreren.Pages.VideoPlayer
 		private sealed class SelectedEntryContext
 		{
 			public M3UEntry Entry;
-		}
-
-		private sealed class CategoryLoadContext
-		{
-			internal void ScheduleLoad()
-			{
-				// Send is the highest dispatcher priority.
-				global::belreren.Helpers.DispatcherHelper.InvokeOnUI(new global::System.Action(this.LoadCategories), global::System.Windows.Threading.DispatcherPriority.Send);
-			}
-
-			internal void LoadCategories()
-			{
-				LocalPlayer.CategoryItemContext itemContext = new LocalPlayer.CategoryItemContext();
-				(itemContext.blo = this).Owner._vodCollectionEntry.Clear();
-				itemContext.blm = ConfigMng.Instance.LogoSize;
-				itemContext.bln = Visibility.Visible;
-				if (this.Owner.AccountType == PortalType.UserPass)
-				{
-					// The element type of Categories must match AccountType: XtreamCategory for
-					// UserPass, MagCategory otherwise.
-					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<XtreamCategory>(this.Categories, new Action<XtreamCategory, int>(itemContext.blp), 1, default(CancellationToken));
-				}
-				else
-				{
-					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<MagCategory>(this.Categories, new Action<MagCategory, int>(itemContext.blp), 1, default(CancellationToken));
-				}
-				// ToList makes a separate list, so clearing the collection later does not change
-				// _vodCategory. An empty collection gives an empty list, never null.
-				this.Owner._vodCategory = ((this.Owner._vodCollectionEntry.Count > 0) ? this.Owner._vodCollectionEntry.ToList<M3UEntry>() : new List<M3UEntry>());
-				this.Owner.BackVodCategory.IsEnabled = true;
-			}
-
-			public LocalPlayer Owner;
-
-			public global::System.Collections.IList Categories;
-		}
-
-		private sealed class FavoritesSaveContext
-		{
-			internal async Task SaveFavoritesAsync()
-			{
-				// The whole Channels list is written on each save.
-				await global::belreren.Classes.Database.WriteFavoritesToFileAsync(this.Owner.buz, this.Channels);
-			}
-
-			internal void AddChannel(M3UEntry c)
-			{
-				// Only these fields are copied, and other MagChannel fields keep their defaults.
-				this.Channels.Add(new MagChannel
-				{
-					name = c.Title,
-					cmd = c.Url,
-					logo = c.LogoUrl,
-					id = c.Id,
-					tv_genre_id = c.GenreId,
-					use_http_tmp_link = c.UseHttpTmpLink
-				});
-			}
-
-			public List<MagChannel> Channels;
-
-			public LocalPlayer.FavoritesContext Owner;
-		}
-
-		private sealed class LiveViewContext
-		{
-			internal void ApplyLiveState()
-			{
-				// The VOD tab stays disabled while the live view is shown.
-				this.Owner.cac.bve.bxf.BackLiveCategory.Visibility = (this.LiveVisible ? Visibility.Visible : Visibility.Collapsed);
-				this.Owner.cac.bve.bxf.VodTabItem.IsEnabled = false;
-				this.Owner.cac.bve.bxf.LiveSourceCollectionView.Refresh();
-			}
-
-			public bool LiveVisible;
-
-			public LocalPlayer.LiveContext Owner;
 		}
 
 		private sealed partial class PlaylistHolder

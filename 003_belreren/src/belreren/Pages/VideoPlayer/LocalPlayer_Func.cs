@@ -7,7 +7,6 @@ using belreren.M3U;
 using belreren.M3U.Models;
 using belreren.M3U.Xtream;
 using belreren.M3U.Xtream.Entities;
-using belreren.Playlist;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -55,7 +54,7 @@ namespace belreren.Pages.VideoPlayer
 
         private PortalType AccountType { get; set; }
 
-        private RepeatModeType RepeatMode { get; set; }
+        private RepeatModeKind RepeatMode { get; set; }
 
         private MagUserInfo AccountInfo { get; set; }
 
@@ -463,163 +462,6 @@ namespace belreren.Pages.VideoPlayer
 
         #region [Public Methods]
 
-        public void InitializePlaylist(System.Collections.Generic.List<M3UEntry> data, bool isGroup, bool isFavorite = false, bool isInitialize = false)
-        {
-            // A null or empty list does nothing, so no background work is started and LastEntry is
-            // left as it is.
-            if (data == null || data.Count == 0)
-            {
-                return;
-            }
-
-            // The work runs in the background and is not awaited, so the caller returns before the
-            // lists are filled and any error there is not seen by the caller.
-            _ = Task.Run(async () =>
-            {
-                async Task Initialize()
-                {
-                    await Task.Run(() =>
-                    {
-                        if (IsInstallEvent == false)
-                        {
-                            IsInstallEvent = true;
-                        }
-
-                        if (isInitialize)
-                        {
-                            // Full account details are loaded only once, for an Xtream account
-                            // with known info, while the account grid is still empty.
-                            if (AccountInfoGrid.Children.Count == 0 && AccountType == PortalType.Xtream && AccountInfo != null)
-                            {
-                                LoadXTreamWithFullData(AccountInfo, AccountName, AccountInfo.password, AccountInfo.password);
-                            }
-
-                            if (LastEntry == null)
-                            {
-                                LastEntry = new SafeDictionary<UrlTypeEnum, ISafeDictionary<int, M3UEntry>>();
-                            }
-
-                            // The first key reflects the grid state: All when no account details
-                            // are shown, otherwise Live. Favourite loads never add it.
-                            if (LastEntry.Count == 0 && isFavorite == false)
-                            {
-                                LastEntry.Add(AccountInfoGrid.Children.Count == 0 ? UrlTypeEnum.All : UrlTypeEnum.Live, new SafeDictionary<int, M3UEntry>());
-                            }
-
-                            // Movie and series entries are recorded only for non-live accounts
-                            // when random play is off.
-                            if (AccountType != PortalType.Live && IsRandomEnabled == false)
-                            {
-                                if (!LastEntry.TryGetValue(UrlTypeEnum.Series, out var seriesEntries))
-                                {
-                                    seriesEntries = new SafeDictionary<int, M3UEntry>();
-                                    LastEntry.Add(UrlTypeEnum.Series, seriesEntries);
-                                }
-
-                                if (!LastEntry.TryGetValue(UrlTypeEnum.Vod, out var vodEntries))
-                                {
-                                    vodEntries = new SafeDictionary<int, M3UEntry>();
-                                    LastEntry.Add(UrlTypeEnum.Vod, vodEntries);
-                                }
-
-#pragma warning disable CS8602 // Dereference of a possibly null reference.
-                                // Each entry is keyed by the dictionary's current count, so keys
-                                // run 0, 1, 2 in the order of the data. Any entry that is not Vod,
-                                // Live ones included, goes into the series dictionary.
-                                foreach (var entry in from q in data
-                                       where q != null
-                                       select q)
-                                {
-                                    if (entry.UrlType == UrlTypeEnum.Vod)
-                                    {
-                                        vodEntries.Add(vodEntries.Count, entry);
-                                    }
-                                    else
-                                    {
-                                        seriesEntries.Add(seriesEntries.Count, entry);
-                                    }
-                                }
-                            }
-                        }
-
-                        // For grouped data the matching view is filled from its own source only
-                        // when that view is still empty, so calling again does not add duplicates.
-                        if (isGroup)
-                            switch (AccountType)
-                            {
-                                case PortalType.Live:
-                                    {
-                                        var collectionView = _liveSourceCollectionView;
-                                        var sourceCollection = collectionView!.SourceCollection!;
-
-                                        if (collectionView.Count == 0)
-                                        {
-                                            foreach (var source in from q in (ISafeList)sourceCollection
-                                                                   where q != null
-                                                                   select q)
-                                            {
-                                                // Each item is committed right after it is added,
-                                                // since a ListCollectionView cannot start a new add
-                                                // while another is pending.
-                                                collectionView.AddNewItem(source);
-                                                collectionView.CommitNew();
-                                            }
-                                        }
-                                    
-#pragma warning restore CS8602 // Dereference of a possibly null reference.
-                                        break;
-                                    }
-                                case PortalType.Series:
-                                    {
-                                        var sourceCollection = SeriesSourceCollectionView.SourceCollection;
-                                        var vodCount = SeriesSourceCollectionView.SourceCollection.TryGetCountFaster();
-
-                                        if (vodCount == 0)
-                                        {
-                                            foreach (var source in from q in (ISafeList)sourceCollection
-                                                                   where q != null
-                                                                   select q)
-                                            {
-                                                _seriesSourceCollectionView.AddNewItem(source);
-                                                _seriesSourceCollectionView.CommitNew();
-                                            }
-
-                                            // The mode is set only when this pass filled the view.
-                                            _modeSeries = 300;
-                                        }
-                                        break;
-                                    }
-                                default:
-                                    {
-                                        var sourceCollection = VodSourceCollectionView.SourceCollection;
-                                        var vodCount = VodSourceCollectionView.SourceCollection.TryGetCountFaster();
-
-                                        if (vodCount == 0)
-                                        {
-                                            foreach (var source in from q in (ISafeList)sourceCollection
-                                                                   where q != null
-                                                                   select q)
-                                            {
-                                                _vodSourceCollectionView.AddNewItem(source);
-                                                _vodSourceCollectionView.CommitNew();
-                                            }
-
-                                            _modeVod = 300;
-                                        }
-                                        break;
-                                    }
-                            }
-                    });
-                }
-
-                // The priority of the pool thread running this task is taken and passed on, so the
-                // inner work runs at that level.
-                var execPrio = Thread.CurrentThread.Priority;
-                await Initialize().RunOnProcessPriority(execPrio);
-            });
-        }
-
-
         /// <summary>
         /// A null list does nothing; an empty one starts a task that adds nothing.
         /// </summary>
@@ -638,11 +480,16 @@ namespace belreren.Pages.VideoPlayer
                 {
                     // The items loaded here are added one by one to the favourites view, each add
                     // committed before the next.
-                    foreach (var item in await LoadFavorite(favorite))
+                    var items = await LoadFavorite(favorite);
+                    // The view belongs to the UI thread, so the items are added there.
+                    DispatchIfNecessary(() =>
                     {
-                        _favoriteSourceCollectionView.AddNewItem(item);
-                        _favoriteSourceCollectionView.CommitNew();
-                    }
+                        foreach (var item in items)
+                        {
+                            _favoriteSourceCollectionView.AddNewItem(item);
+                            _favoriteSourceCollectionView.CommitNew();
+                        }
+                    });
                 }
 
                 await Initialize().RunOnProcessPriority(execPrio);
@@ -670,17 +517,22 @@ namespace belreren.Pages.VideoPlayer
                         await Task.Run(() =>
                             _liveSourceCollectionView.Dispatcher.InvokeAsync(() =>
                             {
-                                LiveSourceCollectionView.SourceCollection.AddRange(genres);
+                                LiveSourceCollectionView.SourceCollection.AddRange(LoadLiveGenre(genres).Result);
                                 DispatchIfNecessary(() => LiveSourceCollectionView.RaiseRefresh());
                             }).Task);
                     }
                     else
                     {
-                        foreach (var item in await LoadLiveGenre(genres))
+                        var items = await LoadLiveGenre(genres);
+                        // The view belongs to the UI thread, so the items are added there.
+                        DispatchIfNecessary(() =>
                         {
-                            _liveSourceCollectionView.AddNewItem(item);
-                            _liveSourceCollectionView.CommitNew();
-                        }
+                            foreach (var item in items)
+                            {
+                                _liveSourceCollectionView.AddNewItem(item);
+                                _liveSourceCollectionView.CommitNew();
+                            }
+                        });
                     }
                 }
 
@@ -708,17 +560,22 @@ namespace belreren.Pages.VideoPlayer
                         await Task.Run(() =>
                             _vodSourceCollectionView.Dispatcher.InvokeAsync(() =>
                             {
-                                VodSourceCollectionView.SourceCollection.AddRange(categories);
+                                VodSourceCollectionView.SourceCollection.AddRange(LoadVodCategories(categories).Result);
                                 DispatchIfNecessary(() => VodSourceCollectionView.RaiseRefresh());
                             }).Task);
                     }
                     else
                     {
-                        foreach (var item in await LoadVodCategories(categories))
+                        var items = await LoadVodCategories(categories);
+                        // The view belongs to the UI thread, so the items are added there.
+                        DispatchIfNecessary(() =>
                         {
-                            _vodSourceCollectionView.AddNewItem(item);
-                            _vodSourceCollectionView.CommitNew();
-                        }
+                            foreach (var item in items)
+                            {
+                                _vodSourceCollectionView.AddNewItem(item);
+                                _vodSourceCollectionView.CommitNew();
+                            }
+                        });
                     }
                 }
 
@@ -744,17 +601,22 @@ namespace belreren.Pages.VideoPlayer
                         await Task.Run(() =>
                             _seriesSourceCollectionView.Dispatcher.InvokeAsync(() =>
                             {
-                                SeriesSourceCollectionView.SourceCollection.AddRange(categories);
+                                SeriesSourceCollectionView.SourceCollection.AddRange(LoadSeriesCategories(categories).Result);
                                 DispatchIfNecessary(() => SeriesSourceCollectionView.RaiseRefresh());
                             }).Task);
                     }
                     else
                     {
-                        foreach (var item in await LoadSeriesCategories(categories))
+                        var items = await LoadSeriesCategories(categories);
+                        // The view belongs to the UI thread, so the items are added there.
+                        DispatchIfNecessary(() =>
                         {
-                            _seriesSourceCollectionView.AddNewItem(item);
-                            _seriesSourceCollectionView.CommitNew();
-                        }
+                            foreach (var item in items)
+                            {
+                                _seriesSourceCollectionView.AddNewItem(item);
+                                _seriesSourceCollectionView.CommitNew();
+                            }
+                        });
                     }
                 }
 
@@ -772,22 +634,21 @@ namespace belreren.Pages.VideoPlayer
                 return;
             }
 
-            // Entries with no stream id in either form cannot be stored as favourites and are
-            // ignored.
-            if (entry.XtreamStreamIdInfo.stream_id == 0L && entry.M3UXtreamStreamIdInfo.stream_id == 0)
+            // Entries with neither a stream id nor an address cannot be stored as favourites and
+            // are ignored.
+            if (entry.Id.IsEmpty() && entry.Url.IsEmpty())
             {
                 return;
             }
 
-            // The Xtream id wins when it is positive; otherwise the M3U id is used. The id as text
-            // is the key in the favourites store.
-            var hashCode = (entry.XtreamStreamIdInfo.stream_id > 0 ? entry.XtreamStreamIdInfo.stream_id : entry.M3UXtreamStreamIdInfo.stream_id).ToString().Trim();
-            var item = await PlaylistManager.ReadFavorite(hashCode, 2);
+            // The portal's id wins; a playlist entry, which has none, goes by its address. It is
+            // the key in the favourites store, Database's MagChannel records (id, cmd).
+            var hashCode = (entry.Id.IsEmpty() ? entry.Url : entry.Id).Trim();
+            var item = (await Database.ReadFavoritesFromFileAsync(AccountName.GetSafeFileName('_')))?.FindAll(channel => channel.id == hashCode || channel.cmd == hashCode);
 
             // No stored record means this click adds the favourite; otherwise it removes it.
             if (item == null || item.Count == 0)
             {
-                await PlaylistManager.WriteLineMyPlaylisFavorite(hashCode, entry);
                 // When the source is not an ISafeCollection or is empty, the entry is put into the
                 // source directly on the UI thread and the view refreshed; otherwise it goes
                 // through the view's add and commit.
@@ -802,22 +663,31 @@ namespace belreren.Pages.VideoPlayer
                     _favoriteSourceCollectionView.CommitNew();
                 }
 
-                entry.IsFavorite.SetIsLoaded(true);
+                entry.IsFavorite = true;
+                WriteFavorites();
+                NotificationMessage = _addedFavoriteString;
             }
             else
             {
                 // Removal, the flag change and the rewrite run together on the UI thread, so the
                 // saved list is built from the collection after the entry has left it.
-                DispatchIfNecessary(async () =>
+                DispatchIfNecessary(() =>
                 {
-                    _favoriteSourceCollectionView.Remove(entry);
+                    // The stored favourite is found by its key: the entry clicked may be the live
+                    // list's copy of it.
+                    var favorite = _favoriteCollectionEntry.FirstOrDefaultEnumerable(f => f.Id == hashCode || f.Url == hashCode);
+                    if (favorite != null)
+                    {
+                        _favoriteSourceCollectionView.Remove(favorite);
+                    }
 
-                    entry.IsFavorite.SetIsLoaded(false);
+                    entry.IsFavorite = false;
                     // The whole favourites list is rewritten from what is left in the source,
                     // rather than deleting a single record.
-                    await PlaylistManager.WriteMyPlaylistFavorite(FavoriteSourceCollectionView.SourceCollection.Cast<M3UEntry>().ToArray(), true);
+                    WriteFavorites();
                     FavoriteSourceCollectionView.RaiseRefresh();
                 });
+                NotificationMessage = _removedFavoriteString;
             }
         }
 

@@ -162,6 +162,7 @@ public partial class LocalPlayer : INotifyPropertyChanged
                 Description = null,
                 GenreId = x.category,
                 UseHttpTmpLink = 0,
+                StopTimeTimestamp = x.stop_timestamp,
                 UrlType = UrlTypeEnum.TvArchive
             });
         }

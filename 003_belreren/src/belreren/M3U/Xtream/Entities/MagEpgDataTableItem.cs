@@ -53,5 +53,13 @@ namespace belreren.M3U.Xtream.Entities
         public string time { get; set; }
 
         public string time_to { get; set; }
+
+        /// <summary>
+        /// The programme's end, which a catch-up entry's StopTimeTimestamp names.
+        /// </summary>
+        public long Timestamp()
+        {
+            return stop_timestamp;
+        }
     }
 }
