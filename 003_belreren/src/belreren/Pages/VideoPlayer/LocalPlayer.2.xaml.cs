@@ -582,6 +582,10 @@ namespace belreren.Pages.VideoPlayer
 
         private async void PlayerOnMediaFinished(object sender, EventArgs e)
         {
+            // The player also reports a file it stops or drops for the next one; only a file that
+            // played to its end (kept open, so still loaded) is the end of playback. Read here, on
+            // the player's thread, before the next file can load.
+            var isEnd = _player.IsMediaLoaded;
             await Task.Run(() =>
             {
                 // Note MediaFinished happens before MediaUnloaded. Is also not in GUI Thread
@@ -591,7 +595,7 @@ namespace belreren.Pages.VideoPlayer
                     IsBuffering = false;
                     _player.HideText();
 
-                    LiveDataGrid_OnSelectionChanged(sender, null);
+                    if (isEnd) LiveDataGrid_OnSelectionChanged(sender, null);
 
                 });
             })

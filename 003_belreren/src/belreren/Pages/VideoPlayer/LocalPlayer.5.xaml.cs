@@ -60,9 +60,7 @@ namespace belreren.Pages.VideoPlayer
 				this._positionUpdate.Stop();
 			}
 
-			// Loaded media is stopped even while paused: the player reports the end of the file it
-			// drops, and that report must arrive while IsOpeneningUrl still holds it off.
-			if (this._player.IsMediaLoaded)
+			if (this._player.IsPlaying)
 			{
 				this.ResetPlayer();
 				// The short pause gives the reset player time to settle before a new file is
