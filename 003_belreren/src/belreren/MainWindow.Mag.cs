@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using libmpv.Extensions;
 using belreren.Classes;
 using belreren.Controls.MessageBox;
 using belreren.Language;
@@ -26,11 +25,7 @@ namespace belreren
                 MessageBoxShow.ShowError(LanguageManager.GetLanguageValue("MagPortalRefused"));
                 return null;
             }
-            // The player writes both files under this name.
-            var fileName = account.Name.GetSafeFileName('_');
-            data.FavoriteEntry = await Database.ReadFavoritesFromFileAsync(fileName);
-            data.HideGroupList = await Database.ReadHideGroupFromFileAsync(fileName);
-            return data;
+            return await ReadAccountListsAsync(account, data);
         }
     }
 }

@@ -101,7 +101,7 @@ namespace belreren
             ISafeDictionary<string, List<M3UEntry>> liveData;
             if (!argument.IsHttp() && IsPlaylistFile(argument))
             {
-                liveData = await LoadPlaylistAsync(argument, null, null, null);
+                liveData = await LoadPlaylistAsync(argument, null, null, null, null);
                 if (liveData == null)
                 {
                     return;
@@ -155,14 +155,14 @@ namespace belreren
         }
 
         /// <summary>
-        /// A playlist (a file, or a URL read with the account's user agent, headers and cookie)
-        /// grouped as LocalPlayer lists it (AddGroupsEntry). Null, after telling the user, when it
-        /// cannot be read or holds no entry.
+        /// A playlist (a file, or a URL read with the account's user agent, headers, cookie and
+        /// proxy) grouped as LocalPlayer lists it (AddGroupsEntry). Null, after telling the user,
+        /// when it cannot be read or holds no entry.
         /// </summary>
-        private static async Task<ISafeDictionary<string, List<M3UEntry>>> LoadPlaylistAsync(string address, string userAgent, string headers, string cookie)
+        private static async Task<ISafeDictionary<string, List<M3UEntry>>> LoadPlaylistAsync(string address, string userAgent, string headers, string cookie, string httpProxy)
         {
             var playlist = address.IsHttp()
-                ? await M3UFile.Instance.LoadFromUrlAsync(address, userAgent.IfEmpty(AppSettings.AppUserAgent), headers, cookie, CancellationToken.None)
+                ? await M3UFile.Instance.LoadFromUrlAsync(address, userAgent.IfEmpty(AppSettings.AppUserAgent), headers, cookie, CancellationToken.None, httpProxy)
                 : await M3UFile.Instance.LoadFromFileAsync(address, CancellationToken.None);
             if (playlist == null || AppSettings.TotalChannels == 0)
             {

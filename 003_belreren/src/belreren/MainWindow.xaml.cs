@@ -158,7 +158,7 @@ namespace belreren
             }
             else
             {
-                liveData = await LoadPlaylistAsync(account.Address, account.UserAgent, account.Headers, account.Cookie);
+                liveData = await LoadPlaylistAsync(account.Address, account.UserAgent, account.Headers, account.Cookie, account.HttpProxy);
                 data = liveData == null ? null : await ReadAccountListsAsync(account, new PlaylistData(null, null, null, null, null, PortalType.Playlist, null, liveData));
             }
             if (data != null)

@@ -17,9 +17,10 @@ namespace belreren.M3U
 		Task<ISafeDictionary<string, List<M3UEntry>>> LoadFromFileAsync(string file, CancellationToken ct);
 
 		/// <summary>
-		/// The user agent, header and cookie strings go with the playlist request.
+		/// The user agent, header and cookie strings go with the playlist request, through the given
+		/// proxy or else the program's.
 		/// </summary>
-		Task<ISafeDictionary<string, List<M3UEntry>>> LoadFromUrlAsync(string url, string userAgent, string headersString, string cookieString, CancellationToken ct);
+		Task<ISafeDictionary<string, List<M3UEntry>>> LoadFromUrlAsync(string url, string userAgent, string headersString, string cookieString, CancellationToken ct, string httpProxy = null);
 
 		Task<ISafeDictionary<string, List<M3UEntry>>> LoadFromStreamAsync(Stream stream, CancellationToken ct);
 

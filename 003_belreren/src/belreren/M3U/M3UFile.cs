@@ -66,7 +66,7 @@ namespace belreren.M3U
             }
         }
 
-        public async Task<ISafeDictionary<string, List<M3UEntry>>> LoadFromUrlAsync(string url, string userAgent, string headersString, string cookieString, CancellationToken ct)
+        public async Task<ISafeDictionary<string, List<M3UEntry>>> LoadFromUrlAsync(string url, string userAgent, string headersString, string cookieString, CancellationToken ct, string httpProxy = null)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace belreren.M3U
 
                 using var client = new HttpClientEx();
                 client.UserAgent = userAgent;
-                client.HttpProxy = AppSettings.Instance.GetWebProxy();
+                client.HttpProxy = httpProxy.IfEmpty(AppSettings.Instance.GetWebProxy());
                 if (_headers.Count > 0)
                 {
                     client.AddHeader(_headers);
