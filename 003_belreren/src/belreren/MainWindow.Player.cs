@@ -30,13 +30,14 @@ namespace belreren
         public IntPtr HWnd => new WindowInteropHelper(this).Handle;
 
         /// <summary>
-        /// Puts the window in state, or back to normal when it is in that state already; returns
-        /// the state it is in then.
+        /// Puts the window in state, or back to normal when it is out of normal already (the page's
+        /// Esc and S leave picture-in-picture through the fullscreen switch); returns the state it
+        /// is in then.
         /// </summary>
         public static ScreenState SwitchState(ScreenState state)
         {
             var window = AppSettings.Main;
-            var next = window._screenState == state ? ScreenState.Normal : state;
+            var next = window._screenState != ScreenState.Normal ? ScreenState.Normal : state;
             if (window._screenState == ScreenState.Normal)
             {
                 window._normalBounds = new Rect(window.Left, window.Top, window.Width, window.Height);

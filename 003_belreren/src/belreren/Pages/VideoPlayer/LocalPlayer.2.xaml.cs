@@ -113,7 +113,7 @@ namespace belreren.Pages.VideoPlayer
     
                 _player.LoadScripts(scriptsPath);
 
-                _player.Command("set force-window", "yes", "idle");
+                _player.Command("set", "force-window", "yes");
                 _player.ShowLogo();
             }
             else
@@ -367,6 +367,8 @@ namespace belreren.Pages.VideoPlayer
             // if started with arguments
             if (_entryArgLine != null)
             {
+                // Numbered as the list's other clipboard entries: OnMediaLoaded replaces it by Index.
+                _entryArgLine.Index = _liveCollectionEntry.Count + 1;
                 _liveCollectionEntry.Add(_entryArgLine);
                 PlayAsync(_entryArgLine);
             }
@@ -584,8 +586,10 @@ namespace belreren.Pages.VideoPlayer
         {
             // The player also reports a file it stops or drops for the next one; only a file that
             // played to its end (kept open, so still loaded) is the end of playback. Read here, on
-            // the player's thread, before the next file can load.
+            // the player's thread, before the next file can load; the text is hidden here too, as
+            // Return frees the player before a queued UI call could run.
             var isEnd = _player.IsMediaLoaded;
+            _player.HideText();
             await Task.Run(() =>
             {
                 // Note MediaFinished happens before MediaUnloaded. Is also not in GUI Thread
@@ -593,7 +597,6 @@ namespace belreren.Pages.VideoPlayer
 
                     PositionPlayer = 0;
                     IsBuffering = false;
-                    _player.HideText();
 
                     if (isEnd) LiveDataGrid_OnSelectionChanged(sender, null);
 

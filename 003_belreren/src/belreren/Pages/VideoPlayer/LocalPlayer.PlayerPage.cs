@@ -317,7 +317,9 @@ namespace belreren.Pages.VideoPlayer
         private void RecordingStop_Click(object sender, RoutedEventArgs e)
         {
             MenuRecording.IsChecked = false;
-            if (_player.IsPlaying && _player.IsRecording)
+            // Paused or ended too: mpv keeps stream-record set, and the next file would overwrite
+            // the recording.
+            if (_player.IsRecording)
             {
                 _player.StopRecording();
                 NotificationMessage = LocalizedText.Get(1330185341);
