@@ -139,11 +139,14 @@ namespace belreren.Pages.VideoPlayer
         public LocalPlayer(Account account, PlaylistData data,
             ISafeDictionary<string, List<M3UEntry>> liveData)
         {
+            // The commands come first: the XAML binds them while InitializeComponent builds the
+            // tree, and these get-only properties raise no change later.
+            FavoriteClickCommand = new RelayCommand<M3UEntry>(FavoriteClick);
+            SearchBoxClearCommand = new RelayCommand(SearchBoxClear);
             InitializeComponent();
             // The thread count is twice the logical processor count, for example 8 on 4
             // processors.
             _threadCount = Environment.ProcessorCount * 2;
-            FavoriteClickCommand = new RelayCommand<M3UEntry>(FavoriteClick);
             IsLogoEnabled = ConfigMng.Instance.IsLogo;
             // These two images are loaded once and reused for folder entries and for entries
             // without a logo.
@@ -453,7 +456,6 @@ namespace belreren.Pages.VideoPlayer
 
             // The page always starts in normal screen state, whichever path was taken above.
             _screenState = ScreenState.Normal;
-            SearchBoxClearCommand = new RelayCommand(SearchBoxClear);
         }
    }
 }
