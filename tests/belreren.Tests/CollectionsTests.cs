@@ -44,5 +44,20 @@ namespace belreren.Tests
             Assert.Equal(new[] { "a1", "b2" }, seen);
             Assert.Equal(0, new[] { "a" }.ForEachEnumerable(seen.Add, new CancellationToken(true)));
         }
+
+        [Fact]
+        public async Task ParallelForEachAsyncStopsQuietlyOnCancel()
+        {
+            // The player's logo loads are cancelled whenever another list opens.
+            using var cts = new CancellationTokenSource();
+            var count = 0;
+            await AsyncEnumerableExtensions.ParallelForEachAsync(Enumerable.Range(0, 100), (i, ct) =>
+            {
+                Interlocked.Increment(ref count);
+                cts.Cancel();
+                return Task.CompletedTask;
+            }, 1, cts.Token);
+            Assert.True(count < 100);
+        }
     }
 }

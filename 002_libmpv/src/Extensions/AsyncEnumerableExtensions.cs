@@ -50,11 +50,20 @@ namespace libmpv.Extensions
             return count;
         }
 
-        /// <summary>Runs body on the items with at most maxDegreeOfParallelism running at once.</summary>
-        public static Task ParallelForEachAsync<T>(IEnumerable<T> source, Func<T, CancellationToken, Task> body, int maxDegreeOfParallelism, CancellationToken token)
+        /// <summary>
+        /// Runs body on the items with at most maxDegreeOfParallelism running at once; a cancelled
+        /// token ends the run quietly, as it stops ForEachEnumerable.
+        /// </summary>
+        public static async Task ParallelForEachAsync<T>(IEnumerable<T> source, Func<T, CancellationToken, Task> body, int maxDegreeOfParallelism, CancellationToken token)
         {
             var options = new ParallelOptions { MaxDegreeOfParallelism = maxDegreeOfParallelism, CancellationToken = token };
-            return Parallel.ForEachAsync(source, options, (item, ct) => new ValueTask(body(item, ct)));
+            try
+            {
+                await Parallel.ForEachAsync(source, options, (item, ct) => new ValueTask(body(item, ct))).ConfigureAwait(false);
+            }
+            catch (OperationCanceledException) when (token.IsCancellationRequested)
+            {
+            }
         }
     }
 }

@@ -25,6 +25,8 @@ namespace belreren
                 MessageBoxShow.ShowError(LanguageManager.GetLanguageValue("MagPortalRefused"));
                 return null;
             }
+            // The portal counts no channels: the count of an account opened before is not shown.
+            AppSettings.TotalChannels = 0;
             return await ReadAccountListsAsync(account, data);
         }
     }

@@ -454,6 +454,8 @@ namespace belreren.Pages.VideoPlayer
             // The page always starts in normal screen state, whichever path was taken above.
             _screenState = ScreenState.Normal;
             SearchBoxClearCommand = new RelayCommand(SearchBoxClear);
+            // The search box's clear button was bound in InitializeComponent, before the command.
+            RaisePropertyChanged(nameof(SearchBoxClearCommand));
         }
    }
 }
