@@ -454,8 +454,10 @@ namespace belreren.Pages.VideoPlayer
             // The page always starts in normal screen state, whichever path was taken above.
             _screenState = ScreenState.Normal;
             SearchBoxClearCommand = new RelayCommand(SearchBoxClear);
-            // The search box's clear button was bound in InitializeComponent, before the command.
+            // The search box's clear button and the list's menu were bound in InitializeComponent,
+            // before the commands.
             RaisePropertyChanged(nameof(SearchBoxClearCommand));
+            RaisePropertyChanged(nameof(FavoriteClickCommand));
         }
    }
 }
