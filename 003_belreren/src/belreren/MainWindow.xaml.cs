@@ -56,7 +56,9 @@ namespace belreren
 
         private void Edit_Click(object sender, RoutedEventArgs e)
         {
-            if (AccountList.SelectedItem is not Account account)
+            // Neither dialog holds an Xtream login (both write it empty), so such an account is
+            // not opened in one.
+            if (AccountList.SelectedItem is not Account account || (!string.IsNullOrEmpty(account.Username) && string.IsNullOrEmpty(account.Mac)))
             {
                 return;
             }
