@@ -1,3 +1,5 @@
+// Part of the IptvStandIn stand-in server (see StandInServer.cs), not the real service: it answers
+// the Stalker/MAG portal's load.php from the files in data/.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,5 @@
+// Part of the IptvStandIn stand-in server (see StandInServer.cs), not the real service: it answers
+// the subtitles service's search and downloads from the files in data/.
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -1,3 +1,5 @@
+// Part of the IptvStandIn stand-in server (see StandInServer.cs), not the real service: it answers
+// the Xtream panel's player_api.php from the files in data/.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
