@@ -51,16 +51,6 @@ namespace belreren.Tests
             Assert.Equal(expected, value.IsDigit());
         }
 
-        [Theory]
-        [InlineData("42", 42)]
-        [InlineData("-7", -7)]
-        [InlineData("4x", 0)]
-        [InlineData(null, 0)]
-        public void TryParseExGivesZeroForNoNumber(string value, int expected)
-        {
-            Assert.Equal(expected, value.TryParseEx());
-        }
-
         [Fact]
         public void SearchesIgnoreCaseAndNull()
         {

@@ -60,19 +60,6 @@ namespace libmpv.Extensions
 
         public static void Add(this IEnumerable source, object item) => ((IList)source).Add(item);
 
-        /// <summary>The count of a collection without enumerating it when it is an ICollection.</summary>
-        public static int TryGetCountFaster(this IEnumerable source)
-        {
-            if (source is ICollection collection)
-                return collection.Count;
-
-            var count = 0;
-            var enumerator = source.GetEnumerator();
-            while (enumerator.MoveNext())
-                count++;
-            return count;
-        }
-
         /// <summary>A random index below count, from random or from the shared generator when null.</summary>
         public static int GetRandomIndex(this int count, Random random) => (random ?? Random.Shared).Next(count);
 

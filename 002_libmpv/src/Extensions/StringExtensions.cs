@@ -86,9 +86,6 @@ namespace libmpv.Extensions
         public static bool IsHttp(this string value) =>
             value != null && (value.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || value.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
 
-        /// <summary>Parses an int; text that is not a number gives 0.</summary>
-        public static int TryParseEx(this string value) => int.TryParse(value, out var result) ? result : 0;
-
         /// <summary>Decodes Base64 text to a UTF-8 string; false when the value is empty or not Base64.</summary>
         public static bool TryGetFromBase64String(this string value, out string result)
         {

@@ -31,11 +31,6 @@ namespace libmpv.Host
         private IntPtr _window;
 
         /// <summary>
-        /// Forwards this element's PreviewKeyDown.
-        /// </summary>
-        public event KeyEventHandler MediaPreviewKeyDown;
-
-        /// <summary>
         /// Raised for a wheel turn that Windows sends to the video window itself (when it holds the
         /// keyboard focus); such a turn does not reach WPF's own wheel events.
         /// </summary>
@@ -90,12 +85,6 @@ namespace libmpv.Host
         protected override HitTestResult HitTestCore(PointHitTestParameters hitTestParameters)
         {
             return new PointHitTestResult(this, hitTestParameters.HitPoint);
-        }
-
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
-        {
-            base.OnPreviewKeyDown(e);
-            MediaPreviewKeyDown?.Invoke(this, e);
         }
 
         /// <summary>

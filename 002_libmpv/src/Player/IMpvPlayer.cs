@@ -20,7 +20,6 @@ namespace libmpv.Player
         event EventHandler<MpvErrorEventArgs> MediaError;
         event EventHandler MediaPaused;
         event EventHandler MediaResumed;
-        event Action<MpvEventLogMessage> DebugLog_MpvLogMessage;
 
         MpvAPI Api { get; }
         bool IsMediaLoaded { get; }

@@ -33,7 +33,6 @@ namespace libmpv.Player
         public event EventHandler<MpvErrorEventArgs> MediaError;
         public event EventHandler MediaPaused;
         public event EventHandler MediaResumed;
-        public event Action<MpvEventLogMessage> DebugLog_MpvLogMessage;
 
         public MpvPlayer()
         {
@@ -44,7 +43,6 @@ namespace libmpv.Player
             Api.ObserveProperty(PauseId, "pause", MpvFormat.Flag);
             // With keep-open the end of a file pauses it instead of ending it; eof-reached tells.
             Api.ObserveProperty(EofReachedId, "eof-reached", MpvFormat.Flag);
-            Api.RequestLogMessages("warn");
             _eventLoop = new Thread(RunEventLoop) { IsBackground = true, Name = "mpv events" };
             _eventLoop.Start();
         }
@@ -338,9 +336,6 @@ namespace libmpv.Player
                         break;
                     case MpvEventId.PropertyChange:
                         OnPropertyChange(mpvEvent.ReplyUserdata, Marshal.PtrToStructure<MpvEventProperty>(mpvEvent.Data));
-                        break;
-                    case MpvEventId.LogMessage:
-                        DebugLog_MpvLogMessage?.Invoke(Marshal.PtrToStructure<MpvEventLogMessage>(mpvEvent.Data));
                         break;
                 }
             }

@@ -15,6 +15,13 @@ namespace belreren
         public MainWindow()
         {
             InitializeComponent();
+            // The frame keeps no way back: a page left is closed, and Back would reopen it.
+            MainFrame.Navigated += (s, e) =>
+            {
+                while (MainFrame.RemoveBackEntry() != null)
+                {
+                }
+            };
             AppSettings.Main = this;
             ShowAccounts();
         }

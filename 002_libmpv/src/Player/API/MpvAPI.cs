@@ -43,8 +43,6 @@ namespace libmpv.Player.API
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate MpvError MpvObserveProperty(IntPtr handle, ulong replyUserdata, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "libmpv.Player.API.Interop.Mpv.MpvStringMarshaler", MarshalCookie = "free-com")] string name, MpvFormat format);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate MpvError MpvRequestLogMessages(IntPtr handle, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "libmpv.Player.API.Interop.Mpv.MpvStringMarshaler", MarshalCookie = "free-com")] string minLevel);
-    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate IntPtr MpvErrorString(MpvError error);
     #endregion
 
@@ -65,7 +63,6 @@ namespace libmpv.Player.API
         private static readonly MpvFree _free = Bind<MpvFree>("mpv_free");
         private static readonly MpvWaitEvent _waitEvent = Bind<MpvWaitEvent>("mpv_wait_event");
         private static readonly MpvObserveProperty _observeProperty = Bind<MpvObserveProperty>("mpv_observe_property");
-        private static readonly MpvRequestLogMessages _requestLogMessages = Bind<MpvRequestLogMessages>("mpv_request_log_messages");
         private static readonly MpvErrorString _errorString = Bind<MpvErrorString>("mpv_error_string");
 
         public IntPtr Handle { get; }
@@ -161,11 +158,6 @@ namespace libmpv.Player.API
         public MpvError ObserveProperty(ulong replyUserdata, string name, MpvFormat format)
         {
             return _observeProperty(Handle, replyUserdata, name, format);
-        }
-
-        public MpvError RequestLogMessages(string minLevel)
-        {
-            return _requestLogMessages(Handle, minLevel);
         }
 
         /// <summary>

@@ -2,11 +2,6 @@ namespace belreren.Themes
 {
     public class Light : Theme
     {
-        public Light()
-        {
-            Name = "Light";
-        }
-
         public static Light Instance => new Light();
     }
 }

@@ -7,7 +7,6 @@ namespace libmpv.Player.API.Enums
     {
         None = 0,
         Shutdown = 1,
-        LogMessage = 2,
         EndFile = 7,
         FileLoaded = 8,
         PropertyChange = 22

@@ -51,7 +51,7 @@ namespace belreren.Pages.VideoPlayer
                 _magCancelToken.Cancel(false);
                 await Task.Delay(100);
                 // Checked again because the field may have been cleared or replaced by another
-                // TextChanged during the delay.
+                // call during the delay.
                 if (_magCancelToken != null)
                 {
                     _magCancelToken.Dispose();

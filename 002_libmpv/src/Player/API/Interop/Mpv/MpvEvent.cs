@@ -36,19 +36,4 @@ namespace libmpv.Player.API.Interop.Mpv
         public MpvEndFileReason Reason;
         public MpvError Error;
     }
-
-    /// <summary>
-    /// mpv_event_log_message, with mpv's field names.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    public struct MpvEventLogMessage
-    {
-        [MarshalAs(UnmanagedType.LPUTF8Str)]
-        public string prefix;
-        [MarshalAs(UnmanagedType.LPUTF8Str)]
-        public string level;
-        [MarshalAs(UnmanagedType.LPUTF8Str)]
-        public string text;
-        public int log_level;
-    }
 }
