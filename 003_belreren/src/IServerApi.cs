@@ -2,7 +2,6 @@ using libmpv.HttpWeb;
 using belreren.M3U;
 using belreren.M3U.Models;
 using belreren.M3U.Xtream;
-using belreren.M3U.Xtream.Entities;
 using libmpv.Collections;
 using System.Collections.Generic;
 using System.Threading;
@@ -22,117 +21,121 @@ internal interface IRefreshable
 }
 
 /// <summary>
-/// Defines the <see cref="IPlaylistProvider" />: the Xtream client, PortalClient, as callers reach
-/// it through PortalClient.GetInstance().
+/// Defines the <see cref="IPlaylistProvider" />
 /// </summary>
 public interface IPlaylistProvider
 {
   /// <summary>
-  /// GET sends the parameters in the query string; POST sends them as a form.
+  /// The SetRequestMethod
   /// </summary>
-  HttpRequestMethods RequestMethod { get; set; }
+  /// <param name="method">The method<see cref="HttpRequestMethods"/></param>
+  void SetRequestMethod(HttpRequestMethods method);
 
   /// <summary>
-  /// The panel address the requests and stream URLs use.
+  /// The GetPlaylistUrl
   /// </summary>
-  string Url { get; }
+  /// <returns>The <see cref="string"/></returns>
+  string GetPlaylistUrl();
 
   /// <summary>
-  /// The Username
+  /// The GetUserName
   /// </summary>
-  string Username { get; }
+  /// <returns>The <see cref="string"/></returns>
+  string GetUserName();
 
   /// <summary>
-  /// The Password
+  /// The GetAuthToken
   /// </summary>
-  string Password { get; }
+  /// <returns>The <see cref="string"/></returns>
+  string GetAuthToken();
 
   /// <summary>
-  /// The HttpProxy
+  /// The SetBaseUrl
   /// </summary>
-  string HttpProxy { get; set; }
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetBaseUrl(string value);
 
   /// <summary>
-  /// Extra request headers, one "Name: value" a line.
+  /// The GetApiKey
   /// </summary>
-  string Headers { get; set; }
+  /// <returns>The <see cref="string"/></returns>
+  string GetApiKey();
 
   /// <summary>
-  /// The UserAgent
+  /// The SetPlaylistUrl
   /// </summary>
-  string UserAgent { get; set; }
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetPlaylistUrl(string value);
 
   /// <summary>
-  /// The LoadCookies
+  /// The GetSessionId
   /// </summary>
-  /// <param name="url">The url whose host the cookies are scoped to<see cref="string"/></param>
-  /// <param name="cookieHeader">The cookieHeader<see cref="string"/></param>
-  void LoadCookies(string url, string cookieHeader);
+  /// <returns>The <see cref="string"/></returns>
+  string GetSessionId();
 
   /// <summary>
-  /// Logs in and loads the live, film and series categories.
+  /// The SetUserName
   /// </summary>
-  /// <returns>The <see cref="Task{PlaylistData}"/>: null when the live categories fail to load</returns>
-  Task<PlaylistData> LoadPlaylistAsync(string url, string urlSuffix, string username, string password, CancellationToken token);
+  /// <param name="value">The value<see cref="string"/></param>
+  void SetUserName(string value);
 
   /// <summary>
-  /// The live channels, grouped by category id.
+  /// The SetCredentials
   /// </summary>
+  /// <param name="username">The username<see cref="string"/></param>
+  /// <param name="password">The password<see cref="string"/></param>
+  void SetCredentials(string username, string password);
+
+  /// <summary>
+  /// The LoadPlaylistAsync
+  /// </summary>
+  /// <param name="title">The title<see cref="string"/></param>
+  /// <param name="cover">The cover<see cref="string"/></param>
+  /// <param name="id">The id<see cref="string"/></param>
+  /// <param name="categoryId">The categoryId<see cref="string"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadPlaylistAsync(string title, string cover, string id, string categoryId, CancellationToken ct);
+
+  /// <summary>
+  /// The LoadGroupedEntriesAsync
+  /// </summary>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
   /// <returns>The <see cref="Task{ISafeDictionary{string, List{M3UEntry}}}"/></returns>
-  Task<ISafeDictionary<string, List<M3UEntry>>> LoadChannelGroupsAsync(CancellationToken token);
+  Task<ISafeDictionary<string, List<M3UEntry>>> LoadGroupedEntriesAsync(CancellationToken ct);
 
   /// <summary>
-  /// The live channels of one category, or of all when categoryId is empty.
+  /// The LoadPlaylistPageAsync
   /// </summary>
-  Task<PlaylistData> LoadPlaylistByUrlAsync(string categoryId, CancellationToken token);
+  /// <param name="categoryId">The categoryId<see cref="string"/></param>
+  /// <param name="limit">The limit<see cref="int"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadPlaylistPageAsync(string categoryId, int limit, CancellationToken ct);
 
   /// <summary>
-  /// The films, grouped by category id.
+  /// The LoadPlaylistByNameAsync
   /// </summary>
-  Task<ISafeDictionary<string, List<M3UEntry>>> LoadCategoryGroupsAsync(CancellationToken token);
+  /// <param name="id">The id<see cref="string"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadPlaylistByNameAsync(string id, CancellationToken ct);
 
   /// <summary>
-  /// The films of one category, or of all when categoryId is empty.
+  /// The LoadPlaylistByIdAsync
   /// </summary>
-  Task<PlaylistData> LoadPlaylistFromUrlAsync(string categoryId, CancellationToken token);
+  /// <param name="id">The id<see cref="string"/></param>
+  /// <param name="ct">The ct<see cref="CancellationToken"/></param>
+  /// <returns>The <see cref="Task{PlaylistData}"/></returns>
+  Task<PlaylistData> LoadPlaylistByIdAsync(string id, CancellationToken ct);
 
   /// <summary>
-  /// Type 1: the series of a category; type 2: the episodes of a series.
+  /// The BuildPlayUrl
   /// </summary>
-  Task<PlaylistData> LoadPlaylistByCategoryAsync(string id, int playlistType, CancellationToken token);
-
-  /// <summary>
-  /// The series of a category.
-  /// </summary>
-  Task<PlaylistData> LoadSeriesPlaylistAsync(string categoryId, CancellationToken token);
-
-  /// <summary>
-  /// The episodes of a series.
-  /// </summary>
-  Task<PlaylistData> LoadSeriesInfoPlaylistAsync(string seriesId, CancellationToken token);
-
-  /// <summary>
-  /// The user and server info of the login.
-  /// </summary>
-  Task<XtreamPlayerApi> GetPlayerApiAsync(CancellationToken token);
-
-  /// <summary>
-  /// The short programme guide of a channel.
-  /// </summary>
-  Task<XtreamEpgListings> LoadEpgAsync(string streamId, CancellationToken token);
-
-  /// <summary>
-  /// The full programme guide of a channel without the ended programmes, newest first.
-  /// </summary>
-  Task<XtreamEpgListings> LoadFilteredEpgAsync(string streamId, CancellationToken token);
-
-  /// <summary>
-  /// The BuildUrl
-  /// </summary>
-  /// <param name="id">The stream id<see cref="string"/></param>
-  /// <param name="urlType">The urlType<see cref="UrlTypeEnum"/></param>
-  /// <param name="typePath">The URL's type segment ("live", "movie", "series")<see cref="string"/></param>
+  /// <param name="id">The id<see cref="string"/></param>
+  /// <param name="type">The type<see cref="UrlTypeEnum"/></param>
+  /// <param name="strType">The strType<see cref="string"/></param>
   /// <param name="extension">The extension<see cref="string"/></param>
   /// <returns>The <see cref="string"/></returns>
-  string BuildUrl(string id, UrlTypeEnum urlType, string typePath, string extension);
+  string BuildPlayUrl(string id, UrlTypeEnum type, string strType, string extension);
 }

@@ -1,5 +1,5 @@
-// Stand-in for the program's hidden string table. The first commit reads its own strings through
-// obfuscated calls (LocalizedText.alh/Get, dp.alh, bg.va, dr.ate) whose table is not part of it.
+// Stand-in for the program's hidden string table. The program reads its own strings through a
+// hidden string table (LocalizedText.alh/Get, dp.alh, bg.va, dr.ate) that is not part of this source.
 // This class decodes nothing: every lookup returns an empty string.
 public static class LocalizedText
 {

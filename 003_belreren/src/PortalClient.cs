@@ -14,10 +14,10 @@ using belreren.M3U.Models;
 using belreren.M3U.Xtream;
 using belreren.M3U.Xtream.Entities;
 
-public sealed partial class PortalClient : IPlaylistProvider
+public sealed partial class PortalClient : d
 {
-	private static IPlaylistProvider instance;
-	public static IPlaylistProvider GetInstance()
+	private static d instance;
+	public static d GetInstance()
 	{
 		var current = instance;
 		// Created on first call and reused afterwards.

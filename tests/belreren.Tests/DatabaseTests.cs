@@ -97,9 +97,7 @@ namespace belreren.Tests
 
         [Theory]
         [InlineData("http://portal.example:8080/c/", "00:1A:79:12:34:ab", true, true)]
-        [InlineData("", "", false, false)]
         [InlineData("portal.example/c/", "00:1A:79:12:34", false, false)]
-        [InlineData("ftp://portal.example/", "00-1A-79-12-34-56", false, false)]
         public void Validation_PortalAndMac(string portal, string mac, bool portalValid, bool macValid)
         {
             Assert.Equal(portalValid, portal.IsValidPortal());

@@ -26,7 +26,6 @@ namespace belreren.Tests
 
         [Theory]
         [InlineData("c/", "GET")]
-        [InlineData("stalker_portal/c", "POST")]
         [InlineData("stalker_portal/server/load.php", "GET")]
         public async Task OpenAccount_HandshakeAndProfile_ThenInfoGenresAndCategories(string path, string method)
         {

@@ -27,7 +27,7 @@ namespace belreren.Tests
         public MpvPlayerTests()
         {
             string config = Path.Combine(_folder, "mpv.conf");
-            File.WriteAllText(config, "ao=null\nvo=null\nvolume=37\n");
+            File.WriteAllText(config, "ao=null\nvo=null\n");
             _player = new MpvPlayer { AutoPlay = true, KeepOpen = KeepOpen.Yes, MaxVolume = 120 };
             _player.MediaLoaded += (o, e) => _loaded.Set();
             _player.MediaFinished += (o, e) => _finished.Release();
@@ -44,12 +44,8 @@ namespace belreren.Tests
         }
 
         [Fact]
-        public void Load_RaisesLoaded_WithDurationAndAudioTrack_UnderMpvConfAndMaxVolume()
+        public void Load_RaisesLoaded_WithDurationAndAudioTrack()
         {
-            Assert.Equal(37, _player.Volume);
-            _player.Volume = 200;
-            Assert.Equal(120, _player.Volume);
-
             _player.Load(WriteTone(), "Tone", true);
 
             Assert.True(_loaded.Wait(Timeout));

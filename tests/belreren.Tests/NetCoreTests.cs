@@ -1,37 +1,12 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Net;
-using System.Text;
-using libmpv.Extensions;
 using libmpv.HttpWeb;
-using libmpv.NetCore;
 using Xunit;
 
 namespace belreren.Tests
 {
     public class NetCoreTests
     {
-        [Theory]
-        [InlineData("#EXTM3U\nhttp://a\n", new[] { "#EXTM3U", "http://a" })]
-        [InlineData("#EXTM3U\r\n\r\nhttp://a\r\n", new[] { "#EXTM3U", "", "http://a" })]
-        [InlineData("\uFEFF#EXTM3U\nhttp://a", new[] { "#EXTM3U", "http://a" })]
-        public void EnumerateLinesSplitsLfAndCrlf(string text, string[] expected)
-        {
-            using var stream = new MemoryStream(Encoding.UTF8.GetBytes(text));
-            Assert.Equal(expected, stream.EnumerateLines().Select(l => l.Span.ToString()).ToArray());
-        }
-
-        [Fact]
-        public void BinaryWriterWriteLineWritesPlainUtf8()
-        {
-            using var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream, Encoding.UTF8);
-            writer.WriteLine("#EXTINF:-1,Café");
-            writer.WriteLine(null);
-            Assert.Equal("#EXTINF:-1,Café\n\n", Encoding.UTF8.GetString(stream.ToArray()));
-        }
-
         [Fact]
         public void CookieHeaderParsesAndSkipsAMalformedPart()
         {

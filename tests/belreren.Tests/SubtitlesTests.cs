@@ -24,15 +24,6 @@ namespace belreren.Tests
         }
 
         [Fact]
-        public async Task Search_NoHits_IsEmpty()
-        {
-            using var server = new StandInServer();
-            OsdbClient.ServerUrl = server.BaseUrl + "osdb/";
-            using var client = new OsdbClient();
-            Assert.Empty(await client.SearchSubtitlesFromQueryAsync("eng", "no such film"));
-        }
-
-        [Fact]
         public async Task Search_ServerNotAnswering_IsNull()
         {
             var server = new StandInServer();

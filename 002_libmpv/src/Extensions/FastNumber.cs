@@ -345,7 +345,7 @@ namespace libmpv.Extensions
         {
             // Empty input returns 0 before pinning. The same holds for every string entry below,
             // so "no number" and 0 cannot be told apart.
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             // Pinning stops the collector from moving the string while the pointer walks it. The
@@ -359,7 +359,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static uint FastUIntParse(string src)
         {
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -371,7 +371,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static long FastLongParse(string src)
         {
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -383,7 +383,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static ulong FastULongParse(string src)
         {
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -395,7 +395,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static short FastShortParse(string src)
         {
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -407,7 +407,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static ushort FastUShortParse(string src)
         {
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -419,7 +419,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static double FastDoubleParse(string src)
         {
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             fixed (char* text = src)
@@ -431,7 +431,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public unsafe static float FastFloatParse(string src)
         {
-            if (src.IsEmpty())
+            if (src.IsNullOrEmpty())
                 return 0;
 
             fixed (char* text = src)

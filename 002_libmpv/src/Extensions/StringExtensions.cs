@@ -18,6 +18,9 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static bool IsNotEmpty(this string value) => !string.IsNullOrEmpty(value);
 
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public static bool IsNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
+
         /// <summary>Returns the fallback when the value is null or empty.</summary>
         public static string IfEmpty(this string value, string fallback) => value.IsEmpty() ? fallback : value;
 

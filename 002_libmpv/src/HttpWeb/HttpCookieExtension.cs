@@ -69,7 +69,7 @@ namespace libmpv.HttpWeb
                             var domainValue = parts[i].Groups["value"].Value.TrimFast();
                             // An empty domain attribute falls back to the given host, as an empty
                             // path falls back to "/".
-                            if (domainValue.IsEmpty()) { domainValue = host; }
+                            if (domainValue.IsNullOrEmpty()) { domainValue = host; }
                             cookie.Domain = domainValue;
                             break;
                         case "expires":
@@ -78,7 +78,7 @@ namespace libmpv.HttpWeb
                             break;
                         case "path":
                             var pathValue = parts[i].Groups["value"].Value.TrimFast();
-                            if (pathValue.IsEmpty()) { pathValue = "/"; }
+                            if (pathValue.IsNullOrEmpty()) { pathValue = "/"; }
                             cookie.Path = pathValue;
                             break;
                         case "secure":

@@ -73,6 +73,8 @@ namespace belreren.Classes {
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
+        public object SyncRoot => ((System.Collections.ICollection)this).SyncRoot;
+
         public void CopyTo(IList<T> list) {
             IList<T> itms = Items;
             if (itms.Count > 0) {

@@ -49,7 +49,7 @@ namespace belreren.Controls.Subtitles
         {
             InitializeComponent();
             SubtitleList = new ObservableCollectionEx<SubtitleEntry>();
-            _allLanguages = new ObservableCollectionEx<SubtitleLanguage>(Languages.AllLanguages);
+            AllLanguages = new ObservableCollectionEx<SubtitleLanguage>(Languages.AllLanguages);
             StatusText = string.Empty;
         }
 
@@ -206,9 +206,18 @@ namespace belreren.Controls.Subtitles
                 {
                     await belreren.Helpers.DispatcherHelper.RunAsyncOnUI(() =>
                     {
-                        // Only listed: an entry is downloaded when its button is clicked
-                        // (SubDownloadButtonOnClick), not every hit at once.
                         SubtitleList.AddRange(tempList);
+
+                        //Sort out downloadable files
+                        var list = SubtitleList;
+                        // Holds SyncRoot while enumerating, so code that takes the same lock
+                        // cannot change the list while each entry fetches its file content.
+                        var locker = SubtitleList.SyncRoot;
+
+                        lock (locker)
+                        {
+                            list.ForEachEnumerable(x => x.FetchFileContent());
+                        }
                     });
 
                     // Checked again after the UI work, since the cancel button may have cleared
@@ -292,22 +301,6 @@ namespace belreren.Controls.Subtitles
         {
             //We need to bubble the event to the parent control manually
             RaiseEvent(new DownloadedSubEventArgs(OkDownloadedEvent, filePath));
-        }
-
-        /// <summary>
-        /// Downloads the entry whose button was clicked; it reports through OnDownloaded, and a
-        /// failure becomes the status text.
-        /// </summary>
-        private async void SubDownloadButtonOnClick(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                await ((SubtitleEntry)((FrameworkElement)sender).DataContext).FetchFileContent();
-            }
-            catch (Exception ex)
-            {
-                StatusText = ex.Message;
-            }
         }
 
         private void SubCancelButtonOnClick(object sender, RoutedEventArgs e)

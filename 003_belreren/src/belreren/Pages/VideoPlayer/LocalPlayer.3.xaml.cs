@@ -203,5 +203,32 @@ namespace belreren.Pages.VideoPlayer
                 }
             }
         }
+        private void OnPlaybackFinished()
+        {
+            FullChannelName.Text = StringExtensions.Empty;
+            NotificationMessage = _playbackFinishedString;
+            Log.Write("Playback Finished");
+            ResetPlayer();
+        }
+
+        private void OnRepeatOne()
+        {
+            PlayAsync(CurrentEntry);
+            NotificationMessage = _repeatOneString;
+        }
+
+        private void OnShuffle()
+        {
+            ShuffleCurrent(true);
+            NotificationMessage = _shuffleString;
+        }
+
+        private void OnRepeatAll()
+        {
+            // This stays disabled until OnMediaLoaded enables it again.
+            ItemSubDownload.IsEnabled = false;
+            MoveCurrent(true);
+            NotificationMessage = _repeatAllString;
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace belreren.Pages.VideoPlayer
 {
     /// <summary>
     /// The members LocalPlayer calls that no file declared, and the closure classes its
-    /// decompiled parts name without declaring.
+    /// other parts name without declaring.
     /// </summary>
     public partial class LocalPlayer
     {

@@ -546,6 +546,41 @@ namespace belreren.Pages.VideoPlayer
             
         }
 
+        // from LocalPlayer.3.xaml.cs: a twin of LocalPlayer.7.xaml.cs's OnMediaLoaded
+        private void OnMediaLoaded()
+        {
+            _player.HideLogo();
+            ItemSubDownload.IsEnabled = true;
+            MenuRecording.IsEnabled = true;
+            AspectMenu.IsEnabled = true;
+            CropMenu.IsEnabled = true;
+            MediaLoadedVisibility = Visibility.Visible;
+            if (_epgItemTemp != null)
+            {
+                EpgNotification = _epgItemTemp;
+            }
+
+            if (CurrentEntry != null)
+            {
+                // A clipboard entry has no title of its own, so it takes the media title once
+                // loaded.
+                if (CurrentEntry.UrlType == UrlTypeEnum.Clipboard)
+                {
+                    CurrentEntry.Title = _player.MediaTitle;
+                    FullChannelName.Text = _player.MediaTitle;
+                    // Index is 1-based, while ReplaceAt takes a 0-based position.
+                    _liveCollectionEntry.ReplaceAt(CurrentEntry.Index - 1, CurrentEntry.Clone());
+                }
+                if (!CurrentEntry.SubtitlePath.IsEmpty())
+                {
+                    _player.AddSubtitle(CurrentEntry.SubtitlePath);
+                }
+            }
+
+            NotificationMessage = _playerPlayingString + @": " + _player.MediaTitle;
+            Log.Write(@"MLoaded: " + _player.MediaTitle + @" | URL: " + _player.CurrentUrl + @" | ");
+        }
+
         // from LocalPlayer_Func.cs: PortalType.Live/Series, UrlTypeEnum.All, IsRandomEnabled, LoadXTreamWithFullData
         public void InitializePlaylist(System.Collections.Generic.List<M3UEntry> data, bool isGroup, bool isFavorite = false, bool isInitialize = false)
         {
