@@ -3,6 +3,7 @@ namespace libthemes.Interactivity.Internal
 	internal enum RelativeVerticalMousePosition
 	{
 		Top,
-		Middle
+		Middle,
+		Bottom
 	}
 }

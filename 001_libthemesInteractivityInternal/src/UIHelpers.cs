@@ -140,8 +140,8 @@ namespace libthemes.Interactivity.Internal
 
 		public static RelativeVerticalMousePosition GetRelativeVerticalMousePosition(FrameworkElement elm, Point pt)
 		{
-			// A 25-pixel band at the top edge counts as Top. A point exactly on the edge falls
-			// through to Middle.
+			// A 25-pixel band at the top edge counts as Top, one at the bottom edge as Bottom. A point
+			// exactly on the edge falls through to Middle.
 			if (pt.Y > 0 && pt.Y < 25)
 			{
 				return RelativeVerticalMousePosition.Top;
@@ -149,7 +149,7 @@ namespace libthemes.Interactivity.Internal
 
 			if (pt.Y > elm.ActualHeight - 25 && pt.Y < elm.ActualHeight)
 			{
-				return RelativeVerticalMousePosition.Top;
+				return RelativeVerticalMousePosition.Bottom;
 			}
 
 			return RelativeVerticalMousePosition.Middle;
