@@ -1,5 +1,6 @@
 using System;
 using libmpv.Extensions;
+using libmpv.Json;
 using Xunit;
 
 namespace belreren.Tests
@@ -16,6 +17,13 @@ namespace belreren.Tests
             // The converted text is no longer all digits, so it is not converted twice.
             Assert.False(text.IsDigit());
             Assert.Equal("N/A", long.MaxValue.ParseUnixTimestampToString());
+        }
+
+        [Fact]
+        public void StringBufferReadsTheRangeBetweenStartAndEnd()
+        {
+            using var buffer = new StringBuffer("{\"a\":\"xyz\",\"b\":1}");
+            Assert.Equal("xyz", buffer.Read(6, 9));
         }
     }
 }

@@ -73,7 +73,7 @@ namespace libmpv.Json
             {
                 return StringExtensions.Empty;
             }
-            return _buffer.UnsafeSubstring(start, _length - end);
+            return _buffer.UnsafeSubstring(start, end - start);
         }
 
         public string ReadToEnd()
