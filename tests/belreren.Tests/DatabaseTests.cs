@@ -46,6 +46,7 @@ namespace belreren.Tests
             await Database.AddAccountAsync(Acc("b", "http://b/"));
             await Database.AddAccountAsync(Acc("a", "second"));
             Assert.True(await Database.EditAccountAsync(Acc("b", ""), Acc("c", "http://c/")));
+            Assert.False(await Database.EditAccountAsync(null, Acc("d", "http://d/")));
             Assert.True(await Database.RemoveAccountAsync(Acc("a", "")));
 
             Database.DataAccount = new List<Account>();
@@ -82,6 +83,17 @@ namespace belreren.Tests
             await Database.RestoreDatabaseFromFile(backup);
             await Database.LoadDatabaseAsync();
             Assert.Equal("kept", Assert.Single(Database.DataAccount).Name);
+        }
+
+        [Fact]
+        public async Task AnUnreadableAccountsFile_IsKeptAsideBeforeTheNextSave()
+        {
+            Directory.CreateDirectory(_dir);
+            var file = Path.Combine(_dir, "accounts.json");
+            File.WriteAllText(file, "[{\"Name\":\"lost");
+            await Database.LoadDatabaseAsync();
+            await Database.AddAccountAsync(Acc("new", "http://n/"));
+            Assert.Equal("[{\"Name\":\"lost", File.ReadAllText(file + ".bak"));
         }
 
         [Fact]

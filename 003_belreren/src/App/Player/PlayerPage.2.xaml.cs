@@ -95,20 +95,22 @@ namespace App.Player
 			{
 			}
 
+			CancellationTokenSource loadCts = null;
 			try
 			{
 				if (sourceEntry != null && StringExtensions.Any(sourceEntry.Url))
 				{
 					SetCurrentEntry(sourceEntry);
-					// Each load gets a fresh token source; the previous one is disposed first so
-					// tokens from an earlier load are not reused.
+					// Each load gets a fresh token source; the previous load is cancelled and its
+					// source disposed first, so an earlier load stops and its tokens are not reused.
 					if (playbackCts != null)
 					{
+						playbackCts.Cancel();
 						playbackCts.Dispose();
 						playbackCts = null;
 					}
 
-					playbackCts = new CancellationTokenSource();
+					playbackCts = loadCts = new CancellationTokenSource();
 
 					PlayEntry resolvedEntry = null;
 					string streamUrl = null;
@@ -165,7 +167,7 @@ namespace App.Player
 									playbackCts = null;
 								}
 
-								playbackCts = new CancellationTokenSource();
+								playbackCts = loadCts = new CancellationTokenSource();
 
 								var authToken = await PlayEntryResolver.HandshakeAsync(GetPortalUrl(), playbackCts.Token);
 								SetPortalToken(authToken);
@@ -416,14 +418,19 @@ namespace App.Player
 						}
 					}
 
-					// The token source is released after a successful pass; after an exception it
-					// stays until the next load disposes it.
-					if (playbackCts != null)
+					// The token source is released after a successful pass, unless a newer load
+					// owns it; after an exception it stays until the next load disposes it.
+					if (playbackCts != null && playbackCts == loadCts)
 					{
 						playbackCts.Dispose();
 						playbackCts = null;
 					}
 				}
+			}
+
+			catch (OperationCanceledException)
+			{
+				// A newer load cancelled this one and owns the player now.
 			}
 
 			catch (Exception ex)

@@ -413,21 +413,22 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		}
 		DateTime now = DateTime.Now;
 		DateTime? pStopTime = null;
-		// A stop time is built only when the stop option is on and the stop hour or minute is
-		// later than the current one. Its date comes from the stop date picker, with seconds fixed
-		// at 0.
-		if (RecordingSchedule.dlg() && (RecordingSchedule.dce() > now.Hour || RecordingSchedule.dcf() > now.Minute))
+		// A stop time is kept only when the stop option is on and it is later than now. Its date
+		// comes from the stop date picker, with seconds fixed at 0.
+		DateTime stopTime = new DateTime(dateTime2.Year, dateTime2.Month, dateTime2.Day, RecordingSchedule.dce(), RecordingSchedule.dcf(), 0);
+		if (RecordingSchedule.dlg() && stopTime > now)
 		{
-			pStopTime = new DateTime(dateTime2.Year, dateTime2.Month, dateTime2.Day, RecordingSchedule.dce(), RecordingSchedule.dcf(), 0);
+			pStopTime = stopTime;
 		}
 		// With no start set, any stop time built above is not scheduled.
 		if (!RecordingSchedule.dli())
 		{
 			return;
 		}
-		// When both the start hour and minute are earlier than now, recording starts immediately,
+		// Seconds are always 0. When the start is earlier than now, recording starts immediately,
 		// but only if a stop time exists. Otherwise nothing is scheduled.
-		if (RecordingSchedule.dlf() < now.Hour && RecordingSchedule.dlh() < now.Minute)
+		DateTime dateTime3 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, RecordingSchedule.dlf(), RecordingSchedule.dlh(), 0);
+		if (dateTime3 < now)
 		{
 			if (pStopTime.HasValue)
 			{
@@ -438,9 +439,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		}
 		else
 		{
-			// Seconds are always 0. The start text uses the invariant culture, so it does not
-			// follow the user's locale.
-			DateTime dateTime3 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, RecordingSchedule.dlf(), RecordingSchedule.dlh(), 0);
+			// The start text uses the invariant culture, so it does not follow the user's locale.
 			SchedulerService.ScheduleRecording(dateTime3, pStopTime);
 			ScheduleText.Text = string.Format(ResourceStrings.atv(1330185292), dateTime3.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			scheduleTimer.Start();
@@ -683,10 +682,11 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 
 	~PlayerPage()
 	{
-		// Runs Cleanup only when the page was not already cleaned up.
+		// Runs Cleanup only when the page was not already cleaned up, on the page's own thread,
+		// because it touches the page's controls and timers.
 		if (!disposed)
 		{
-			Cleanup();
+			Dispatcher.BeginInvoke(new Action(Cleanup));
 		}
 	}
 

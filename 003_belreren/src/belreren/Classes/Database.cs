@@ -33,7 +33,8 @@ public class Database
         await Task.Run(() =>
         {
             // Returns null when the folder was missing, the file is absent or unreadable, or
-            // parsing fails. In those cases the list already in memory is kept.
+            // parsing fails (an unreadable file is first copied to accounts.json.bak). In those
+            // cases the list already in memory is kept.
             var readSavedAccount = ReadAccountFromFile(Path.Combine(AppSettings.ConfigMng.ConfigDir, Constants.DataBaseName));
             if (readSavedAccount != null)
                 _dataAccount = readSavedAccount;
@@ -62,7 +63,7 @@ public class Database
     /// <param name="newAccount">The new account.</param>
     public static async Task<bool> EditAccountAsync(Account oldAccount, Account newAccount)
     {
-        // Always yields true, even if no account matched the name or the write threw.
+        // Yields true even if no account matched the name; false if the edit threw.
         return await Task.Run(() =>
         {
             try
@@ -86,7 +87,7 @@ public class Database
             {
                 // ignored
             }
-            return true;
+            return false;
         });
     }
 
@@ -151,6 +152,9 @@ public class Database
         }
         catch 
         {
+            // An unreadable file is copied aside, so the next save does not erase the accounts
+            // it holds.
+            try { filePath.FileCopy(filePath + ".bak"); } catch { }
         }
 
         return null;

@@ -331,9 +331,9 @@ namespace belreren.Controls.OpenDialog
             var openFileDialog = new VistaOpenFileDialog
             {
                 Multiselect = false,
-                Title = "Account_PosterSeclect",
+                Title = LanguageManager.GetLanguageValue("Account_PosterSeclect"),
                 RestoreDirectory = true,
-                Filter = "Account_PosterSeclect_ImageFilter"
+                Filter = LanguageManager.GetLanguageValue("Account_PosterSeclect_ImageFilter")
             };
             // ShowDialog returns bool?, so comparing with true treats both false and null as
             // cancelled.
@@ -342,9 +342,11 @@ namespace belreren.Controls.OpenDialog
                 PosterPath = openFileDialog.FileName;
                 Task.Run(async () =>
                 {
-                    var backgroundImg = await PosterPath.LoadImage();
+                    var backgroundImg = await openFileDialog.FileName.LoadImage();
                     DispatcherHelper.InvokeOnUI(() =>
                     {
+                        // A poster chosen or reset since then keeps the screen.
+                        if (!PosterPath.EqualsFast(openFileDialog.FileName)) return;
                         PosterImage.Source = backgroundImg;
                         PosterImage.Visibility = Visibility.Visible;
                         ViewboxPoster.Visibility = Visibility.Collapsed;

@@ -242,12 +242,14 @@ namespace belreren.Controls.OpenDialog
             {
                 PosterPath = vofd.FileName;
                 // Same off-thread load and UI-thread hand-off as in the constructor. The chosen
-                // path is stored before loading, so it is kept even if the load does not finish.
+                // path is stored before loading, so it is kept even if the load does not finish;
+                // a poster chosen or reset since then keeps the screen.
                 Task.Run(async () =>
                  {
-                     ImageSource posterBitmapImage = await PosterPath.LoadImage();
+                     ImageSource posterBitmapImage = await vofd.FileName.LoadImage();
                      DispatcherHelper.InvokeOnUI(() =>
                      {
+                         if (!PosterPath.EqualsFast(vofd.FileName)) return;
                          PosterImage.Source = posterBitmapImage;
                          PosterImage.Visibility = Visibility.Visible;
                          ViewboxPoster.Visibility = Visibility.Collapsed;

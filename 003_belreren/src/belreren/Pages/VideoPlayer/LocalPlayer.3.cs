@@ -267,9 +267,8 @@ namespace belreren.Pages.VideoPlayer
 				e.Handled = true;
 				break;
 			case Key.Add:
-				// Volume moves in steps of 5. The check is made before adding, so the result can
-				// go up to MaxVolume + 5 above the cap, or down to -5 below zero; for example 100
-				// at a cap of 100 becomes 105.
+				// Volume moves in steps of 5; VolumePlayer clamps the result to 0 to MaxVolume, so
+				// 100 at a cap of 100 stays 100.
 				if (this.VolumePlayer <= this.MaxVolume)
 				{
 					this.VolumePlayer += 5.0;

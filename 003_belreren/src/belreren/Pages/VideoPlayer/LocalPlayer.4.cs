@@ -23,8 +23,8 @@ namespace belreren.Pages.VideoPlayer
         _logoCancelToken.Cancel(false);
         await Task.Delay(100);
         // Re-checked after the await, since another call may have cleared the field during the
-        // delay.
-        if (_logoCancelToken != null)
+        // delay, or put its own live source there, which stays.
+        if (_logoCancelToken != null && _logoCancelToken.IsCancellationRequested)
         {
           _logoCancelToken.Dispose();
           _logoCancelToken = null;
@@ -58,8 +58,13 @@ namespace belreren.Pages.VideoPlayer
       {
         _magCancelToken.Cancel(false);
         await Task.Delay(100);
-        _magCancelToken.Dispose();
-        _magCancelToken = null;
+        // A second call may have put its own live source in the field during the delay; that one
+        // stays.
+        if (_magCancelToken != null && _magCancelToken.IsCancellationRequested)
+        {
+          _magCancelToken.Dispose();
+          _magCancelToken = null;
+        }
       }
       _magCancelToken = new CancellationTokenSource();
       _logoCancelToken = new CancellationTokenSource();

@@ -84,6 +84,7 @@ namespace belreren.Pages.VideoPlayer
 			// items, so during catch-up playback the channel stays current.
 			this.RecallEntry = this.CurrentEntry?.Clone();
 
+			CancellationTokenSource playCancelToken = null;
 			try
 			{
 				if (play != null && play.Url.IsNotEmpty())
@@ -96,7 +97,7 @@ namespace belreren.Pages.VideoPlayer
 					}
 
 					// Any request still running from an earlier call is cancelled before its token
-					// is disposed and replaced.
+					// is disposed and replaced; that call may release it itself during the delay.
 					if (this._playCancelToken != null)
 					{
 						if (!this._playCancelToken.IsCancellationRequested)
@@ -105,10 +106,10 @@ namespace belreren.Pages.VideoPlayer
 							await Task.Delay(100);
 						}
 
-						this._playCancelToken.Dispose();
+						this._playCancelToken?.Dispose();
 					}
 
-					this._playCancelToken = new();
+					this._playCancelToken = playCancelToken = new();
 					PlayEntry tvArchivePlayItem = null;
 					string url = null;
 
@@ -434,9 +435,9 @@ namespace belreren.Pages.VideoPlayer
 			}
 			finally
 			{
-				// The token is disposed and nulled on every exit. The next call then sees null and
-				// skips the cancel step.
-				if (this._playCancelToken != null)
+				// This call's own token is disposed and nulled on every exit, and the next call then
+				// sees null and skips the cancel step; a newer call's token is left to that call.
+				if (this._playCancelToken != null && this._playCancelToken == playCancelToken)
 				{
 					this._playCancelToken.Dispose();
 					this._playCancelToken = null;

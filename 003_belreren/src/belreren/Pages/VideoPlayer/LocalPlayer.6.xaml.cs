@@ -37,8 +37,8 @@ namespace belreren.Pages.VideoPlayer
                 this._logoCancelToken.Cancel(false);
                 await Task.Delay(100);
                 // The field is checked again because other UI code can run during the await and
-                // change it.
-                if (this._logoCancelToken != null)
+                // change it; a newer load's live source stays.
+                if (this._logoCancelToken != null && this._logoCancelToken.IsCancellationRequested)
                 {
                     this._logoCancelToken.Dispose();
                     this._logoCancelToken = null;

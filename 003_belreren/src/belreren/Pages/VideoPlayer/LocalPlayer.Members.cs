@@ -269,7 +269,8 @@ namespace belreren.Pages.VideoPlayer
             {
                 _logoCancelToken.Cancel(false);
                 await Task.Delay(100);
-                if (_logoCancelToken != null)
+                // A newer call's live source, made during the delay, stays.
+                if (_logoCancelToken != null && _logoCancelToken.IsCancellationRequested)
                 {
                     _logoCancelToken.Dispose();
                     _logoCancelToken = null;

@@ -51,8 +51,8 @@ namespace belreren.Pages.VideoPlayer
                 _magCancelToken.Cancel(false);
                 await Task.Delay(100);
                 // Checked again because the field may have been cleared or replaced by another
-                // call during the delay.
-                if (_magCancelToken != null)
+                // call during the delay; another call's live source stays.
+                if (_magCancelToken != null && _magCancelToken.IsCancellationRequested)
                 {
                     _magCancelToken.Dispose();
                     _magCancelToken = null;
@@ -72,15 +72,10 @@ namespace belreren.Pages.VideoPlayer
                     var resultFilterLive = new List<M3UEntry>(_liveCategory);
                     if (_hideGroups.Count > 0)
                     {
-                        // FindIndex removes only the first entry of each hidden group per pass. A
-                        // group with several entries keeps all but one.
+                        // Every entry of each hidden group is removed.
                         foreach (var hideGroup in _hideGroups)
                         {
-                            var index = resultFilterLive.FindIndex(p => p.Group.EqualsFast(hideGroup));
-                            if (index != -1)
-                            {
-                                resultFilterLive.RemoveAt(index);
-                            }
+                            resultFilterLive.RemoveAll(p => p.Group.EqualsFast(hideGroup));
                         }
 
                     }

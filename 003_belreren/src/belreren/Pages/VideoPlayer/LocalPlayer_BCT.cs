@@ -81,16 +81,22 @@ namespace belreren.Pages.VideoPlayer
 						return this.StopLoading(context);
 					case 4:
 						this.ResumeDelay().GetResult();
-						context.cak._magCancelToken.Dispose();
-						context.cak._magCancelToken = null;
+						if (context.cak._magCancelToken != null && context.cak._magCancelToken.IsCancellationRequested)
+						{
+							context.cak._magCancelToken.Dispose();
+							context.cak._magCancelToken = null;
+						}
 						return this.RefreshLogos(context);
 					case 5:
 						this.ResumeDelay().GetResult();
 						return false;
 					case 6:
 						this.ResumeDelay().GetResult();
-						context.cak._logoCancelToken.Dispose();
-						context.cak._logoCancelToken = null;
+						if (context.cak._logoCancelToken != null && context.cak._logoCancelToken.IsCancellationRequested)
+						{
+							context.cak._logoCancelToken.Dispose();
+							context.cak._logoCancelToken = null;
+						}
 						return false;
 					default:
 						return this.LoadPlaylist(context);
@@ -156,7 +162,8 @@ namespace belreren.Pages.VideoPlayer
 				{
 					// The token is cancelled first and then given 100 ms before Dispose, so
 					// running work can observe the cancellation. Reading Token from a disposed
-					// source throws ObjectDisposedException.
+					// source throws ObjectDisposedException, so a live source that a newer load
+					// put in the field during the delay stays.
 					if (context.cak._magCancelToken != null && !context.cak._magCancelToken.IsCancellationRequested)
 					{
 						context.cak._magCancelToken.Cancel(false);
@@ -166,8 +173,11 @@ namespace belreren.Pages.VideoPlayer
 							return true;
 						}
 						taskAwaiter.GetResult();
-						context.cak._magCancelToken.Dispose();
-						context.cak._magCancelToken = null;
+						if (context.cak._magCancelToken != null && context.cak._magCancelToken.IsCancellationRequested)
+						{
+							context.cak._magCancelToken.Dispose();
+							context.cak._magCancelToken = null;
+						}
 					}
 					return this.RefreshLogos(context);
 				}
@@ -201,8 +211,11 @@ namespace belreren.Pages.VideoPlayer
 						}
 						taskAwaiter.GetResult();
 					}
-					context.cak._logoCancelToken.Dispose();
-					context.cak._logoCancelToken = null;
+					if (context.cak._logoCancelToken != null && context.cak._logoCancelToken.IsCancellationRequested)
+					{
+						context.cak._logoCancelToken.Dispose();
+						context.cak._logoCancelToken = null;
+					}
 					return false;
 				}
 
@@ -430,8 +443,8 @@ namespace belreren.Pages.VideoPlayer
 				case 0:
 					this.ResumeLoad().GetResult();
 					// The null check is needed because another path may clear the logo token
-					// during the delay.
-					if (localPlayer._logoCancelToken != null)
+					// during the delay; a live source that a newer call put there stays.
+					if (localPlayer._logoCancelToken != null && localPlayer._logoCancelToken.IsCancellationRequested)
 					{
 						localPlayer._logoCancelToken.Dispose();
 						localPlayer._logoCancelToken = null;
@@ -441,8 +454,11 @@ namespace belreren.Pages.VideoPlayer
 					return this.ApplyPinResult(localPlayer, this.ResumePin().GetResult());
 				case 2:
 					this.ResumeLoad().GetResult();
-					localPlayer._magCancelToken.Dispose();
-					localPlayer._magCancelToken = null;
+					if (localPlayer._magCancelToken != null && localPlayer._magCancelToken.IsCancellationRequested)
+					{
+						localPlayer._magCancelToken.Dispose();
+						localPlayer._magCancelToken = null;
+					}
 					return this.ShowCategory(localPlayer);
 				case 3:
 					this.ResumeLoad().GetResult();
@@ -466,7 +482,7 @@ namespace belreren.Pages.VideoPlayer
 						return true;
 					}
 					taskAwaiter.GetResult();
-					if (localPlayer._logoCancelToken != null)
+					if (localPlayer._logoCancelToken != null && localPlayer._logoCancelToken.IsCancellationRequested)
 					{
 						localPlayer._logoCancelToken.Dispose();
 						localPlayer._logoCancelToken = null;
@@ -528,7 +544,7 @@ namespace belreren.Pages.VideoPlayer
 					localPlayer.NotificationMessage = (localPlayer._playerGenreString + LocalizedText.alh(-147275033) + this.GenreName);
 				}
 				// A previous load is cancelled, given 100 ms, then disposed before a new source
-				// replaces it.
+				// replaces it; a live source that a newer call put there during the delay stays.
 				if (localPlayer._magCancelToken != null && !localPlayer._magCancelToken.IsCancellationRequested)
 				{
 					localPlayer._magCancelToken.Cancel(false);
@@ -538,8 +554,11 @@ namespace belreren.Pages.VideoPlayer
 						return true;
 					}
 					taskAwaiter.GetResult();
-					localPlayer._magCancelToken.Dispose();
-					localPlayer._magCancelToken = null;
+					if (localPlayer._magCancelToken != null && localPlayer._magCancelToken.IsCancellationRequested)
+					{
+						localPlayer._magCancelToken.Dispose();
+						localPlayer._magCancelToken = null;
+					}
 				}
 				return this.ShowCategory(localPlayer);
 			}

@@ -140,7 +140,7 @@ public partial class LocalPlayer : INotifyPropertyChanged
             // When the programme has no name, the current channel's title is used instead. With no
             // current entry, the title is empty.
             var n = x.name.IsEmpty() ? CurrentEntry?.Title ?? string.Empty : x.name;
-            var o = (CurrentEntry?.Title ?? string.Empty);
+            var o = (CurrentEntry?.LogoUrl ?? string.Empty);
             var s = AppSettings.ConfigMng.Instance.LogoSize;
             var t = !IsLogoEnabled ? Visibility.Collapsed : Visibility.Visible;
             // The index is one past the live list count, e.g. 251 for 250 live entries.
