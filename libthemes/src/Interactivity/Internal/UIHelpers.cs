@@ -25,9 +25,9 @@ namespace libthemes.Interactivity.Internal
 
 					// try ilist<t>
 					var type = itemsControl.ItemsSource.GetType();
-					var t = type.GetInterface("IList`1");
+					var listInterface = type.GetInterface("IList`1");
 
-					if (t != null)
+					if (listInterface != null)
 					{
 						// Sources that implement only the generic IList<T> are reached by
 						// reflection; if the type has no public Insert, nothing is added and no
@@ -70,9 +70,9 @@ namespace libthemes.Interactivity.Internal
 
 					// try ilist<t>
 					var type = itemsControl.ItemsSource.GetType();
-					var i = type.GetInterface("IList`1");
+					var listInterface = type.GetInterface("IList`1");
 
-					if (i != null)
+					if (listInterface != null)
 					{
 						type.GetMethod("RemoveAt")?.Invoke(itemsControl.ItemsSource, new object[] {removeIndex});
 					}
