@@ -241,8 +241,8 @@ namespace libmpv.Extensions
         {
             double result = 1;
             if (y <= 0) return 1;
-            int yn = (int)y;
-            for (int i = 0; i < yn; i++)
+            int wholePower = (int)y;
+            for (int i = 0; i < wholePower; i++)
                 result *= x;
             return result;
         }
