@@ -10,9 +10,9 @@ namespace belreren.Tests
         [Fact]
         public void AccountExpiryDigitsBecomeADate()
         {
-            var exp = "1700000000";
-            Assert.True(exp.IsDigit());
-            var text = FastNumber.ParseLong(exp).ParseUnixTimestampToString();
+            var expiry = "1700000000";
+            Assert.True(expiry.IsDigit());
+            var text = FastNumber.ParseLong(expiry).ParseUnixTimestampToString();
             Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1700000000).LocalDateTime.ToString("MMMM dd, yyyy, HH:mm"), text);
             // The converted text is no longer all digits, so it is not converted twice.
             Assert.False(text.IsDigit());

@@ -13,7 +13,7 @@ using Xunit;
 namespace belreren.Tests
 {
     /// <summary>
-    /// The small parts the jobs rest on: the log, Hash, file paths and the user-info call.
+    /// The small parts the program rests on: the log, Hash, file paths and the user-info call.
     /// </summary>
     [Collection("ConfigDir")]
     public class SupportTests : IDisposable
