@@ -17,31 +17,31 @@ namespace belreren.Pages.VideoPlayer
 {
     /// <summary>
     /// Closures of LocalPlayer that repeat a readable twin in the build (kept out of the build):
-    /// na and LogoLoadContext; CategoryLoadContext and LoadVodCategories; SeriesCategoryLoader and
-    /// LoadSeriesCategories; FavoriteLoader and LoadFavorite; FavoritesSaveContext and
-    /// WriteFavorites; LiveViewContext and LiveVodVisibilityToggler. Each still names the owner
-    /// contexts that no file holds.
+    /// LogoFetchContext and LogoLoadContext; CategoryLoadContext and LoadVodCategories;
+    /// SeriesCategoryLoader and LoadSeriesCategories; FavoriteLoader and LoadFavorite;
+    /// FavoritesSaveContext and WriteFavorites; LiveViewContext and LiveVodVisibilityToggler. Each
+    /// still names the owner contexts that no file holds.
     /// </summary>
     public partial class LocalPlayer
     {
         // from LocalPlayer.5.cs
-	private class na
+	private class LogoFetchContext
 	{
-		public M3UEntry ccw;
+		public M3UEntry Entry;
 
-		public CancellationToken ccx;
+		public CancellationToken CancelToken;
 
-		public ls ccy;
+		public ls Owner;
 
-		internal async Task ccz()
+		internal async Task LoadLogoAsync()
 		{
 			// The logo is fetched only once; a failed download leaves the fallback bitmap, so it
 			// is not fetched again.
-			if (ccw.Logo == null)
+			if (Entry.Logo == null)
 			{
-				M3UEntry entry = ccw;
-				ImageSource logo = await ccw.LogoUrl.DownloadRemoteImageAsync(ccy.bxn._stbUserAgent, ccx);
-				entry.Logo = logo ?? ccy.bxn._notAvailableBitmapLogo;
+				M3UEntry entry = Entry;
+				ImageSource logo = await Entry.LogoUrl.DownloadRemoteImageAsync(Owner.Player._stbUserAgent, CancelToken);
+				entry.Logo = logo ?? Owner.Player._notAvailableBitmapLogo;
 			}
 		}
 	}
@@ -58,18 +58,18 @@ namespace belreren.Pages.VideoPlayer
 			internal void LoadCategories()
 			{
 				LocalPlayer.CategoryItemContext itemContext = new LocalPlayer.CategoryItemContext();
-				(itemContext.blo = this).Owner._vodCollectionEntry.Clear();
-				itemContext.blm = ConfigMng.Instance.LogoSize;
-				itemContext.bln = Visibility.Visible;
+				(itemContext.Loader = this).Owner._vodCollectionEntry.Clear();
+				itemContext.LogoSize = ConfigMng.Instance.LogoSize;
+				itemContext.LogoVisibility = Visibility.Visible;
 				if (this.Owner.AccountType == PortalType.UserPass)
 				{
 					// The element type of Categories must match AccountType: XtreamCategory for
 					// UserPass, MagCategory otherwise.
-					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<XtreamCategory>(this.Categories, new Action<XtreamCategory, int>(itemContext.blp), 1, default(CancellationToken));
+					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<XtreamCategory>(this.Categories, itemContext.AddCategory, 1, default(CancellationToken));
 				}
 				else
 				{
-					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<MagCategory>(this.Categories, new Action<MagCategory, int>(itemContext.blp), 1, default(CancellationToken));
+					global::libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<MagCategory>(this.Categories, itemContext.AddCategory, 1, default(CancellationToken));
 				}
 				// ToList makes a separate list, so clearing the collection later does not change
 				// _vodCategory. An empty collection gives an empty list, never null.
@@ -88,7 +88,7 @@ namespace belreren.Pages.VideoPlayer
 			internal async Task SaveFavoritesAsync()
 			{
 				// The whole Channels list is written on each save.
-				await global::belreren.Classes.Database.WriteFavoritesToFileAsync(this.Owner.buz, this.Channels);
+				await global::belreren.Classes.Database.WriteFavoritesToFileAsync(this.Owner.FlushAccountName, this.Channels);
 			}
 
 			internal void AddChannel(M3UEntry c)
@@ -116,9 +116,9 @@ namespace belreren.Pages.VideoPlayer
 			internal void ApplyLiveState()
 			{
 				// The VOD tab stays disabled while the live view is shown.
-				this.Owner.cac.bve.bxf.BackLiveCategory.Visibility = (this.LiveVisible ? Visibility.Visible : Visibility.Collapsed);
-				this.Owner.cac.bve.bxf.VodTabItem.IsEnabled = false;
-				this.Owner.cac.bve.bxf.LiveSourceCollectionView.Refresh();
+				this.Owner.DroppedFile.FileDrop.Player.BackLiveCategory.Visibility = (this.LiveVisible ? Visibility.Visible : Visibility.Collapsed);
+				this.Owner.DroppedFile.FileDrop.Player.VodTabItem.IsEnabled = false;
+				this.Owner.DroppedFile.FileDrop.Player.LiveSourceCollectionView.Refresh();
 			}
 
 			public bool LiveVisible;
@@ -143,14 +143,14 @@ namespace belreren.Pages.VideoPlayer
             internal async Task LoadFavoriteListAsync()
             {
                 LiveCategoryContext context = new LiveCategoryContext();
-                context.brr = this;
+                context.Loader = this;
                 this.owner._favoriteCollectionEntry.Clear();
-                context.bro = AppSettings.ConfigMng.Instance.LogoSize;
+                context.LogoSize = AppSettings.ConfigMng.Instance.LogoSize;
                 // Logos are hidden when logos are turned off or when the account is a plain
                 // playlist.
-                context.brp = !this.owner.IsLogoEnabled || this.owner.AccountType == PortalType.Playlist ? Visibility.Collapsed : Visibility.Visible;
-                context.brq = Visibility.Visible;
-                AsyncEnumerableExtensions.ForEachEnumerable<MagChannel>(this.channels, new Action<MagChannel, int>(context.brs), 1, default(CancellationToken));
+                context.LogoVisibility = !this.owner.IsLogoEnabled || this.owner.AccountType == PortalType.Playlist ? Visibility.Collapsed : Visibility.Visible;
+                context.FavoriteVisibility = Visibility.Visible;
+                AsyncEnumerableExtensions.ForEachEnumerable<MagChannel>(this.channels, context.AddChannel, 1, default(CancellationToken));
 
                 // This step can show the favourites tab but never hides it.
                 if (this.owner._favoriteCollectionEntry.Count > 0)
@@ -199,17 +199,17 @@ namespace belreren.Pages.VideoPlayer
             internal void ApplySeriesCategories()
             {
                 SeriesCategoryContext context = new SeriesCategoryContext();
-                context.brv = this;
+                context.Loader = this;
                 this.owner._seriesCollectionEntry.Clear();
-                context.brt = AppSettings.ConfigMng.Instance.LogoSize;
-                context.bru = Visibility.Visible;
+                context.LogoSize = AppSettings.ConfigMng.Instance.LogoSize;
+                context.LogoVisibility = Visibility.Visible;
 
                 // UserPass accounts must supply XtreamCategory items, and all other account types
                 // must supply MagCategory items.
                 if (this.owner.AccountType == PortalType.UserPass)
-                    AsyncEnumerableExtensions.ForEachEnumerable<XtreamCategory>(this.categories, new Action<XtreamCategory, int>(context.brw), 1, default(CancellationToken));
+                    AsyncEnumerableExtensions.ForEachEnumerable<XtreamCategory>(this.categories, context.AddCategory, 1, default(CancellationToken));
                 else
-                    AsyncEnumerableExtensions.ForEachEnumerable<MagCategory>(this.categories, new Action<MagCategory, int>(context.brw), 1, default(CancellationToken));
+                    AsyncEnumerableExtensions.ForEachEnumerable<MagCategory>(this.categories, context.AddCategory, 1, default(CancellationToken));
 
                 // A copy is stored under the current mode only when at least one category was
                 // added.
