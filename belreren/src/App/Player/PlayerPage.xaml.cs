@@ -20,13 +20,13 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 	private void CycleAspectRatio(object @object, RoutedEventArgs routedEventArgs)
 	{
 		// Returns -1 when no item is checked, which falls through to the wrap-around branch.
-		int num = AspectRatioMenu.Items.IndexOfEnumerable((object x) => ((MenuItem)x).IsChecked);
+		int checkedIndex = AspectRatioMenu.Items.IndexOfEnumerable((object x) => ((MenuItem)x).IsChecked);
 		// The last three menu entries are never reached by cycling. When the checked item is one
 		// of them, or nothing is checked, the selection wraps back to the first item.
-		if (num != -1 && num < AspectRatioMenu.Items.Count - 3)
+		if (checkedIndex != -1 && checkedIndex < AspectRatioMenu.Items.Count - 3)
 		{
-			((MenuItem)AspectRatioMenu.Items[num]).IsChecked = false;
-			if (AspectRatioMenu.Items[num + 1] is MenuItem menuItem)
+			((MenuItem)AspectRatioMenu.Items[checkedIndex]).IsChecked = false;
+			if (AspectRatioMenu.Items[checkedIndex + 1] is MenuItem menuItem)
 			{
 				aspectRatio = menuItem.Header.ToString();
 				// An item with an empty header stands for a fallback ratio name taken from the
@@ -41,9 +41,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 				AppConfig.ErrorLog.arp(string.Format(ResourceStrings.atv(1330184907), aspectRatio));
 			}
 		}
-		else if (AspectRatioMenu.Items[0] is MenuItem menuItem2)
+		else if (AspectRatioMenu.Items[0] is MenuItem firstItem)
 		{
-			aspectRatio = menuItem2.Header.ToString();
+			aspectRatio = firstItem.Header.ToString();
 			if (aspectRatio.IsNullOrEmpty())
 			{
 				aspectRatio = ResourceStrings.atv(1330184543);
@@ -65,8 +65,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		}
 		// Uid values 0 to 3 are the four corners. Any other value leaves the clock where it is,
 		// but it is still saved.
-		int num = FastNumber.ParseInt(menuItem.Uid);
-		switch (num)
+		int newAlignment = FastNumber.ParseInt(menuItem.Uid);
+		switch (newAlignment)
 		{
 		case 0:
 			DigitalClock.HorizontalAlignment = HorizontalAlignment.Right;
@@ -94,12 +94,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		int digitalClockAlignment = AppConfig.PlayerSettings.Instance.DigitalClockAlignment;
 		// The check marks move only when both the saved and the new index fall inside the four
 		// corner items. The old index has to be read before line 93 overwrites it.
-		if (DigitalClock.ContextMenu != null && digitalClockAlignment < 4 && num < 4)
+		if (DigitalClock.ContextMenu != null && digitalClockAlignment < 4 && newAlignment < 4)
 		{
 			((MenuItem)DigitalClock.ContextMenu.Items[digitalClockAlignment]).IsChecked = false;
-			((MenuItem)DigitalClock.ContextMenu.Items[num]).IsChecked = true;
+			((MenuItem)DigitalClock.ContextMenu.Items[newAlignment]).IsChecked = true;
 		}
-		AppConfig.PlayerSettings.Instance.DigitalClockAlignment = num;
+		AppConfig.PlayerSettings.Instance.DigitalClockAlignment = newAlignment;
 	}
 
 	private void CheckAspectRatioItem(string @selected)
@@ -294,10 +294,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		vistaOpenFileDialog.Title = ResourceStrings.atv(1330185509);
 		vistaOpenFileDialog.RestoreDirectory = true;
 		vistaOpenFileDialog.Filter = ResourceStrings.atv(1330185553);
-		VistaOpenFileDialog vistaOpenFileDialog2 = vistaOpenFileDialog;
-		if (vistaOpenFileDialog2.ShowDialog(AppConfig.ayn()).Value)
+		if (vistaOpenFileDialog.ShowDialog(AppConfig.ayn()).Value)
 		{
-			string fileName = vistaOpenFileDialog2.FileName;
+			string fileName = vistaOpenFileDialog.FileName;
 			mediaPlayer.RemoveSubtitle();
 			mediaPlayer.AddSubtitle(fileName);
 			NotificationMessage = ResourceStrings.atv(1330216339) + fileName.SafeFileName();
@@ -402,8 +401,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330216215));
 		Storyboard storyboard2 = storyboard.Clone();
 		storyboard2.Begin(RecordingSchedule);
-		DateTime dateTime = RecordingSchedule.dle();
-		DateTime dateTime2 = RecordingSchedule.dcd();
+		DateTime startDate = RecordingSchedule.dle();
+		DateTime stopDate = RecordingSchedule.dcd();
 		// Any running schedule is cleared first, so at most one schedule is active.
 		if (scheduleTimer.IsEnabled)
 		{
@@ -415,7 +414,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		DateTime? pStopTime = null;
 		// A stop time is kept only when the stop option is on and it is later than now. Its date
 		// comes from the stop date picker, with seconds fixed at 0.
-		DateTime stopTime = new DateTime(dateTime2.Year, dateTime2.Month, dateTime2.Day, RecordingSchedule.dce(), RecordingSchedule.dcf(), 0);
+		DateTime stopTime = new DateTime(stopDate.Year, stopDate.Month, stopDate.Day, RecordingSchedule.dce(), RecordingSchedule.dcf(), 0);
 		if (RecordingSchedule.dlg() && stopTime > now)
 		{
 			pStopTime = stopTime;
@@ -427,8 +426,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		}
 		// Seconds are always 0. When the start is earlier than now, recording starts immediately,
 		// but only if a stop time exists. Otherwise nothing is scheduled.
-		DateTime dateTime3 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, RecordingSchedule.dlf(), RecordingSchedule.dlh(), 0);
-		if (dateTime3 < now)
+		DateTime startTime = new DateTime(startDate.Year, startDate.Month, startDate.Day, RecordingSchedule.dlf(), RecordingSchedule.dlh(), 0);
+		if (startTime < now)
 		{
 			if (pStopTime.HasValue)
 			{
@@ -440,8 +439,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		else
 		{
 			// The start text uses the invariant culture, so it does not follow the user's locale.
-			SchedulerService.ScheduleRecording(dateTime3, pStopTime);
-			ScheduleText.Text = string.Format(ResourceStrings.atv(1330185292), dateTime3.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			SchedulerService.ScheduleRecording(startTime, pStopTime);
+			ScheduleText.Text = string.Format(ResourceStrings.atv(1330185292), startTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			scheduleTimer.Start();
 			ScheduleText.Visibility = Visibility.Visible;
 		}
@@ -598,8 +597,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		storyboard2.Begin(PlaylistBorder);
 		storyboard2.Completed += OnPlaylistShowCompleted;
 		// The border is pushed 40 px to the right while the grid's margin animates back to 0.
-		double num = -40.0;
-		ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, num, 0.0), animationDuration);
+		double hiddenOffset = -40.0;
+		ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, hiddenOffset, 0.0), animationDuration);
 		PlaylistBorder.BeginAnimation(FrameworkElement.MarginProperty, animation);
 		PlaylistGrid.Visibility = Visibility.Visible;
 		Storyboard storyboard3 = (Storyboard)FindResource(ResourceStrings.atv(1330185318));
@@ -657,8 +656,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		storyboard.Begin(PlaylistGrid);
 		// This is -PlaylistWidth, e.g. 300 gives a right margin of -300, so the grid slides out by
 		// its own width.
-		double num = AppConfig.PlayerSettings.Instance.PlaylistWidth - AppConfig.PlayerSettings.Instance.PlaylistWidth * 2.0;
-		ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, num, 0.0), animationDuration);
+		double hiddenOffset = AppConfig.PlayerSettings.Instance.PlaylistWidth - AppConfig.PlayerSettings.Instance.PlaylistWidth * 2.0;
+		ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, hiddenOffset, 0.0), animationDuration);
 		PlaylistGrid.BeginAnimation(FrameworkElement.MarginProperty, animation);
 		NotificationMessage = ResourceStrings.atv(1330185401);
 		FocusTarget.Focus();
@@ -717,18 +716,18 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		// The window is resized so its right and bottom edges follow the pointer plus 5 px.
 		// Results that are not above 5 px are ignored.
 		Point position = mouseEventArgs.GetPosition(AppConfig.ayn());
-		double num = position.X;
-		double num2 = position.Y;
+		double width = position.X;
+		double height = position.Y;
 		grid.CaptureMouse();
-		num += 5.0;
-		if (num > 5.0)
+		width += 5.0;
+		if (width > 5.0)
 		{
-			AppConfig.ayn().Width = num;
+			AppConfig.ayn().Width = width;
 		}
-		num2 += 5.0;
-		if (num2 > 5.0)
+		height += 5.0;
+		if (height > 5.0)
 		{
-			AppConfig.ayn().Height = num2;
+			AppConfig.ayn().Height = height;
 		}
 	}
 
