@@ -25,12 +25,12 @@ namespace libmpv.Json
             }
         }
 
-        public static string SerializeObject(object obj)
+        public static string SerializeObject(object value)
         {
             // Starts with a 1 MiB buffer so large payloads grow the builder less often.
             using (StringWriter stringWriter = new StringWriter(new StringBuilder(1048576)))
             {
-                SerializeObject(stringWriter, obj);
+                SerializeObject(stringWriter, value);
                 return stringWriter.ToString();
             }
         }
@@ -41,11 +41,11 @@ namespace libmpv.Json
             SerializeObject(new StreamWriter(output, StringExtensions.Utf8NoBom, 8192, false), value);
         }
 
-        public static void SerializeObject(TextWriter output, object obj)
+        public static void SerializeObject(TextWriter output, object value)
         {
             using (IJsonWriter jsonWriter = new JsonWriter(output))
             {
-                jsonWriter.Write(obj);
+                jsonWriter.Write(value);
             }
         }  
     }
