@@ -380,8 +380,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 	private void ResetSchedulePanel(object @object, RoutedEventArgs routedEventArgs)
 	{
 		Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330216215));
-		Storyboard storyboard2 = storyboard.Clone();
-		storyboard2.Begin(RecordingSchedule);
+		Storyboard clone = storyboard.Clone();
+		clone.Begin(RecordingSchedule);
 		// Hiding the panel drops the whole schedule when no start is set, and only the stop action
 		// when no stop is set.
 		if (!RecordingSchedule.dli())
@@ -399,8 +399,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 	private void ApplySchedule(object @object, RoutedEventArgs routedEventArgs)
 	{
 		Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330216215));
-		Storyboard storyboard2 = storyboard.Clone();
-		storyboard2.Begin(RecordingSchedule);
+		Storyboard clone = storyboard.Clone();
+		clone.Begin(RecordingSchedule);
 		DateTime startDate = RecordingSchedule.dle();
 		DateTime stopDate = RecordingSchedule.dcd();
 		// Any running schedule is cleared first, so at most one schedule is active.
@@ -458,8 +458,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 				SchedulerService.ClearSchedules();
 			}
 			Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330184468));
-			Storyboard storyboard2 = storyboard.Clone();
-			storyboard2.Begin(RecordingSchedule);
+			Storyboard clone = storyboard.Clone();
+			clone.Begin(RecordingSchedule);
 		}
 	}
 
@@ -468,16 +468,16 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		if (mediaPlayer.IsMediaLoaded)
 		{
 			Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330184468));
-			Storyboard storyboard2 = storyboard.Clone();
-			storyboard2.Begin(InfoOverlay);
+			Storyboard clone = storyboard.Clone();
+			clone.Begin(InfoOverlay);
 		}
 	}
 
 	private void HideOverlayPanel(object @object, RoutedEventArgs routedEventArgs)
 	{
 		Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330216215));
-		Storyboard storyboard2 = storyboard.Clone();
-		storyboard2.Begin(InfoOverlay);
+		Storyboard clone = storyboard.Clone();
+		clone.Begin(InfoOverlay);
 	}
 
 	private void OnSubtitleDownloaded(object @object, DownloadedSubEventArgs downloadedSubEventArgs)
@@ -593,18 +593,18 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 			return;
 		}
 		Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330213660));
-		Storyboard storyboard2 = storyboard.Clone();
-		storyboard2.Begin(PlaylistBorder);
-		storyboard2.Completed += OnPlaylistShowCompleted;
+		Storyboard clone = storyboard.Clone();
+		clone.Begin(PlaylistBorder);
+		clone.Completed += OnPlaylistShowCompleted;
 		// The border is pushed 40 px to the right while the grid's margin animates back to 0.
 		double hiddenOffset = -40.0;
 		ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, hiddenOffset, 0.0), animationDuration);
 		PlaylistBorder.BeginAnimation(FrameworkElement.MarginProperty, animation);
 		PlaylistGrid.Visibility = Visibility.Visible;
-		Storyboard storyboard3 = (Storyboard)FindResource(ResourceStrings.atv(1330185318));
-		storyboard3.Begin(PlaylistGrid);
-		ThicknessAnimation animation2 = new ThicknessAnimation(new Thickness(0.0, 0.0, 0.0, 0.0), animationDuration);
-		PlaylistGrid.BeginAnimation(FrameworkElement.MarginProperty, animation2);
+		Storyboard gridStoryboard = (Storyboard)FindResource(ResourceStrings.atv(1330185318));
+		gridStoryboard.Begin(PlaylistGrid);
+		ThicknessAnimation gridAnimation = new ThicknessAnimation(new Thickness(0.0, 0.0, 0.0, 0.0), animationDuration);
+		PlaylistGrid.BeginAnimation(FrameworkElement.MarginProperty, gridAnimation);
 		Cursor = System.Windows.Input.Cursors.Arrow;
 		NotificationMessage = ResourceStrings.atv(1330185358);
 		TogglePlaylist = true;
@@ -635,15 +635,15 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 			DigitalClock.Seconds = now.Second;
 			clockTimer.Start();
 			Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330184468));
-			Storyboard storyboard2 = storyboard.Clone();
-			storyboard2.Begin(DigitalClock);
+			Storyboard clone = storyboard.Clone();
+			clone.Begin(DigitalClock);
 		}
 		else
 		{
 			clockTimer.Stop();
-			Storyboard storyboard3 = (Storyboard)FindResource(ResourceStrings.atv(1330216215));
-			Storyboard storyboard4 = storyboard3.Clone();
-			storyboard4.Begin(DigitalClock);
+			Storyboard storyboard = (Storyboard)FindResource(ResourceStrings.atv(1330216215));
+			Storyboard clone = storyboard.Clone();
+			clone.Begin(DigitalClock);
 			BusyIndicator.Margin = new Thickness(0.0, 55.0, 30.0, 0.0);
 			ScheduleText.Margin = new Thickness(0.0, 120.0, 30.0, 0.0);
 		}
