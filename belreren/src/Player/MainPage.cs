@@ -492,12 +492,12 @@ namespace Player
                 if (this.controlsGrid.Opacity == 0.0)
                     return;
                 Storyboard storyboard = this.GetStoryboard(StringTable.Get(1906369536)).Clone();
-                storyboard.Completed += new EventHandler(this.OnHideControlsCompleted);
+                storyboard.Completed += this.OnHideControlsCompleted;
                 storyboard.Begin(this.topBarGrid);
                 storyboard.Begin(this.controlsGrid);
                 storyboard.Begin(this.sideToggleBorder);
                 ThicknessAnimation thicknessAnimation = new ThicknessAnimation(new Thickness(0.0, 0.0, -40.0, 0.0), new System.TimeSpan(0, 0, 0, 0, 300));
-                this.sideToggleBorder.BeginAnimation(MarginProperty, (AnimationTimeline)thicknessAnimation);
+                this.sideToggleBorder.BeginAnimation(MarginProperty, thicknessAnimation);
             }
             else
             {
@@ -512,7 +512,7 @@ namespace Player
                 this.sideToggleBorder.Visibility = Visibility.Visible;
                 toggleStoryboard.Begin(this.sideToggleBorder);
                 ThicknessAnimation thicknessAnimation = new ThicknessAnimation(new Thickness(0.0), new System.TimeSpan(0, 0, 0, 0, 300));
-                this.sideToggleBorder.BeginAnimation(MarginProperty, (AnimationTimeline)thicknessAnimation);
+                this.sideToggleBorder.BeginAnimation(MarginProperty, thicknessAnimation);
             }
         }
 
@@ -551,10 +551,10 @@ namespace Player
                 cancelDialog.CancelClick += (RoutedEventHandler)((s, args) => this.importCancellation.Cancel());
                 this.ShowDialogPage((Page)cancelDialog);
                 this.liveEntries.Clear();
-                Task.Run((Func<Task>)(async () =>
+                Task.Run(async () =>
                 {
                     await this.LoadPlaylistAsync(path, this.importCancellation.Token);
-                }), this.importCancellation.Token);
+                }, this.importCancellation.Token);
                 return;
             }
             if (extension == StringTable.Get(1906348756) || extension == StringTable.Get(1906348737) || extension == StringTable.Get(1906348794) || extension == StringTable.Get(1906348791))
@@ -567,7 +567,7 @@ namespace Player
                 }
                 return;
             }
-            if (!MediaSources.StreamMarkers.AnyEnumerable<string>((Func<string, bool>)(s => path.FastIndexOfStringInsensitive(s) != -1)))
+            if (!MediaSources.StreamMarkers.AnyEnumerable<string>(s => path.FastIndexOfStringInsensitive(s) != -1))
                 return;
             string fileName = path.SafeFileName();
             var logoSize = AppHost.AppSettings.Instance.LogoSize;
@@ -586,7 +586,7 @@ namespace Player
             if (trackList.TryGetValue(StringTable.Get(1906347967), out videoTracks) && videoTracks != null && videoTracks.Count > 1)
             {
                 string videoTrack = this.player.VideoTrack;
-                videoTracks.ForEachEnumerable<KeyValuePair<string, string>>((Action<KeyValuePair<string, string>>)(pair =>
+                videoTracks.ForEachEnumerable<KeyValuePair<string, string>>(pair =>
                 {
                     MenuItem menuItem = new MenuItem
                     {
@@ -594,16 +594,16 @@ namespace Player
                         IsChecked = videoTrack == pair.Key,
                         Tag = pair.Key
                     };
-                    menuItem.Click += new RoutedEventHandler(this.OnVideoTrackClick);
-                    this.videoTracksMenuItem.Items.Add((object)menuItem);
-                }), new CancellationToken());
+                    menuItem.Click += this.OnVideoTrackClick;
+                    this.videoTracksMenuItem.Items.Add(menuItem);
+                }, new CancellationToken());
                 this.videoTracksMenuItem.IsEnabled = true;
             }
             Dictionary<string, string> audioTracks;
             if (trackList.TryGetValue(StringTable.Get(1906347947), out audioTracks) && audioTracks != null && audioTracks.Count > 1)
             {
                 string audioTrack = this.player.AudioTrack;
-                audioTracks.ForEachEnumerable<KeyValuePair<string, string>>((Action<KeyValuePair<string, string>>)(pair =>
+                audioTracks.ForEachEnumerable<KeyValuePair<string, string>>(pair =>
                 {
                     MenuItem menuItem = new MenuItem
                     {
@@ -611,16 +611,16 @@ namespace Player
                         IsChecked = audioTrack == pair.Key,
                         Tag = pair.Key
                     };
-                    menuItem.Click += new RoutedEventHandler(this.OnAudioTrackClick);
-                    this.audioTracksMenuItem.Items.Add((object)menuItem);
-                }), new CancellationToken());
+                    menuItem.Click += this.OnAudioTrackClick;
+                    this.audioTracksMenuItem.Items.Add(menuItem);
+                }, new CancellationToken());
                 this.audioTracksMenuItem.IsEnabled = true;
             }
             Dictionary<string, string> subtitleTracks;
             if (!trackList.TryGetValue(StringTable.Get(1906347943), out subtitleTracks) || subtitleTracks == null || subtitleTracks.Count <= 1)
                 return;
             int subtitleTrack = this.player.SubtitleTrack;
-            subtitleTracks.ForEachEnumerable<KeyValuePair<string, string>>((Action<KeyValuePair<string, string>>)(pair =>
+            subtitleTracks.ForEachEnumerable<KeyValuePair<string, string>>(pair =>
             {
                 MenuItem menuItem = new MenuItem
                 {
@@ -628,9 +628,9 @@ namespace Player
                     IsChecked = subtitleTrack.ToString() == pair.Key,
                     Tag = pair.Key
                 };
-                menuItem.Click += new RoutedEventHandler(this.OnSubtitleTrackClick);
-                this.subtitleTracksMenuItem.Items.Add((object)menuItem);
-            }), new CancellationToken());
+                menuItem.Click += this.OnSubtitleTrackClick;
+                this.subtitleTracksMenuItem.Items.Add(menuItem);
+            }, new CancellationToken());
             this.subtitleTracksMenuItem.IsEnabled = true;
         }
 
@@ -647,7 +647,7 @@ namespace Player
                 while (index < videoCount)
                 {
                     if (this.videoTracksMenuItem.Items[index] is MenuItem item)
-                        item.Click -= new RoutedEventHandler(this.OnVideoTrackClick);
+                        item.Click -= this.OnVideoTrackClick;
                     ++index;
                 }
                 this.videoTracksMenuItem.Items.Clear();
@@ -660,7 +660,7 @@ namespace Player
                 while (index < audioCount)
                 {
                     if (this.audioTracksMenuItem.Items[index] is MenuItem item)
-                        item.Click -= new RoutedEventHandler(this.OnAudioTrackClick);
+                        item.Click -= this.OnAudioTrackClick;
                     ++index;
                 }
                 this.audioTracksMenuItem.Items.Clear();
@@ -673,7 +673,7 @@ namespace Player
             while (subtitleIndex < subtitleCount)
             {
                 if (this.subtitleTracksMenuItem.Items[subtitleIndex] is MenuItem item)
-                    item.Click -= new RoutedEventHandler(this.OnSubtitleTrackClick);
+                    item.Click -= this.OnSubtitleTrackClick;
                 ++subtitleIndex;
             }
             this.subtitleTracksMenuItem.Items.Clear();
@@ -754,7 +754,7 @@ namespace Player
                 this.EpgNotification = this.pendingEpgNotification;
             this.NotificationMessage = StringTable.Get(1906347851) + this.player.MediaTitle;
             this.reloadMenuItem.IsEnabled = true;
-            AppHost.Log.Write(string.Format(StringTable.Get(1906347896), (object)this.player.MediaTitle, (object)this.player.CurrentUrl));
+            AppHost.Log.Write(string.Format(StringTable.Get(1906347896), this.player.MediaTitle, this.player.CurrentUrl));
         }
 
         /// <summary>
@@ -834,7 +834,7 @@ namespace Player
         private void OpenSettings()
         {
             AppHost.Log.Write(StringTable.Get(1906347720));
-            this.OnSettingsClick((object)null, new RoutedEventArgs());
+            this.OnSettingsClick(null, new RoutedEventArgs());
         }
     }
 }
