@@ -52,7 +52,7 @@ namespace belreren.Pages.VideoPlayer
 			internal void ScheduleLoad()
 			{
 				// Send is the highest dispatcher priority.
-				global::belreren.Helpers.DispatcherHelper.InvokeOnUI(new global::System.Action(this.LoadCategories), global::System.Windows.Threading.DispatcherPriority.Send);
+				global::belreren.Helpers.DispatcherHelper.InvokeOnUI(this.LoadCategories, global::System.Windows.Threading.DispatcherPriority.Send);
 			}
 
 			internal void LoadCategories()
@@ -137,7 +137,7 @@ namespace belreren.Pages.VideoPlayer
             {
                 // The rebuild runs on the UI thread at Send priority because it clears and refills
                 // a collection bound to the view.
-                await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(new Func<Task>(this.LoadFavoriteListAsync), DispatcherPriority.Send, default(CancellationToken));
+                await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(this.LoadFavoriteListAsync, DispatcherPriority.Send, default(CancellationToken));
             }
 
             internal async Task LoadFavoriteListAsync()
@@ -165,7 +165,7 @@ namespace belreren.Pages.VideoPlayer
                 try
                 {
                     if (this.owner._favoriteCollectionEntry != null && this.owner._favoriteCollectionEntry.Count > 0)
-                        await AsyncEnumerableExtensions.ParallelForEachAsync<M3UEntry>(this.owner._favoriteCollectionEntry, new Func<M3UEntry, CancellationToken, Task>(this.LoadLogoAsync), this.owner._threadCount, default(CancellationToken)).ConfigureAwait(false);
+                        await AsyncEnumerableExtensions.ParallelForEachAsync<M3UEntry>(this.owner._favoriteCollectionEntry, this.LoadLogoAsync, this.owner._threadCount, default(CancellationToken)).ConfigureAwait(false);
                 }
                 catch
                 {
@@ -193,7 +193,7 @@ namespace belreren.Pages.VideoPlayer
 
             internal void QueueSeriesCategoriesUpdate()
             {
-                DispatcherHelper.InvokeOnUI(new Action(this.ApplySeriesCategories), DispatcherPriority.Send);
+                DispatcherHelper.InvokeOnUI(this.ApplySeriesCategories, DispatcherPriority.Send);
             }
 
             internal void ApplySeriesCategories()
