@@ -737,28 +737,28 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		{
 			// Lock-free add. The loop retries until no other thread changed the handler list
 			// between the read and the swap.
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandler;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler current = propertyChangedHandler;
+			PropertyChangedEventHandler previous;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandler, value2, propertyChangedEventHandler2);
+				previous = current;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(previous, value);
+				current = Interlocked.CompareExchange(ref propertyChangedHandler, updated, previous);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)current != previous);
 		}
 		remove
 		{
 			// Same retry loop as add, using Delegate.Remove.
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandler;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler current = propertyChangedHandler;
+			PropertyChangedEventHandler previous;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandler, value2, propertyChangedEventHandler2);
+				previous = current;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(previous, value);
+				current = Interlocked.CompareExchange(ref propertyChangedHandler, updated, previous);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)current != previous);
 		}
 	}
 
