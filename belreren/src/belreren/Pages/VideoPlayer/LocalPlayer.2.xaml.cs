@@ -466,7 +466,7 @@ namespace belreren.Pages.VideoPlayer
                 // Each file is taken by its extension: a playlist loads in the background, a
                 // subtitle is added to the playing media, media files are listed and the first
                 // one plays.
-                var dropContext = new FileDropContext2 { Player = this, PlayIndex = 1 };
+                var dropContext = new DroppedFilesContext { Player = this, PlayIndex = 1 };
                 files.ForEachEnumerable(dropContext.OnFileDropped);
             }
         }

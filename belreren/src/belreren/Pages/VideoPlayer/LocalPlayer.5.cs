@@ -14,7 +14,7 @@ public partial class LocalPlayer : Page, INotifyPropertyChanged, IComponentConne
 {
 	private sealed partial class PlaylistHolder
 	{
-		internal void ccv()
+		internal void ApplyVodResult()
 		{
 			// With no entries, or entries not held as a List, the on-demand mode falls back to 1
 			// and the list is left as it was.
@@ -22,88 +22,88 @@ public partial class LocalPlayer : Page, INotifyPropertyChanged, IComponentConne
 			{
 				if (Playlist.Entry is List<M3UEntry> list)
 				{
-					Context.cak._vodCollectionEntry.ReplaceRange(list, Context.cak._magCancelToken.Token);
-					if (Context.cak.VodTabItem.IsSelected)
+					Context.Owner._vodCollectionEntry.ReplaceRange(list, Context.Owner._magCancelToken.Token);
+					if (Context.Owner.VodTabItem.IsSelected)
 					{
-						Context.cak.AnimationTabItem(Context.cak.VodDataGrid);
+						Context.Owner.AnimationTabItem(Context.Owner.VodDataGrid);
 					}
 					// The copy is cached under the key only while the token is live, so a
 					// cancelled load never fills the cache.
-					if (Context.cak._magCancelToken != null && !Context.cak._magCancelToken.IsCancellationRequested)
+					if (Context.Owner._magCancelToken != null && !Context.Owner._magCancelToken.IsCancellationRequested)
 					{
-						if (!Context.cak._vodDict.ContainsKey(Context.cam))
+						if (!Context.Owner._vodDict.ContainsKey(Context.CacheKey))
 						{
-							Context.cak._vodDict.Add(Context.cam, new List<M3UEntry>(list));
+							Context.Owner._vodDict.Add(Context.CacheKey, new List<M3UEntry>(list));
 						}
 						else if (Entries == null || Entries.Count == 0)
 						{
-							Context.cak._vodDict[Context.cam] = new List<M3UEntry>(list);
+							Context.Owner._vodDict[Context.CacheKey] = new List<M3UEntry>(list);
 						}
 					}
-					Context.cak.VodSourceCollectionView.Refresh();
+					Context.Owner.VodSourceCollectionView.Refresh();
 					// Safe to index because the count was checked above to be greater than zero.
-					Context.cak.VodDataGrid.ScrollIntoView(list[0]);
+					Context.Owner.VodDataGrid.ScrollIntoView(list[0]);
 				}
 				else
 				{
-					Context.cak._modeVod = 1;
+					Context.Owner._modeVod = 1;
 				}
 			}
 			else
 			{
-				Context.cak._modeVod = 1;
+				Context.Owner._modeVod = 1;
 			}
 			// These steps run on every path, so the page closes and the playlist panel shows even
 			// when nothing was loaded.
-			Context.cal.IsArcsActive = false;
-			Context.cak.RemovePage();
-			if (Context.cak.RightPanel.Visibility != Visibility.Visible)
+			Context.WaitPage.IsArcsActive = false;
+			Context.Owner.RemovePage();
+			if (Context.Owner.RightPanel.Visibility != Visibility.Visible)
 			{
-				Context.cak.ClickTogglePlaylist();
+				Context.Owner.ClickTogglePlaylist();
 			}
 		}
 	}
 
-	private class nc
+	private class AudioDeviceClickContext
 	{
-		public string cdf;
+		public string DeviceName;
 
-		internal void cdg(object item)
+		internal void UpdateChecked(object item)
 		{
 			if (item is MenuItem menuItem)
 			{
 				// Checks only the item whose Uid matches and unchecks the rest, keeping one entry
 				// marked.
-				menuItem.IsChecked = menuItem.Uid.EqualsFast(cdf);
+				menuItem.IsChecked = menuItem.Uid.EqualsFast(DeviceName);
 			}
 		}
 	}
 
 	private sealed class ChosenFile
 	{
-		public string cdh;
+		public string FilePath;
 
-		public string cdi;
+		public string Extension;
 
-		public FileDropContext2 cdj;
+		public DroppedFilesContext Context;
 
-		internal bool cdk(string el)
+		internal bool MatchesExtension(string format)
 		{
-			return el.EqualsFast(cdi);
+			return format.EqualsFast(Extension);
 		}
 	}
 
-	private class ne
+	private class MenuHeaderFilter
 	{
-		public string cdl;
+		public string Header;
 
-		internal bool cdm(object el)
+		internal bool MatchesHeader(object item)
 		{
-			if (el is MenuItem menuItem)
+			if (item is MenuItem menuItem)
 			{
 				// Compares the header's text form, so headers that are not strings match by their
 				// ToString result.
-				return menuItem.Header.ToString().EqualsFast(cdl);
+				return menuItem.Header.ToString().EqualsFast(Header);
 			}
 			return false;
 		}

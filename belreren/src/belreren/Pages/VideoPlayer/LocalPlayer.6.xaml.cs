@@ -23,11 +23,11 @@ namespace belreren.Pages.VideoPlayer
         private async void SeriesItemSelected(string seriesTitle, string seriesName, string categoryName, int mode)
         {
             SeriesLoadContext context = new SeriesLoadContext();
-            context.blw = this;
-            context.blz = seriesTitle;
-            context.bma = mode;
-            context.bmb = categoryName;
-            context.bmc = seriesName;
+            context.Owner = this;
+            context.CategoryId = seriesTitle;
+            context.Mode = mode;
+            context.CategoryName = categoryName;
+            context.SeriesId = seriesName;
 
             // Any logo pass still running from an earlier load is cancelled first. The short delay
             // lets that pass see the cancellation before its source is disposed and a new one is
@@ -51,46 +51,46 @@ namespace belreren.Pages.VideoPlayer
 
             // An empty title only resets the series mode to 1. No wait screen, token source or
             // list change happens in that case.
-            if (context.blz.IsEmpty())
+            if (context.CategoryId.IsEmpty())
             {
                 this._modeSeries = 1;
                 return;
             }
 
-            if (!context.bmb.IsEmpty())
-                this.NotificationMessage = libmpv.Extensions.StringExtensions.FastConcat(new string[] { this._playerCategoryString, LocalizedText.alh(-147275033), context.bmb });
+            if (!context.CategoryName.IsEmpty())
+                this.NotificationMessage = libmpv.Extensions.StringExtensions.FastConcat(new string[] { this._playerCategoryString, LocalizedText.alh(-147275033), context.CategoryName });
 
             this._magCancelToken = new CancellationTokenSource();
             this._logoCancelToken = new CancellationTokenSource();
 
-            context.blx = new PleaseWait();
-            context.blx.CancelClick += new RoutedEventHandler(context.bmd);
-            this.AddPage(context.blx);
+            context.WaitPage = new PleaseWait();
+            context.WaitPage.CancelClick += new RoutedEventHandler(context.OnCancelClick);
+            this.AddPage(context.WaitPage);
 
             // The list is emptied before the background load starts, so the old entries never
             // appear under the new heading.
             this._seriesCollectionEntry.Clear();
 
             // Mode 0 is treated as mode 1.
-            if (context.bma == 0)
-                context.bma = 1;
+            if (context.Mode == 0)
+                context.Mode = 1;
 
             // In modes 1 and 2 the key into _seriesDict is the category name alone, and it also
             // becomes the current series name. In other modes the key is the current name followed
             // by the category name, so "Drama" and "S01" give "DramaS01".
-            if (context.bma == 1 || context.bma == 2)
+            if (context.Mode == 1 || context.Mode == 2)
             {
-                context.bly = context.bmb;
-                this.CurrentSeriesName = context.bmb;
+                context.CacheKey = context.CategoryName;
+                this.CurrentSeriesName = context.CategoryName;
             }
             else
             {
-                context.bly = this.CurrentSeriesName + context.bmb;
+                context.CacheKey = this.CurrentSeriesName + context.CategoryName;
             }
 
             // The token only stops the work from starting if it is already cancelled when Task.Run
             // is called.
-            await Task.Run(new Func<Task>(context.cfs), this._magCancelToken.Token);
+            await Task.Run(new Func<Task>(context.LoadAsync), this._magCancelToken.Token);
         }
         #endregion //METHODS: SeriesItemSelected
 
@@ -129,7 +129,7 @@ namespace belreren.Pages.VideoPlayer
 
             internal void ApplySeriesResult()
             {
-                LocalPlayer owner = this.context.blw;
+                LocalPlayer owner = this.context.Owner;
 
                 // A null, empty or non-List result resets the mode to 1 and leaves the cleared
                 // list empty.
@@ -146,10 +146,10 @@ namespace belreren.Pages.VideoPlayer
                         // is overwritten only when entries is null or empty.
                         if (owner._magCancelToken != null && !owner._magCancelToken.IsCancellationRequested)
                         {
-                            if (!owner._seriesDict.ContainsKey(this.context.bly))
-                                owner._seriesDict.Add(this.context.bly, new List<M3UEntry>(list));
+                            if (!owner._seriesDict.ContainsKey(this.context.CacheKey))
+                                owner._seriesDict.Add(this.context.CacheKey, new List<M3UEntry>(list));
                             else if (this.entries == null || this.entries.Count == 0)
-                                owner._seriesDict[this.context.bly] = new List<M3UEntry>(list);
+                                owner._seriesDict[this.context.CacheKey] = new List<M3UEntry>(list);
                         }
 
                         // Modes above 1 also keep their own copy keyed by mode, which replaces any
@@ -178,7 +178,7 @@ namespace belreren.Pages.VideoPlayer
 
                 // The wait screen is removed and the playlist panel is shown on every outcome,
                 // including an empty result.
-                this.context.blx.IsArcsActive = false;
+                this.context.WaitPage.IsArcsActive = false;
                 owner.RemovePage();
                 if (owner.RightPanel.Visibility != Visibility.Visible)
                     owner.ClickTogglePlaylist();
@@ -186,16 +186,16 @@ namespace belreren.Pages.VideoPlayer
 
             internal async Task ProcessSeriesLogosAsync()
             {
-                LocalPlayer owner = this.context.blw;
+                LocalPlayer owner = this.context.Owner;
                 // This pass uses the logo token, so the next LoadSeries call cancels it.
                 await AsyncEnumerableExtensions.ParallelForEachAsync<M3UEntry>(owner._seriesCollectionEntry, new Func<M3UEntry, CancellationToken, Task>(this.LoadSeriesLogo), owner._threadCount, owner._logoCancelToken.Token).ConfigureAwait(false);
             }
 
             internal async Task LoadSeriesLogo(M3UEntry entry, CancellationToken token)
             {
-                SeriesItemContext itemContext = new SeriesItemContext() { bsn = this, bsm = entry };
+                SeriesItemContext itemContext = new SeriesItemContext() { Handler = this, Entry = entry };
                 // The per-entry work is posted to the UI thread.
-                await DispatcherHelper.InvokeAsyncOnUI(new Action(itemContext.bso));
+                await DispatcherHelper.InvokeAsyncOnUI(new Action(itemContext.LoadLogo));
             }
         }
         #endregion //CLASSES: SeriesResultHandler
@@ -273,8 +273,8 @@ namespace belreren.Pages.VideoPlayer
 
             internal void UpdateLiveVodTabs()
             {
-                this.owner.bmu.cdj.Player.BackLiveCategory.Visibility = this.visible ? Visibility.Visible : Visibility.Collapsed;
-                this.owner.bmu.cdj.Player.VodTabItem.IsEnabled = false;
+                this.owner.DroppedFile.Context.Player.BackLiveCategory.Visibility = this.visible ? Visibility.Visible : Visibility.Collapsed;
+                this.owner.DroppedFile.Context.Player.VodTabItem.IsEnabled = false;
             }
         }
         #endregion //CLASSES: LiveVodVisibilityToggler

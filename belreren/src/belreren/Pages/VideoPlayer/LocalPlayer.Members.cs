@@ -264,7 +264,7 @@ namespace belreren.Pages.VideoPlayer
         /// </summary>
         private async void VodItemSelected(string categoryId, string categoryName, int mode)
         {
-            var context = new VodLoadContext { cak = this, can = categoryId, cao = categoryName };
+            var context = new VodLoadContext { Owner = this, CategoryId = categoryId, CategoryName = categoryName };
             if (_logoCancelToken != null && !_logoCancelToken.IsCancellationRequested)
             {
                 _logoCancelToken.Cancel(false);
@@ -292,20 +292,20 @@ namespace belreren.Pages.VideoPlayer
             }
             _magCancelToken = new CancellationTokenSource();
             _logoCancelToken = new CancellationTokenSource();
-            context.cal = new PleaseWait();
-            context.cal.CancelClick += context.OnCancelClick;
-            AddPage(context.cal);
+            context.WaitPage = new PleaseWait();
+            context.WaitPage.CancelClick += context.OnCancelClick;
+            AddPage(context.WaitPage);
             _vodCollectionEntry.Clear();
             // The first level is cached under the category name; deeper ones under the name of
             // the level above followed by their own.
             if (mode <= 1)
             {
                 CurrentVodName = categoryName;
-                context.cam = categoryName;
+                context.CacheKey = categoryName;
             }
             else
             {
-                context.cam = CurrentVodName + categoryName;
+                context.CacheKey = CurrentVodName + categoryName;
             }
             await Task.Run(context.LoadAsync, _magCancelToken.Token);
         }
@@ -315,18 +315,18 @@ namespace belreren.Pages.VideoPlayer
         /// </summary>
         private sealed partial class VodLoadContext
         {
-            public LocalPlayer cak;
+            public LocalPlayer Owner;
 
-            public PleaseWait cal;
+            public PleaseWait WaitPage;
 
             /// <summary>
             /// The key in _vodDict.
             /// </summary>
-            public string cam;
+            public string CacheKey;
 
-            public string can;
+            public string CategoryId;
 
-            public string cao;
+            public string CategoryName;
 
             internal Task LoadAsync()
             {
@@ -337,9 +337,9 @@ namespace belreren.Pages.VideoPlayer
 
             internal void OnCancelClick(object sender, RoutedEventArgs e)
             {
-                cak._magCancelToken?.Cancel(false);
-                cal.IsArcsActive = false;
-                cak.RemovePage();
+                Owner._magCancelToken?.Cancel(false);
+                WaitPage.IsArcsActive = false;
+                Owner.RemovePage();
             }
 
             internal partial struct VodLoadStateMachine
@@ -363,55 +363,55 @@ namespace belreren.Pages.VideoPlayer
         /// </summary>
         private sealed class PageContext
         {
-            public LocalPlayer bsa;
+            public LocalPlayer Owner;
 
-            public PleaseWait bsb;
+            public PleaseWait WaitPage;
 
             /// <summary>
             /// The category id.
             /// </summary>
-            public string bsc;
+            public string CategoryId;
 
             /// <summary>
             /// The back button's visibility once the channels show (collapsed for a dropped
             /// playlist).
             /// </summary>
-            public Visibility bsd;
+            public Visibility BackVisibility;
 
             /// <summary>
             /// Whether favourites exist to mark in the list.
             /// </summary>
-            public bool bse;
+            public bool HasFavorites;
 
-            internal void bsf(object sender, RoutedEventArgs e)
+            internal void OnCancelClick(object sender, RoutedEventArgs e)
             {
-                bsa._magCancelToken?.Cancel(false);
-                bsb.IsArcsActive = false;
-                bsa.RemovePage();
+                Owner._magCancelToken?.Cancel(false);
+                WaitPage.IsArcsActive = false;
+                Owner.RemovePage();
             }
 
             /// <summary>
             /// The category's channels: from the groups loaded with the account, else from its
             /// portal.
             /// </summary>
-            internal async Task cfv()
+            internal async Task LoadAsync()
             {
-                var token = bsa._magCancelToken.Token;
-                if (!bsa._liveDict.TryGetValue(bsc, out var entries) || entries == null || entries.Count == 0)
+                var token = Owner._magCancelToken.Token;
+                if (!Owner._liveDict.TryGetValue(CategoryId, out var entries) || entries == null || entries.Count == 0)
                 {
                     PlaylistData playlist = null;
-                    if (bsa.AccountType == PortalType.UserPass)
+                    if (Owner.AccountType == PortalType.UserPass)
                     {
-                        playlist = await PortalClient.GetInstance().LoadPlaylistByUrlAsync(bsc, token);
+                        playlist = await PortalClient.GetInstance().LoadPlaylistByUrlAsync(CategoryId, token);
                     }
-                    else if (bsa.AccountType == PortalType.Mac)
+                    else if (Owner.AccountType == PortalType.Mac)
                     {
-                        playlist = await MagClient.GetInstance().LoadPlaylistAsync(bsc, token);
+                        playlist = await MagClient.GetInstance().LoadPlaylistAsync(CategoryId, token);
                     }
                     entries = playlist?.Entry as List<M3UEntry>;
                     if (entries != null && entries.Count > 0 && !token.IsCancellationRequested)
                     {
-                        bsa._liveDict[bsc] = entries;
+                        Owner._liveDict[CategoryId] = entries;
                     }
                 }
                 entries?.ForEachEnumerable(SetEntryIndex, 1);
@@ -419,29 +419,29 @@ namespace belreren.Pages.VideoPlayer
                 {
                     if (entries != null && entries.Count > 0 && !token.IsCancellationRequested)
                     {
-                        if (bse)
+                        if (HasFavorites)
                         {
                             foreach (var entry in entries)
                             {
-                                entry.IsFavorite = bsa._favoriteCollectionEntry.AnyEnumerable(favorite => favorite.Id == entry.Id && favorite.Title == entry.Title);
+                                entry.IsFavorite = Owner._favoriteCollectionEntry.AnyEnumerable(favorite => favorite.Id == entry.Id && favorite.Title == entry.Title);
                             }
                         }
-                        bsa._liveCollectionEntry.ReplaceRange(entries, token);
-                        bsa.AnimationTabItem(bsa.LiveDataGrid);
-                        bsa.BackLiveCategory.Visibility = bsd;
-                        bsa.LiveSourceCollectionView.Refresh();
-                        bsa.LiveDataGrid.ScrollIntoView(entries[0]);
+                        Owner._liveCollectionEntry.ReplaceRange(entries, token);
+                        Owner.AnimationTabItem(Owner.LiveDataGrid);
+                        Owner.BackLiveCategory.Visibility = BackVisibility;
+                        Owner.LiveSourceCollectionView.Refresh();
+                        Owner.LiveDataGrid.ScrollIntoView(entries[0]);
                     }
-                    bsb.IsArcsActive = false;
-                    bsa.RemovePage();
-                    if (bsa.RightPanel.Visibility != Visibility.Visible)
+                    WaitPage.IsArcsActive = false;
+                    Owner.RemovePage();
+                    if (Owner.RightPanel.Visibility != Visibility.Visible)
                     {
-                        bsa.ClickTogglePlaylist();
+                        Owner.ClickTogglePlaylist();
                     }
                 });
-                if (bsa.IsLogoEnabled && bsa._logoCancelToken != null && !bsa._logoCancelToken.IsCancellationRequested)
+                if (Owner.IsLogoEnabled && Owner._logoCancelToken != null && !Owner._logoCancelToken.IsCancellationRequested)
                 {
-                    await bsa.UpdateLogo(UrlTypeEnum.Live, bsa._logoCancelToken.Token);
+                    await Owner.UpdateLogo(UrlTypeEnum.Live, Owner._logoCancelToken.Token);
                 }
             }
         }
@@ -451,61 +451,61 @@ namespace belreren.Pages.VideoPlayer
         /// </summary>
         private sealed class SeriesLoadContext
         {
-            public LocalPlayer blw;
+            public LocalPlayer Owner;
 
-            public PleaseWait blx;
+            public PleaseWait WaitPage;
 
             /// <summary>
             /// The key in _seriesDict.
             /// </summary>
-            public string bly;
+            public string CacheKey;
 
             /// <summary>
             /// The id of the category or series to open.
             /// </summary>
-            public string blz;
+            public string CategoryId;
 
-            public int bma;
+            public int Mode;
 
-            public string bmb;
+            public string CategoryName;
 
             /// <summary>
             /// The series id, or on a MAG portal the stream type.
             /// </summary>
-            public string bmc;
+            public string SeriesId;
 
-            internal void bmd(object sender, RoutedEventArgs e)
+            internal void OnCancelClick(object sender, RoutedEventArgs e)
             {
-                blw._magCancelToken?.Cancel(false);
-                blx.IsArcsActive = false;
-                blw.RemovePage();
+                Owner._magCancelToken?.Cancel(false);
+                WaitPage.IsArcsActive = false;
+                Owner.RemovePage();
             }
 
             /// <summary>
-            /// Level bma of the series: 1 the series of a category, then a series' episodes
+            /// Level Mode of the series: 1 the series of a category, then a series' episodes
             /// (Xtream: level 2). A MAG portal lists its series' seasons at level 2 and the chosen
             /// season's episodes at 3: its client gives a series with its episode numbers
             /// (Series), so the series is its one season.
             /// </summary>
-            internal async Task cfs()
+            internal async Task LoadAsync()
             {
                 var handler = new SeriesResultHandler { context = this };
-                var token = blw._magCancelToken.Token;
-                if (blw._seriesDict.TryGetValue(bly, out handler.entries) && handler.entries != null && handler.entries.Count > 0)
+                var token = Owner._magCancelToken.Token;
+                if (Owner._seriesDict.TryGetValue(CacheKey, out handler.entries) && handler.entries != null && handler.entries.Count > 0)
                 {
-                    handler.playlist = new PlaylistData(null, handler.entries, null, null, null, blw.AccountType, null, null);
+                    handler.playlist = new PlaylistData(null, handler.entries, null, null, null, Owner.AccountType, null, null);
                 }
-                else if (blw.AccountType == PortalType.UserPass)
+                else if (Owner.AccountType == PortalType.UserPass)
                 {
-                    handler.playlist = await PortalClient.GetInstance().LoadPlaylistByCategoryAsync(blz, bma, token);
+                    handler.playlist = await PortalClient.GetInstance().LoadPlaylistByCategoryAsync(CategoryId, Mode, token);
                 }
-                else if (blw.AccountType == PortalType.Mac)
+                else if (Owner.AccountType == PortalType.Mac)
                 {
-                    handler.playlist = bma <= 1 ? await MagClient.GetInstance().LoadPlaylistByIdAsync(blz, token) : new PlaylistData(null, SeasonEntries(), null, null, null, PortalType.Mac, null, null);
+                    handler.playlist = Mode <= 1 ? await MagClient.GetInstance().LoadPlaylistByIdAsync(CategoryId, token) : new PlaylistData(null, SeasonEntries(), null, null, null, PortalType.Mac, null, null);
                 }
                 handler.hasEntries = handler.playlist?.Entry != null && handler.playlist.Entry.Count > 0;
                 await DispatcherHelper.InvokeAsyncOnUI(handler.ApplySeriesResult);
-                if (handler.hasEntries && blw.IsLogoEnabled && blw._logoCancelToken != null && !blw._logoCancelToken.IsCancellationRequested)
+                if (handler.hasEntries && Owner.IsLogoEnabled && Owner._logoCancelToken != null && !Owner._logoCancelToken.IsCancellationRequested)
                 {
                     await handler.ProcessSeriesLogosAsync();
                 }
@@ -518,12 +518,12 @@ namespace belreren.Pages.VideoPlayer
             private List<M3UEntry> SeasonEntries()
             {
                 var entries = new List<M3UEntry>();
-                var parent = blw._seriesCategoryDict.TryGetValue(bma, out var level) && level != null ? level.Find(entry => entry.Id == blz) : null;
+                var parent = Owner._seriesCategoryDict.TryGetValue(Mode, out var level) && level != null ? level.Find(entry => entry.Id == CategoryId) : null;
                 if (parent == null)
                 {
                     return entries;
                 }
-                if (bma == 2)
+                if (Mode == 2)
                 {
                     entries.Add(parent.Clone());
                     return entries;
@@ -546,40 +546,40 @@ namespace belreren.Pages.VideoPlayer
         /// </summary>
         private sealed class SeriesItemContext
         {
-            public M3UEntry bsm;
+            public M3UEntry Entry;
 
-            public SeriesResultHandler bsn;
+            public SeriesResultHandler Handler;
 
-            internal async void bso()
+            internal async void LoadLogo()
             {
-                var owner = bsn.context.blw;
-                if (bsm.Logo == null && bsm.LogoUrl.IsNotEmpty())
+                var owner = Handler.context.Owner;
+                if (Entry.Logo == null && Entry.LogoUrl.IsNotEmpty())
                 {
-                    bsm.Logo = await bsm.LogoUrl.DownloadRemoteImageAsync(owner._stbUserAgent, owner._logoCancelToken?.Token ?? CancellationToken.None) ?? owner._notAvailableBitmapLogo;
+                    Entry.Logo = await Entry.LogoUrl.DownloadRemoteImageAsync(owner._stbUserAgent, owner._logoCancelToken?.Token ?? CancellationToken.None) ?? owner._notAvailableBitmapLogo;
                 }
             }
         }
 
         /// <summary>
-        /// A playlist file dropped on the page, loaded in the background (FileDropContext2).
+        /// A playlist file dropped on the page, loaded in the background (DroppedFilesContext).
         /// </summary>
         private sealed class DropContext
         {
-            public PleaseWait bmt;
+            public PleaseWait WaitPage;
 
-            public ChosenFile bmu;
+            public ChosenFile DroppedFile;
 
-            internal void bmv(object sender, RoutedEventArgs e)
+            internal void OnCancelClick(object sender, RoutedEventArgs e)
             {
-                bmu.cdj.Player._magCancelToken?.Cancel(false);
-                bmt.IsArcsActive = false;
-                bmu.cdj.Player.RemovePage();
+                DroppedFile.Context.Player._magCancelToken?.Cancel(false);
+                WaitPage.IsArcsActive = false;
+                DroppedFile.Context.Player.RemovePage();
             }
 
-            internal async Task cft()
+            internal async Task LoadAsync()
             {
-                var player = bmu.cdj.Player;
-                var playlist = await M3UFile.Instance.LoadFromFileAsync(bmu.cdh, player._magCancelToken.Token);
+                var player = DroppedFile.Context.Player;
+                var playlist = await M3UFile.Instance.LoadFromFileAsync(DroppedFile.FilePath, player._magCancelToken.Token);
                 if (playlist != null)
                 {
                     AddGroupsEntry(playlist);
@@ -594,7 +594,7 @@ namespace belreren.Pages.VideoPlayer
                         player.InitializePlaylist(groups ? entries : playlist.FirstValue(), groups);
                     }
                     new LiveVodVisibilityToggler { visible = groups, owner = this }.UpdateLiveVodTabs();
-                    bmt.IsArcsActive = false;
+                    WaitPage.IsArcsActive = false;
                     player.RemovePage();
                 });
             }

@@ -81,10 +81,10 @@ namespace belreren.Pages.VideoPlayer
 						return this.StopLoading(context);
 					case 4:
 						this.ResumeDelay().GetResult();
-						if (context.cak._magCancelToken != null && context.cak._magCancelToken.IsCancellationRequested)
+						if (context.Owner._magCancelToken != null && context.Owner._magCancelToken.IsCancellationRequested)
 						{
-							context.cak._magCancelToken.Dispose();
-							context.cak._magCancelToken = null;
+							context.Owner._magCancelToken.Dispose();
+							context.Owner._magCancelToken = null;
 						}
 						return this.RefreshLogos(context);
 					case 5:
@@ -92,10 +92,10 @@ namespace belreren.Pages.VideoPlayer
 						return false;
 					case 6:
 						this.ResumeDelay().GetResult();
-						if (context.cak._logoCancelToken != null && context.cak._logoCancelToken.IsCancellationRequested)
+						if (context.Owner._logoCancelToken != null && context.Owner._logoCancelToken.IsCancellationRequested)
 						{
-							context.cak._logoCancelToken.Dispose();
-							context.cak._logoCancelToken = null;
+							context.Owner._logoCancelToken.Dispose();
+							context.Owner._logoCancelToken = null;
 						}
 						return false;
 					default:
@@ -109,9 +109,9 @@ namespace belreren.Pages.VideoPlayer
 					this.Result.Context = context;
 					// Only a non-empty cached list is reused. A missing, null or empty entry for
 					// this key leads to a fresh fetch.
-					if (context.cak._vodDict.TryGetValue(context.cam, out this.Result.Entries) && this.Result.Entries != null && this.Result.Entries.Count > 0)
+					if (context.Owner._vodDict.TryGetValue(context.CacheKey, out this.Result.Entries) && this.Result.Entries != null && this.Result.Entries.Count > 0)
 					{
-						this.Result.Playlist = new PlaylistData(null, this.Result.Entries, null, null, null, context.cak.AccountType, null, null);
+						this.Result.Playlist = new PlaylistData(null, this.Result.Entries, null, null, null, context.Owner.AccountType, null, null);
 						TaskAwaiter taskAwaiter = Task.Delay(50).GetAwaiter();
 						if (this.Suspend(ref taskAwaiter, 0))
 						{
@@ -122,16 +122,16 @@ namespace belreren.Pages.VideoPlayer
 					}
 					TaskAwaiter<PlaylistData> playlistAwaiter;
 					int state;
-					if (context.cak.AccountType == PortalType.UserPass)
+					if (context.Owner.AccountType == PortalType.UserPass)
 					{
 						// _magCancelToken must be non-null here, because its Token is read without
 						// a check.
-						playlistAwaiter = PortalClient.GetInstance().LoadPlaylistFromUrlAsync(context.can, context.cak._magCancelToken.Token).GetAwaiter();
+						playlistAwaiter = PortalClient.GetInstance().LoadPlaylistFromUrlAsync(context.CategoryId, context.Owner._magCancelToken.Token).GetAwaiter();
 						state = 1;
 					}
 					else
 					{
-						playlistAwaiter = MagClient.GetInstance().LoadPlaylistPageAsync(context.can, 0, context.cak._magCancelToken.Token).GetAwaiter();
+						playlistAwaiter = MagClient.GetInstance().LoadPlaylistPageAsync(context.CategoryId, 0, context.Owner._magCancelToken.Token).GetAwaiter();
 						state = 2;
 					}
 					if (!playlistAwaiter.IsCompleted)
@@ -149,7 +149,7 @@ namespace belreren.Pages.VideoPlayer
 				{
 					// The update runs through the dispatcher because WPF-bound collections must be
 					// changed on the UI thread.
-					TaskAwaiter taskAwaiter = DispatcherHelper.InvokeAsyncOnUI(new Action(this.Result.ccv)).GetAwaiter();
+					TaskAwaiter taskAwaiter = DispatcherHelper.InvokeAsyncOnUI(new Action(this.Result.ApplyVodResult)).GetAwaiter();
 					if (this.Suspend(ref taskAwaiter, 3))
 					{
 						return true;
@@ -164,19 +164,19 @@ namespace belreren.Pages.VideoPlayer
 					// running work can observe the cancellation. Reading Token from a disposed
 					// source throws ObjectDisposedException, so a live source that a newer load
 					// put in the field during the delay stays.
-					if (context.cak._magCancelToken != null && !context.cak._magCancelToken.IsCancellationRequested)
+					if (context.Owner._magCancelToken != null && !context.Owner._magCancelToken.IsCancellationRequested)
 					{
-						context.cak._magCancelToken.Cancel(false);
+						context.Owner._magCancelToken.Cancel(false);
 						TaskAwaiter taskAwaiter = Task.Delay(100).GetAwaiter();
 						if (this.Suspend(ref taskAwaiter, 4))
 						{
 							return true;
 						}
 						taskAwaiter.GetResult();
-						if (context.cak._magCancelToken != null && context.cak._magCancelToken.IsCancellationRequested)
+						if (context.Owner._magCancelToken != null && context.Owner._magCancelToken.IsCancellationRequested)
 						{
-							context.cak._magCancelToken.Dispose();
-							context.cak._magCancelToken = null;
+							context.Owner._magCancelToken.Dispose();
+							context.Owner._magCancelToken = null;
 						}
 					}
 					return this.RefreshLogos(context);
@@ -184,9 +184,9 @@ namespace belreren.Pages.VideoPlayer
 
 				private bool RefreshLogos(LocalPlayer.VodLoadContext context)
 				{
-					if (context.cak.IsLogoEnabled && context.cak._logoCancelToken != null && !context.cak._logoCancelToken.IsCancellationRequested)
+					if (context.Owner.IsLogoEnabled && context.Owner._logoCancelToken != null && !context.Owner._logoCancelToken.IsCancellationRequested)
 					{
-						TaskAwaiter taskAwaiter = context.cak.UpdateLogo(UrlTypeEnum.Vod, context.cak._logoCancelToken.Token).GetAwaiter();
+						TaskAwaiter taskAwaiter = context.Owner.UpdateLogo(UrlTypeEnum.Vod, context.Owner._logoCancelToken.Token).GetAwaiter();
 						if (this.Suspend(ref taskAwaiter, 5))
 						{
 							return true;
@@ -197,13 +197,13 @@ namespace belreren.Pages.VideoPlayer
 						return false;
 					}
 					// Another path may already have disposed and cleared the logo token.
-					if (context.cak._logoCancelToken == null)
+					if (context.Owner._logoCancelToken == null)
 					{
 						return false;
 					}
-					if (!context.cak._logoCancelToken.IsCancellationRequested)
+					if (!context.Owner._logoCancelToken.IsCancellationRequested)
 					{
-						context.cak._logoCancelToken.Cancel(false);
+						context.Owner._logoCancelToken.Cancel(false);
 						TaskAwaiter taskAwaiter = Task.Delay(100).GetAwaiter();
 						if (this.Suspend(ref taskAwaiter, 6))
 						{
@@ -211,10 +211,10 @@ namespace belreren.Pages.VideoPlayer
 						}
 						taskAwaiter.GetResult();
 					}
-					if (context.cak._logoCancelToken != null && context.cak._logoCancelToken.IsCancellationRequested)
+					if (context.Owner._logoCancelToken != null && context.Owner._logoCancelToken.IsCancellationRequested)
 					{
-						context.cak._logoCancelToken.Dispose();
-						context.cak._logoCancelToken = null;
+						context.Owner._logoCancelToken.Dispose();
+						context.Owner._logoCancelToken = null;
 					}
 					return false;
 				}
@@ -301,28 +301,28 @@ namespace belreren.Pages.VideoPlayer
 			public string Label;
 		}
 
-		private sealed class FileDropContext2
+		private sealed class DroppedFilesContext
 		{
 			internal void OnFileDropped(string c)
 			{
 				LocalPlayer.ChosenFile droppedFile = new LocalPlayer.ChosenFile();
-				droppedFile.cdj = this;
-				droppedFile.cdh = c;
-				droppedFile.cdi = droppedFile.cdh.SafeExtension().FastToUpper();
+				droppedFile.Context = this;
+				droppedFile.FilePath = c;
+				droppedFile.Extension = droppedFile.FilePath.SafeExtension().FastToUpper();
 				LocalPlayer.DropContext dropContext = new LocalPlayer.DropContext();
-				dropContext.bmu = droppedFile;
+				dropContext.DroppedFile = droppedFile;
 				// The first two extensions take the loading path at the bottom. The next four are
 				// treated as subtitles, and anything in DropFormats as a media file. Other files
 				// are ignored.
-				if (!(droppedFile.cdi == LocalizedText.alh(-147259449)) && !(droppedFile.cdi == LocalizedText.alh(-147259440)))
+				if (!(droppedFile.Extension == LocalizedText.alh(-147259449)) && !(droppedFile.Extension == LocalizedText.alh(-147259440)))
 				{
-					if (droppedFile.cdi == LocalizedText.alh(-147267247) || droppedFile.cdi == LocalizedText.alh(-147267238) || droppedFile.cdi == LocalizedText.alh(-147267225) || droppedFile.cdi == LocalizedText.alh(-147267216))
+					if (droppedFile.Extension == LocalizedText.alh(-147267247) || droppedFile.Extension == LocalizedText.alh(-147267238) || droppedFile.Extension == LocalizedText.alh(-147267225) || droppedFile.Extension == LocalizedText.alh(-147267216))
 					{
 						if (this.Player._player.IsMediaLoaded)
 						{
 							this.Player._player.RemoveSubtitle();
-							this.Player._player.AddSubtitle(droppedFile.cdh);
-							this.Player.NotificationMessage = this.Player._playerContextMenuSubtitle + LocalizedText.alh(-147260569) + droppedFile.cdh.SafeFileName();
+							this.Player._player.AddSubtitle(droppedFile.FilePath);
+							this.Player.NotificationMessage = this.Player._playerContextMenuSubtitle + LocalizedText.alh(-147260569) + droppedFile.FilePath.SafeFileName();
 							this.Player.LoadAllTracks();
 						}
 						// The drop counts as handled even with no media loaded, in which case the
@@ -330,9 +330,9 @@ namespace belreren.Pages.VideoPlayer
 						this.Handled = true;
 						return;
 					}
-					if (Constants.DropFormats.AnyEnumerable(new Func<string, bool>(droppedFile.cdk)))
+					if (Constants.DropFormats.AnyEnumerable(new Func<string, bool>(droppedFile.MatchesExtension)))
 					{
-						string text = droppedFile.cdh.SafeFileName();
+						string text = droppedFile.FilePath.SafeFileName();
 						// The list is cleared only once per drop context, so several files dropped
 						// together collect into one list.
 						if (!this.CollectionCleared)
@@ -346,7 +346,7 @@ namespace belreren.Pages.VideoPlayer
 						{
 							Index = num,
 							Title = text,
-							Url = droppedFile.cdh,
+							Url = droppedFile.FilePath,
 							LogoUrl = null,
 							LogoSize = ConfigMng.Instance.LogoSize,
 							Logo = this.Player._notAvailableBitmapLogo,
@@ -371,15 +371,15 @@ namespace belreren.Pages.VideoPlayer
 				}
 				this.Player._liveCollectionEntry.Clear();
 				this.Player._magCancelToken = new CancellationTokenSource();
-				(dropContext.bmt = new PleaseWait()).CancelClick += new RoutedEventHandler(dropContext.bmv);
-				this.Player.AddPage(dropContext.bmt);
+				(dropContext.WaitPage = new PleaseWait()).CancelClick += new RoutedEventHandler(dropContext.OnCancelClick);
+				this.Player.AddPage(dropContext.WaitPage);
 				this.Player._isDroped = true;
 				this.Player.VodTabItem.Visibility = Visibility.Collapsed;
 				this.Player.SeriesTabItem.Visibility = Visibility.Collapsed;
 				this.Player.FavoriteTabItem.Visibility = Visibility.Collapsed;
 				// The token only stops the task from starting if it is already cancelled when
 				// Task.Run schedules it.
-				Task.Run(new Func<Task>(dropContext.cft), this.Player._magCancelToken.Token);
+				Task.Run(new Func<Task>(dropContext.LoadAsync), this.Player._magCancelToken.Token);
 			}
 
 			internal bool IsHandled()
@@ -471,8 +471,8 @@ namespace belreren.Pages.VideoPlayer
 			private bool Start(LocalPlayer localPlayer)
 			{
 				this.Context = new LocalPlayer.PageContext();
-				this.Context.bsa = this.Owner;
-				this.Context.bsc = this.Genre;
+				this.Context.Owner = this.Owner;
+				this.Context.CategoryId = this.Genre;
 				if (localPlayer._logoCancelToken != null && !localPlayer._logoCancelToken.IsCancellationRequested)
 				{
 					localPlayer._logoCancelToken.Cancel(false);
@@ -495,9 +495,9 @@ namespace belreren.Pages.VideoPlayer
 			{
 				// An empty genre is replaced by the default label, which always requires the PIN
 				// when one is set.
-				if (this.Context.bsc.IsEmpty())
+				if (this.Context.CategoryId.IsEmpty())
 				{
-					this.Context.bsc = LocalizedText.alh(-147267255);
+					this.Context.CategoryId = LocalizedText.alh(-147267255);
 				}
 				if (localPlayer.FilterText.IsNotEmpty())
 				{
@@ -507,7 +507,7 @@ namespace belreren.Pages.VideoPlayer
 				// The PIN is asked only when one is set and either the category is the default
 				// label or GenreName contains any of the listed words, ignoring case. An empty PIN
 				// always opens the category directly.
-				if (!parentalControlPin.IsNotEmpty() || (!(this.Context.bsc == LocalizedText.alh(-147267255)) && this.GenreName.IndexOfAnyArrayInsensitive(new string[] { LocalizedText.alh(-147266932), LocalizedText.alh(-147266922), LocalizedText.alh(-147266907), LocalizedText.alh(-147266897), LocalizedText.alh(-147266885), LocalizedText.alh(-147291781) }) == -1))
+				if (!parentalControlPin.IsNotEmpty() || (!(this.Context.CategoryId == LocalizedText.alh(-147267255)) && this.GenreName.IndexOfAnyArrayInsensitive(new string[] { LocalizedText.alh(-147266932), LocalizedText.alh(-147266922), LocalizedText.alh(-147266907), LocalizedText.alh(-147266897), LocalizedText.alh(-147266885), LocalizedText.alh(-147291781) }) == -1))
 				{
 					return this.OpenCategory(localPlayer);
 				}
@@ -569,15 +569,15 @@ namespace belreren.Pages.VideoPlayer
 				// carry over.
 				localPlayer._magCancelToken = new CancellationTokenSource();
 				localPlayer._logoCancelToken = new CancellationTokenSource();
-				(this.Context.bsb = new PleaseWait()).CancelClick += new RoutedEventHandler(this.Context.bsf);
-				localPlayer.AddPage(this.Context.bsb);
+				(this.Context.WaitPage = new PleaseWait()).CancelClick += new RoutedEventHandler(this.Context.OnCancelClick);
+				localPlayer.AddPage(this.Context.WaitPage);
 				localPlayer._liveCollectionEntry.Clear();
 				localPlayer.LiveSourceCollectionView.Refresh();
 				// These values are read on the UI thread before Task.Run, so the background work
 				// uses a snapshot.
-				this.Context.bse = (localPlayer._favoriteCollectionEntry.Count > 0);
-				this.Context.bsd = (localPlayer._isDroped ? Visibility.Collapsed : Visibility.Visible);
-				TaskAwaiter taskAwaiter = Task.Run(new Func<Task>(this.Context.cfv), localPlayer._magCancelToken.Token).GetAwaiter();
+				this.Context.HasFavorites = (localPlayer._favoriteCollectionEntry.Count > 0);
+				this.Context.BackVisibility = (localPlayer._isDroped ? Visibility.Collapsed : Visibility.Visible);
+				TaskAwaiter taskAwaiter = Task.Run(new Func<Task>(this.Context.LoadAsync), localPlayer._magCancelToken.Token).GetAwaiter();
 				if (this.Suspend(ref taskAwaiter, 3))
 				{
 					return true;
