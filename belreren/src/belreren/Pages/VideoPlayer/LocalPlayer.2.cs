@@ -12,8 +12,8 @@ namespace belreren.Pages.VideoPlayer
         /// Runs as an async void event handler, so the awaits below let other UI events run in
         /// between and exceptions are not returned to a caller.
         /// </summary>
-        private async void LiveDataGrid_OnSelectionChanged(object sender,
-                                                           SelectionChangedEventArgs e)
+        private async void HandlePlaybackFinished(object sender,
+                                                  SelectionChangedEventArgs e)
         {
             // The reset is skipped while a URL is being opened, so a load in progress is not
             // cleared.

@@ -598,7 +598,7 @@ namespace belreren.Pages.VideoPlayer
                     PositionPlayer = 0;
                     IsBuffering = false;
 
-                    if (isEnd) LiveDataGrid_OnSelectionChanged(sender, null);
+                    if (isEnd) HandlePlaybackFinished(sender, null);
 
                 });
             })

@@ -32,7 +32,7 @@ namespace belreren.Pages.VideoPlayer
 			// After the removal every remaining entry is renumbered through SetEntryIndex,
 			// starting from 1, so the indices stay contiguous with no gap where the removed group
 			// was.
-			AsyncEnumerableExtensions.ForEachEnumerable<M3UEntry>(this._liveCollectionEntry, new Action<M3UEntry, int>(LocalPlayer.SetEntryIndex), 1, default(CancellationToken));
+			AsyncEnumerableExtensions.ForEachEnumerable<M3UEntry>(this._liveCollectionEntry, LocalPlayer.SetEntryIndex, 1, default(CancellationToken));
 			// The hidden titles are matched by Title, so two groups sharing a title are both
 			// covered by this one entry.
 			this._hideGroups.Add(selectedEntry.Title);
@@ -55,9 +55,9 @@ namespace belreren.Pages.VideoPlayer
 				{
 					((MenuItem)this.LiveDataGrid.ContextMenu.Items[4]).Visibility = Visibility.Visible;
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					Console.WriteLine(ex2);
+					Console.WriteLine(ex);
 				}
 			}
 		}
@@ -271,14 +271,14 @@ namespace belreren.Pages.VideoPlayer
 				// 100 at a cap of 100 stays 100.
 				if (this.VolumePlayer <= this.MaxVolume)
 				{
-					this.VolumePlayer += 5.0;
+					this.VolumePlayer += VolumePosInc;
 				}
 				e.Handled = true;
 				break;
 			case Key.Subtract:
 				if (this.VolumePlayer >= 0.0)
 				{
-					this.VolumePlayer -= 5.0;
+					this.VolumePlayer -= VolumePosInc;
 				}
 				e.Handled = true;
 				break;

@@ -20,14 +20,14 @@ namespace belreren.Pages.VideoPlayer
     public partial class LocalPlayer : Page, INotifyPropertyChanged
     {
         #region METHODS: SeriesItemSelected
-        private async void SeriesItemSelected(string seriesTitle, string seriesName, string categoryName, int mode)
+        private async void SeriesItemSelected(string categoryId, string seriesId, string categoryName, int mode)
         {
             SeriesLoadContext context = new SeriesLoadContext();
             context.Owner = this;
-            context.CategoryId = seriesTitle;
+            context.CategoryId = categoryId;
             context.Mode = mode;
             context.CategoryName = categoryName;
-            context.SeriesId = seriesName;
+            context.SeriesId = seriesId;
 
             // Any logo pass still running from an earlier load is cancelled first. The short delay
             // lets that pass see the cancellation before its source is disposed and a new one is
@@ -64,7 +64,7 @@ namespace belreren.Pages.VideoPlayer
             this._logoCancelToken = new CancellationTokenSource();
 
             context.WaitPage = new PleaseWait();
-            context.WaitPage.CancelClick += new RoutedEventHandler(context.OnCancelClick);
+            context.WaitPage.CancelClick += context.OnCancelClick;
             this.AddPage(context.WaitPage);
 
             // The list is emptied before the background load starts, so the old entries never
@@ -90,7 +90,7 @@ namespace belreren.Pages.VideoPlayer
 
             // The token only stops the work from starting if it is already cancelled when Task.Run
             // is called.
-            await Task.Run(new Func<Task>(context.LoadAsync), this._magCancelToken.Token);
+            await Task.Run(context.LoadAsync, this._magCancelToken.Token);
         }
         #endregion //METHODS: SeriesItemSelected
 
@@ -188,14 +188,14 @@ namespace belreren.Pages.VideoPlayer
             {
                 LocalPlayer owner = this.context.Owner;
                 // This pass uses the logo token, so the next LoadSeries call cancels it.
-                await AsyncEnumerableExtensions.ParallelForEachAsync<M3UEntry>(owner._seriesCollectionEntry, new Func<M3UEntry, CancellationToken, Task>(this.LoadSeriesLogo), owner._threadCount, owner._logoCancelToken.Token).ConfigureAwait(false);
+                await AsyncEnumerableExtensions.ParallelForEachAsync<M3UEntry>(owner._seriesCollectionEntry, this.LoadSeriesLogo, owner._threadCount, owner._logoCancelToken.Token).ConfigureAwait(false);
             }
 
             internal async Task LoadSeriesLogo(M3UEntry entry, CancellationToken token)
             {
                 SeriesItemContext itemContext = new SeriesItemContext() { Handler = this, Entry = entry };
                 // The per-entry work is posted to the UI thread.
-                await DispatcherHelper.InvokeAsyncOnUI(new Action(itemContext.LoadLogo));
+                await DispatcherHelper.InvokeAsyncOnUI(itemContext.LoadLogo);
             }
         }
         #endregion //CLASSES: SeriesResultHandler
@@ -215,7 +215,7 @@ namespace belreren.Pages.VideoPlayer
                 MenuItem menuItem = new MenuItem() { Header = track.Key };
                 if (this.key.EqualsFast(track.Value))
                     menuItem.IsChecked = true;
-                menuItem.Click += new RoutedEventHandler(this.owner.AudioTrack_Click);
+                menuItem.Click += this.owner.AudioTrack_Click;
                 this.owner.AudioTrackMenu.Items.Add(menuItem);
             }
         }

@@ -149,7 +149,7 @@ namespace belreren.Pages.VideoPlayer
 				{
 					// The update runs through the dispatcher because WPF-bound collections must be
 					// changed on the UI thread.
-					TaskAwaiter taskAwaiter = DispatcherHelper.InvokeAsyncOnUI(new Action(this.Result.ApplyVodResult)).GetAwaiter();
+					TaskAwaiter taskAwaiter = DispatcherHelper.InvokeAsyncOnUI(this.Result.ApplyVodResult).GetAwaiter();
 					if (this.Suspend(ref taskAwaiter, 3))
 					{
 						return true;
@@ -272,9 +272,7 @@ namespace belreren.Pages.VideoPlayer
 				// non-null, so later calls do not retry it.
 				if (this.Entry.Logo == null)
 				{
-					M3UEntry entry = this.Entry;
-					ImageSource result = await BitmapExtensions.DownloadRemoteImageAsync(this.Entry.LogoUrl, this.Owner._stbUserAgent, this.CancelToken, 0);
-					entry.Logo = (result ?? this.Owner._notAvailableBitmapLogo);
+					this.Entry.Logo = (await BitmapExtensions.DownloadRemoteImageAsync(this.Entry.LogoUrl, this.Owner._stbUserAgent, this.CancelToken, 0) ?? this.Owner._notAvailableBitmapLogo);
 				}
 			}
 
@@ -287,9 +285,9 @@ namespace belreren.Pages.VideoPlayer
 
 		private sealed class SubTrackClickContext
 		{
-			internal void UpdateChecked(object c)
+			internal void UpdateChecked(object item)
 			{
-				MenuItem menuItem = c as MenuItem;
+				MenuItem menuItem = item as MenuItem;
 				if (menuItem != null)
 				{
 					// Exactly the items whose header equals Label become checked and all others
@@ -303,11 +301,11 @@ namespace belreren.Pages.VideoPlayer
 
 		private sealed class DroppedFilesContext
 		{
-			internal void OnFileDropped(string c)
+			internal void OnFileDropped(string filePath)
 			{
 				LocalPlayer.ChosenFile droppedFile = new LocalPlayer.ChosenFile();
 				droppedFile.Context = this;
-				droppedFile.FilePath = c;
+				droppedFile.FilePath = filePath;
 				droppedFile.Extension = droppedFile.FilePath.SafeExtension().FastToUpper();
 				LocalPlayer.DropContext dropContext = new LocalPlayer.DropContext();
 				dropContext.DroppedFile = droppedFile;
@@ -330,9 +328,9 @@ namespace belreren.Pages.VideoPlayer
 						this.Handled = true;
 						return;
 					}
-					if (Constants.DropFormats.AnyEnumerable(new Func<string, bool>(droppedFile.MatchesExtension)))
+					if (Constants.DropFormats.AnyEnumerable(droppedFile.MatchesExtension))
 					{
-						string text = droppedFile.FilePath.SafeFileName();
+						string fileName = droppedFile.FilePath.SafeFileName();
 						// The list is cleared only once per drop context, so several files dropped
 						// together collect into one list.
 						if (!this.CollectionCleared)
@@ -341,11 +339,11 @@ namespace belreren.Pages.VideoPlayer
 							this.CollectionCleared = true;
 						}
 						// Index is 1-based. With two entries already present, the next one gets 3.
-						int num = this.Player._liveCollectionEntry.Count + 1;
+						int index = this.Player._liveCollectionEntry.Count + 1;
 						this.Player._liveCollectionEntry.Add(new M3UEntry
 						{
-							Index = num,
-							Title = text,
+							Index = index,
+							Title = fileName,
 							Url = droppedFile.FilePath,
 							LogoUrl = null,
 							LogoSize = ConfigMng.Instance.LogoSize,
@@ -361,7 +359,7 @@ namespace belreren.Pages.VideoPlayer
 						});
 						// Playback starts when the count reaches PlayIndex and always plays the
 						// first entry. With PlayIndex 1, the first file added plays at once.
-						if (num == this.PlayIndex)
+						if (index == this.PlayIndex)
 						{
 							this.Player.PlayAsync(this.Player._liveCollectionEntry[0]);
 							return;
@@ -371,7 +369,7 @@ namespace belreren.Pages.VideoPlayer
 				}
 				this.Player._liveCollectionEntry.Clear();
 				this.Player._magCancelToken = new CancellationTokenSource();
-				(dropContext.WaitPage = new PleaseWait()).CancelClick += new RoutedEventHandler(dropContext.OnCancelClick);
+				(dropContext.WaitPage = new PleaseWait()).CancelClick += dropContext.OnCancelClick;
 				this.Player.AddPage(dropContext.WaitPage);
 				this.Player._isDroped = true;
 				this.Player.VodTabItem.Visibility = Visibility.Collapsed;
@@ -379,7 +377,7 @@ namespace belreren.Pages.VideoPlayer
 				this.Player.FavoriteTabItem.Visibility = Visibility.Collapsed;
 				// The token only stops the task from starting if it is already cancelled when
 				// Task.Run schedules it.
-				Task.Run(new Func<Task>(dropContext.LoadAsync), this.Player._magCancelToken.Token);
+				Task.Run(dropContext.LoadAsync, this.Player._magCancelToken.Token);
 			}
 
 			internal bool IsHandled()
@@ -569,7 +567,7 @@ namespace belreren.Pages.VideoPlayer
 				// carry over.
 				localPlayer._magCancelToken = new CancellationTokenSource();
 				localPlayer._logoCancelToken = new CancellationTokenSource();
-				(this.Context.WaitPage = new PleaseWait()).CancelClick += new RoutedEventHandler(this.Context.OnCancelClick);
+				(this.Context.WaitPage = new PleaseWait()).CancelClick += this.Context.OnCancelClick;
 				localPlayer.AddPage(this.Context.WaitPage);
 				localPlayer._liveCollectionEntry.Clear();
 				localPlayer.LiveSourceCollectionView.Refresh();
@@ -577,7 +575,7 @@ namespace belreren.Pages.VideoPlayer
 				// uses a snapshot.
 				this.Context.HasFavorites = (localPlayer._favoriteCollectionEntry.Count > 0);
 				this.Context.BackVisibility = (localPlayer._isDroped ? Visibility.Collapsed : Visibility.Visible);
-				TaskAwaiter taskAwaiter = Task.Run(new Func<Task>(this.Context.LoadAsync), localPlayer._magCancelToken.Token).GetAwaiter();
+				TaskAwaiter taskAwaiter = Task.Run(this.Context.LoadAsync, localPlayer._magCancelToken.Token).GetAwaiter();
 				if (this.Suspend(ref taskAwaiter, 3))
 				{
 					return true;
@@ -642,17 +640,17 @@ namespace belreren.Pages.VideoPlayer
 		{
 			void IAsyncStateMachine.MoveNext()
 			{
-				int num = this.State;
+				int state = this.State;
 				LocalPlayer localPlayer = this.Owner;
 				try
 				{
 					TaskAwaiter taskAwaiter;
-					if (num != 0)
+					if (state != 0)
 					{
 						PleaseWait pleaseWait = new PleaseWait();
 						pleaseWait.CancelButton.Visibility = Visibility.Collapsed;
-						this.LoadingPage = pleaseWait;
-						localPlayer.AddPage(this.LoadingPage);
+						this.WaitPage = pleaseWait;
+						localPlayer.AddPage(this.WaitPage);
 						Storyboard storyboardResource = localPlayer.GetStoryboardResource<Storyboard>(LocalizedText.alh(-147266667));
 						if (storyboardResource != null)
 						{
@@ -664,7 +662,7 @@ namespace belreren.Pages.VideoPlayer
 						taskAwaiter = MagClient.StreamUpdateLink(CancellationToken.None).GetAwaiter();
 						if (!taskAwaiter.IsCompleted)
 						{
-							num = (this.State = 0);
+							state = (this.State = 0);
 							this.Awaiter = taskAwaiter;
 							this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, LocalPlayer.LoadingPageStateMachine>(ref taskAwaiter, ref this);
 							return;
@@ -674,22 +672,22 @@ namespace belreren.Pages.VideoPlayer
 					{
 						taskAwaiter = this.Awaiter;
 						this.Awaiter = default(TaskAwaiter);
-						num = (this.State = -1);
+						state = (this.State = -1);
 					}
 					// An exception from the load skips RemovePage and goes to the builder.
 					taskAwaiter.GetResult();
-					this.LoadingPage.IsArcsActive = false;
+					this.WaitPage.IsArcsActive = false;
 					localPlayer.RemovePage();
 				}
 				catch (Exception exception)
 				{
 					this.State = -2;
-					this.LoadingPage = null;
+					this.WaitPage = null;
 					this.Builder.SetException(exception);
 					return;
 				}
 				this.State = -2;
-				this.LoadingPage = null;
+				this.WaitPage = null;
 				this.Builder.SetResult();
 			}
 
@@ -705,7 +703,7 @@ namespace belreren.Pages.VideoPlayer
 
 			public LocalPlayer Owner;
 
-			private PleaseWait LoadingPage;
+			private PleaseWait WaitPage;
 
 			private TaskAwaiter Awaiter;
 		}
