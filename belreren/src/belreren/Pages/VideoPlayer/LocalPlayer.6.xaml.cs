@@ -269,12 +269,12 @@ namespace belreren.Pages.VideoPlayer
         private sealed class LiveVodVisibilityToggler
         {
             public bool visible;
-            public DropContext owner;
+            public DropContext context;
 
             internal void UpdateLiveVodTabs()
             {
-                this.owner.DroppedFile.Context.Player.BackLiveCategory.Visibility = this.visible ? Visibility.Visible : Visibility.Collapsed;
-                this.owner.DroppedFile.Context.Player.VodTabItem.IsEnabled = false;
+                this.context.DroppedFile.Context.Player.BackLiveCategory.Visibility = this.visible ? Visibility.Visible : Visibility.Collapsed;
+                this.context.DroppedFile.Context.Player.VodTabItem.IsEnabled = false;
             }
         }
         #endregion //CLASSES: LiveVodVisibilityToggler

@@ -593,7 +593,7 @@ namespace belreren.Pages.VideoPlayer
                         groups = playlist.TryGetValue(M3UFile.GroupsName, out var entries);
                         player.InitializePlaylist(groups ? entries : playlist.FirstValue(), groups);
                     }
-                    new LiveVodVisibilityToggler { visible = groups, owner = this }.UpdateLiveVodTabs();
+                    new LiveVodVisibilityToggler { visible = groups, context = this }.UpdateLiveVodTabs();
                     WaitPage.IsArcsActive = false;
                     player.RemovePage();
                 });
