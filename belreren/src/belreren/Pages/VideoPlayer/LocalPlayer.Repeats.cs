@@ -24,7 +24,7 @@ namespace belreren.Pages.VideoPlayer
     /// </summary>
     public partial class LocalPlayer
     {
-        // from LocalPlayer.5.cs
+        // from LocalPlayer.Closures.cs
 	private class na
 	{
 		public M3UEntry ccw;
@@ -46,7 +46,7 @@ namespace belreren.Pages.VideoPlayer
 		}
 	}
 
-        // from LocalPlayer_BCT.cs
+        // from LocalPlayer.StateMachines.cs
 		private sealed class CategoryLoadContext
 		{
 			internal void ScheduleLoad()
@@ -82,7 +82,7 @@ namespace belreren.Pages.VideoPlayer
 			public global::System.Collections.IList Categories;
 		}
 
-        // from LocalPlayer_BCT.cs
+        // from LocalPlayer.StateMachines.cs
 		private sealed class FavoritesSaveContext
 		{
 			internal async Task SaveFavoritesAsync()
@@ -110,7 +110,7 @@ namespace belreren.Pages.VideoPlayer
 			public LocalPlayer.FavoritesContext Owner;
 		}
 
-        // from LocalPlayer_BCT.cs
+        // from LocalPlayer.StateMachines.cs
 		private sealed class LiveViewContext
 		{
 			internal void ApplyLiveState()
@@ -126,7 +126,7 @@ namespace belreren.Pages.VideoPlayer
 			public LocalPlayer.LiveContext Owner;
 		}
 
-        // from LocalPlayer.6.xaml.cs
+        // from LocalPlayer.SeriesLoading.cs
         #region CLASSES: FavoriteLoader
         private sealed class FavoriteLoader
         {
@@ -184,7 +184,7 @@ namespace belreren.Pages.VideoPlayer
         }
         #endregion //CLASSES: FavoriteLoader
 
-        // from LocalPlayer.6.xaml.cs
+        // from LocalPlayer.SeriesLoading.cs
         #region CLASSES: SeriesCategoryLoader
         private sealed class SeriesCategoryLoader
         {
