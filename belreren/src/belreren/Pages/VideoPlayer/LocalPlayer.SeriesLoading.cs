@@ -187,7 +187,7 @@ namespace belreren.Pages.VideoPlayer
             internal async Task ProcessSeriesLogosAsync()
             {
                 LocalPlayer owner = this.context.Owner;
-                // This pass uses the logo token, so the next LoadSeries call cancels it.
+                // This pass uses the logo token, so the next SeriesItemSelected call cancels it.
                 await AsyncEnumerableExtensions.ParallelForEachAsync<M3UEntry>(owner._seriesCollectionEntry, this.LoadSeriesLogo, owner._threadCount, owner._logoCancelToken.Token).ConfigureAwait(false);
             }
 
