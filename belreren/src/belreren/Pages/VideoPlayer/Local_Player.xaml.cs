@@ -134,35 +134,35 @@ public partial class LocalPlayer : INotifyPropertyChanged
 
     private void EpgTimeTableView_OnSelectedItem(object sender, EpgDataTableEventArgs e)
     {
-        var x = e.EpgDataTableItem;
-        if (x != null)
+        var programme = e.EpgDataTableItem;
+        if (programme != null)
         {
             // When the programme has no name, the current channel's title is used instead. With no
             // current entry, the title is empty.
-            var n = x.name.IsEmpty() ? CurrentEntry?.Title ?? string.Empty : x.name;
-            var o = (CurrentEntry?.LogoUrl ?? string.Empty);
-            var s = AppSettings.ConfigMng.Instance.LogoSize;
-            var t = !IsLogoEnabled ? Visibility.Collapsed : Visibility.Visible;
+            var title = programme.name.IsEmpty() ? CurrentEntry?.Title ?? string.Empty : programme.name;
+            var logoUrl = (CurrentEntry?.LogoUrl ?? string.Empty);
+            var logoSize = AppSettings.ConfigMng.Instance.LogoSize;
+            var logoVisibility = !IsLogoEnabled ? Visibility.Collapsed : Visibility.Visible;
             // The index is one past the live list count, e.g. 251 for 250 live entries.
-            var u = _liveCollectionEntry.Count + 1;
+            var index = _liveCollectionEntry.Count + 1;
             // The archive address is made of three parts, with the programme id in the middle.
-            var v = libmpv.Extensions.StringExtensions.FastConcat(new[] { LocalizedText.Get(-147265374), x.id, LocalizedText.Get(-147265347) });
+            var archiveUrl = libmpv.Extensions.StringExtensions.FastConcat(new[] { LocalizedText.Get(-147265374), programme.id, LocalizedText.Get(-147265347) });
             PlayAsync(new M3UEntry
             {
-                Index = u,
-                Title = n,
-                Url = v,
-                LogoUrl = o,
-                LogoSize = s,
+                Index = index,
+                Title = title,
+                Url = archiveUrl,
+                LogoUrl = logoUrl,
+                LogoSize = logoSize,
                 Logo = _notAvailableBitmapLogo,
-                LogoVisible = t,
-                Id = x.ch_id,
+                LogoVisible = logoVisibility,
+                Id = programme.ch_id,
                 Series = null,
                 StreamType = null,
                 Description = null,
-                GenreId = x.category,
+                GenreId = programme.category,
                 UseHttpTmpLink = 0,
-                StopTimeTimestamp = x.stop_timestamp,
+                StopTimeTimestamp = programme.stop_timestamp,
                 UrlType = UrlTypeEnum.TvArchive
             });
         }
@@ -192,9 +192,9 @@ public partial class LocalPlayer : INotifyPropertyChanged
         // does nothing.
         if (EpgTimeTableView.Visibility != Visibility.Visible && EpgTimeTableView.EpgData.Count > 0)
         {
-            var t1 = LanguageManager.GetLanguageValue(LocalizedText.Get(-147278870));
-            var ch = CurrentEntry != null ? CurrentEntry.Title : _player.MediaTitle;
-            EpgTimeTableView.EpgChannelName = t1 + ": " + ch;
+            var timetableTitle = LanguageManager.GetLanguageValue(LocalizedText.Get(-147278870));
+            var channelTitle = CurrentEntry != null ? CurrentEntry.Title : _player.MediaTitle;
+            EpgTimeTableView.EpgChannelName = timetableTitle + ": " + channelTitle;
             // With no day chosen yet, a default day is set and today is marked checked before the
             // panel is shown.
             if (EpgTimeTableView.SelectedEpgData.IsEmpty())
@@ -261,16 +261,16 @@ public partial class LocalPlayer : INotifyPropertyChanged
         // by this setting, and an index outside the range leaves the player's ratio unchanged.
         if (aspectRatio > 0 && aspectRatio < AspectMenu.Items.Count - 2)
         {
-            var m = AspectMenu.Items[aspectRatio] as MenuItem;
-            if (m != null)
+            var aspectItem = AspectMenu.Items[aspectRatio] as MenuItem;
+            if (aspectItem != null)
             {
-                var aspectName = m.Header.ToString();
+                var aspectName = aspectItem.Header.ToString();
                 if (!aspectName.IsEmpty())
                 {
                     _player.AspectRatio = aspectName;
 
                     ((MenuItem)AspectMenu.Items[0]).IsChecked = false;
-                    m.IsChecked = true;
+                    aspectItem.IsChecked = true;
                 }
             }
         }
@@ -587,8 +587,8 @@ public partial class LocalPlayer : INotifyPropertyChanged
             {
                 // A shuffle does not move the view's current item. It only scrolls to the pick, so
                 // Next and Previous still step from the old position.
-                var rc = _liveCollectionEntry.Count.GetRandomIndex(null);
-                item = _liveCollectionEntry[rc];
+                var randomIndex = _liveCollectionEntry.Count.GetRandomIndex(null);
+                item = _liveCollectionEntry[randomIndex];
                 if (item != null)
                 {
                     LiveDataGrid.ScrollIntoView(item);
@@ -607,8 +607,8 @@ public partial class LocalPlayer : INotifyPropertyChanged
         {
             if (VodDataGrid.Items.Count > 0)
             {
-                var rc = _vodCollectionEntry.Count.GetRandomIndex(null);
-                item = _vodCollectionEntry[rc];
+                var randomIndex = _vodCollectionEntry.Count.GetRandomIndex(null);
+                item = _vodCollectionEntry[randomIndex];
                 if (item != null)
                 {
                     VodDataGrid.ScrollIntoView(item);
@@ -627,8 +627,8 @@ public partial class LocalPlayer : INotifyPropertyChanged
         {
             if (SeriesDataGrid.Items.Count > 0)
             {
-                var rc = _seriesCollectionEntry.Count.GetRandomIndex(null);
-                item = _seriesCollectionEntry[rc];
+                var randomIndex = _seriesCollectionEntry.Count.GetRandomIndex(null);
+                item = _seriesCollectionEntry[randomIndex];
                 if (item != null)
                 {
                     SeriesDataGrid.ScrollIntoView(item);
@@ -647,8 +647,8 @@ public partial class LocalPlayer : INotifyPropertyChanged
         {
             if (FavoriteDataGrid.Items.Count > 0)
             {
-                var rc = _favoriteCollectionEntry.Count.GetRandomIndex(null);
-                item = _favoriteCollectionEntry[rc];
+                var randomIndex = _favoriteCollectionEntry.Count.GetRandomIndex(null);
+                item = _favoriteCollectionEntry[randomIndex];
                 if (item != null)
                 {
                     FavoriteDataGrid.ScrollIntoView(item);
