@@ -14,7 +14,7 @@ namespace belreren.Pages.VideoPlayer
 {
     public partial class LocalPlayer : INotifyPropertyChanged
     {
-        private void HandleWindowMouseDown(object o, MouseButtonEventArgs args)
+        private void HandleWindowMouseDown(object sender, MouseButtonEventArgs args)
         {
             try
             {
@@ -30,7 +30,7 @@ namespace belreren.Pages.VideoPlayer
                         {
                             // This is queued rather than run inline, so the click handling and the
                             // drag below aren't delayed.
-                            DispatcherHelper.CheckBeginInvokeOnUI(() => HidePlaylist_Click(o, null));
+                            DispatcherHelper.CheckBeginInvokeOnUI(() => HidePlaylist_Click(sender, null));
                         }
 
                         if (_screenState != ScreenState.Fullscreen)
@@ -48,7 +48,7 @@ namespace belreren.Pages.VideoPlayer
             {
             }
         }
-        private void OnPlayerMouseMove(object o, MouseEventArgs args)
+        private void OnPlayerMouseMove(object sender, MouseEventArgs args)
         {
             try
             {
@@ -72,7 +72,7 @@ namespace belreren.Pages.VideoPlayer
             {
             }
         }
-        private void OnPlayerMouseLeave(object o, MouseEventArgs args)
+        private void OnPlayerMouseLeave(object sender, MouseEventArgs args)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace belreren.Pages.VideoPlayer
                         // A fresh clone gets each Completed handler, so handlers don't pile up on
                         // the shared storyboard.
                         var sb = _sbOpacityDown.Clone();
-                        sb.Completed += (@do, ev) =>
+                        sb.Completed += (_, _) =>
                         {
                             // The cursor is hidden only once the fade has finished, not when it
                             // starts.
@@ -140,9 +140,9 @@ namespace belreren.Pages.VideoPlayer
                     // The arrow comes back only while the right panel is closed.
                     if (RightPanel.Visibility != Visibility.Visible)
                     {
-                        var sb1 = _sbOpacityUpRightArrow.Clone();
+                        var arrowStoryboard = _sbOpacityUpRightArrow.Clone();
                         BorderShowList.Visibility = Visibility.Visible;
-                        sb1.Begin(BorderShowList);
+                        arrowStoryboard.Begin(BorderShowList);
                         var marginRight = 0;
                         var animation = new ThicknessAnimation(new Thickness(0, 0, marginRight, 0), _thicknessDuration);
                         BorderShowList.BeginAnimation(MarginProperty, animation);
@@ -154,7 +154,7 @@ namespace belreren.Pages.VideoPlayer
             }
         }
 
-        private void OnClockTimerTick(object c, EventArgs e)
+        private void OnClockTimerTick(object sender, EventArgs e)
         {
             var currentTime = DateTime.Now;
             DigClock.Hours = currentTime.Hour;
@@ -182,11 +182,11 @@ namespace belreren.Pages.VideoPlayer
                     VideoTrackMenu.IsEnabled = true;
                 }
 
-                if (trackInfo.TryGetValue(TrackType.Audio, out var auidoTrack) && auidoTrack != null && auidoTrack.Count > 1)
+                if (trackInfo.TryGetValue(TrackType.Audio, out var audioTrack) && audioTrack != null && audioTrack.Count > 1)
                 
                 {
                     var tempAudioTrack = _player.AudioTrack;
-                    auidoTrack.ForEach(entry =>
+                    audioTrack.ForEach(entry =>
                     {
                         TrackInfoAppend(TrackType.Audio, entry, entry.Key == tempAudioTrack.ToString());
                     });

@@ -33,29 +33,29 @@ namespace belreren.Pages.VideoPlayer
         /// </summary>
         private void CycleAspectRatio_Click(object sender, RoutedEventArgs e)
         {
-            var num = -1;
+            var checkedIndex = -1;
             for (var i = 0; i < AspectMenu.Items.Count; i++)
             {
                 if (AspectMenu.Items[i] is MenuItem item && item.IsChecked)
                 {
-                    num = i;
+                    checkedIndex = i;
                     break;
                 }
             }
             // The last two menu entries (the separator and this item) are never reached by
             // cycling. When the checked item is the last ratio, or nothing is checked, the
             // selection wraps back to the first item.
-            if (num != -1 && num < AspectMenu.Items.Count - 3)
+            if (checkedIndex != -1 && checkedIndex < AspectMenu.Items.Count - 3)
             {
-                ((MenuItem)AspectMenu.Items[num]).IsChecked = false;
-                if (AspectMenu.Items[num + 1] is MenuItem menuItem)
+                ((MenuItem)AspectMenu.Items[checkedIndex]).IsChecked = false;
+                if (AspectMenu.Items[checkedIndex + 1] is MenuItem menuItem)
                 {
                     SetAspectRatio(menuItem, e);
                 }
             }
-            else if (AspectMenu.Items[0] is MenuItem menuItem2)
+            else if (AspectMenu.Items[0] is MenuItem firstItem)
             {
-                SetAspectRatio(menuItem2, e);
+                SetAspectRatio(firstItem, e);
             }
         }
 
@@ -91,8 +91,8 @@ namespace belreren.Pages.VideoPlayer
             }
             // Uid values 0 to 3 are the four corners. Any other value leaves the clock where it is,
             // but it is still saved.
-            int num = FastNumber.ParseInt(menuItem.Uid);
-            switch (num)
+            int alignment = FastNumber.ParseInt(menuItem.Uid);
+            switch (alignment)
             {
                 case 0:
                     DigClock.HorizontalAlignment = HorizontalAlignment.Right;
@@ -120,12 +120,12 @@ namespace belreren.Pages.VideoPlayer
             int digitalClockAlignment = AppSettings.ConfigMng.Instance.DigitalClockAlignment;
             // The check marks move only when both the saved and the new index fall inside the four
             // corner items. The old index has to be read before it is overwritten below.
-            if (DigClock.ContextMenu != null && digitalClockAlignment < 4 && num < 4)
+            if (DigClock.ContextMenu != null && digitalClockAlignment < 4 && alignment < 4)
             {
                 ((MenuItem)DigClock.ContextMenu.Items[digitalClockAlignment]).IsChecked = false;
-                ((MenuItem)DigClock.ContextMenu.Items[num]).IsChecked = true;
+                ((MenuItem)DigClock.ContextMenu.Items[alignment]).IsChecked = true;
             }
-            AppSettings.ConfigMng.Instance.DigitalClockAlignment = num;
+            AppSettings.ConfigMng.Instance.DigitalClockAlignment = alignment;
         }
 
         /// <summary>
@@ -418,8 +418,8 @@ namespace belreren.Pages.VideoPlayer
             }
             _sbOpacityDown.Clone().Begin(BorderShowList);
             // The arrow is pushed 40 px to the right while the panel's margin animates back to 0.
-            double num = -40.0;
-            BorderShowList.BeginAnimation(FrameworkElement.MarginProperty, new ThicknessAnimation(new Thickness(0.0, 0.0, num, 0.0), _thicknessDuration));
+            double marginRight = -40.0;
+            BorderShowList.BeginAnimation(FrameworkElement.MarginProperty, new ThicknessAnimation(new Thickness(0.0, 0.0, marginRight, 0.0), _thicknessDuration));
             BorderShowList.Visibility = Visibility.Collapsed;
             RightPanel.Visibility = Visibility.Visible;
             _sbShowPlaylistAnimator.Clone().Begin(RightPanel);
@@ -442,8 +442,8 @@ namespace belreren.Pages.VideoPlayer
             storyboard.Begin(RightPanel);
             // This is -PlaylistWidth, e.g. 300 gives a right margin of -300, so the panel slides
             // out by its own width.
-            double num = AppSettings.ConfigMng.Instance.PlaylistWidth - AppSettings.ConfigMng.Instance.PlaylistWidth * 2.0;
-            RightPanel.BeginAnimation(FrameworkElement.MarginProperty, new ThicknessAnimation(new Thickness(0.0, 0.0, num, 0.0), _thicknessDuration));
+            double marginRight = AppSettings.ConfigMng.Instance.PlaylistWidth - AppSettings.ConfigMng.Instance.PlaylistWidth * 2.0;
+            RightPanel.BeginAnimation(FrameworkElement.MarginProperty, new ThicknessAnimation(new Thickness(0.0, 0.0, marginRight, 0.0), _thicknessDuration));
             NotificationMessage = _playerPlaylistOffString;
             TogglePlaylist = false;
             PlayerPage.Focus();
@@ -480,18 +480,18 @@ namespace belreren.Pages.VideoPlayer
             // The window is resized so its right and bottom edges follow the pointer plus 5 px.
             // Results that are not above 5 px are ignored.
             Point position = e.GetPosition(AppSettings.Main);
-            double num = position.X;
-            double num2 = position.Y;
+            double width = position.X;
+            double height = position.Y;
             grid.CaptureMouse();
-            num += 5.0;
-            if (num > 5.0)
+            width += 5.0;
+            if (width > 5.0)
             {
-                AppSettings.Main.Width = num;
+                AppSettings.Main.Width = width;
             }
-            num2 += 5.0;
-            if (num2 > 5.0)
+            height += 5.0;
+            if (height > 5.0)
             {
-                AppSettings.Main.Height = num2;
+                AppSettings.Main.Height = height;
             }
         }
     }
