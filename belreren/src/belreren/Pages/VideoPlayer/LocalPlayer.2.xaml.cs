@@ -54,13 +54,13 @@ namespace belreren.Pages.VideoPlayer
             CropMenu.IsEnabled = false;
 
             _positionUpdate = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromMilliseconds(500), IsEnabled = false };
-            _positionUpdate.Tick += new EventHandler(PositionUpdateOnTick);
+            _positionUpdate.Tick += PositionUpdateOnTick;
 
             _recTimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromSeconds(2), IsEnabled = false };
-            _recTimer.Tick += new EventHandler(OnRecTimerOnTick);
+            _recTimer.Tick += OnRecTimerOnTick;
 
             _streamInfoTimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromSeconds(1), IsEnabled = false };
-            _streamInfoTimer.Tick += new EventHandler(StreamInfoTimerOnTick);
+            _streamInfoTimer.Tick += StreamInfoTimerOnTick;
 
             MaxVolume = AppSettings.ConfigMng.Instance.MaxVolume;
 
@@ -146,15 +146,15 @@ namespace belreren.Pages.VideoPlayer
                     _player.AudioDevice = currentDevice;
                 }
                
-                _ = deviceList.FindAllEnumerable((d) =>
+                _ = deviceList.FindAllEnumerable((device) =>
                     {
                         var menuItem = new MenuItem()
                         {
-                            Header = d.Name,
-                            Uid = d.Name,
-                            IsChecked = currentDevice.EqualsFast(d.Name)
+                            Header = device.Name,
+                            Uid = device.Name,
+                            IsChecked = currentDevice.EqualsFast(device.Name)
                         };
-                        ToolTipService.SetToolTip(menuItem, d.Description);
+                        ToolTipService.SetToolTip(menuItem, device.Description);
                         menuItem.Click += AudioDevice_Click;
                         AudioDeviceMenu.Items.Add(menuItem);
 
@@ -198,22 +198,22 @@ namespace belreren.Pages.VideoPlayer
 
                 switch (mode)
                 {
-                    case 1: //Repeat one
+                    case (int)RepeatModeKind.RepeatOne: //Repeat one
                         this.RepeatMode = RepeatModeKind.RepeatOne;
                         this.RepeatPath.Data = _playerRepeatOne;
                     break;
-                    case 2: // Shuffle
+                    case (int)RepeatModeKind.Shuffle: // Shuffle
                         this.RepeatMode = RepeatModeKind.Shuffle;
                         this.RepeatPath.Data = _playerRepeatShuffle;
                     break;
-                    case 3: // list Cycle
+                    case (int)RepeatModeKind.Cycle: // list Cycle
                         this.RepeatMode = RepeatModeKind.Cycle;
                         this.RepeatPath.Data = _playerRepeatAll;
                     break;
                     default:
                         this.RepeatMode = RepeatModeKind.None;
                         this.RepeatPath.Data = _playerRepeatOff;
-                        AppSettings.ConfigMng.Instance.RepeatMode = 0;
+                        AppSettings.ConfigMng.Instance.RepeatMode = (int)RepeatModeKind.None;
                     break;
                 }
             } catch { }
@@ -328,8 +328,8 @@ namespace belreren.Pages.VideoPlayer
 
 
       
-            this.PreviewMouseWheel += new MouseWheelEventHandler(VideoviewOnVideoMouseWheel);
-            Videoview.MediaMouseWheel += new MouseWheelEventHandler(VideoviewOnVideoMouseWheel);
+            this.PreviewMouseWheel += VideoviewOnVideoMouseWheel;
+            Videoview.MediaMouseWheel += VideoviewOnVideoMouseWheel;
 
             this.ContrastSlider.Value = AppSettings.ConfigMng.Instance.Contrast;
             this.BrightnessSlider.Value = AppSettings.ConfigMng.Instance.Brightness;
@@ -486,13 +486,13 @@ namespace belreren.Pages.VideoPlayer
             
             if (selection == null || selection.IsChecked) return;
             
-            var index = (string)selection.Header;
+            var trackId = (string)selection.Header;
          
             _ = VideoTrackMenu.Items.ForEachEnumerable(o =>
             {
-                if (o is MenuItem item) item.IsChecked = (item.Header as string) == index;
+                if (o is MenuItem item) item.IsChecked = (item.Header as string) == trackId;
             });
-            _player.VideoTrack = index;
+            _player.VideoTrack = trackId;
      
         }
 
@@ -502,12 +502,12 @@ namespace belreren.Pages.VideoPlayer
 
             if (selection == null || selection.IsChecked) return;
 
-            var index = (string)selection.Header;
+            var trackId = (string)selection.Header;
             _ = AudioTrackMenu.Items.ForEachEnumerable(o =>
             {
-                if (o is MenuItem item) item.IsChecked = (item.Header as string) == index;
+                if (o is MenuItem item) item.IsChecked = (item.Header as string) == trackId;
             });
-            _player.AudioTrack = index;
+            _player.AudioTrack = trackId;
         }
 
         private void SubTrack_Click(object sender, RoutedEventArgs e)
@@ -516,12 +516,12 @@ namespace belreren.Pages.VideoPlayer
 
             if (selection == null || selection.IsChecked) return;
 
-            var index = (string)selection.Header;
+            var trackId = (string)selection.Header;
             _ = SubTrackMenu.Items.ForEachEnumerable(o =>
             {
-                if (o is MenuItem item) item.IsChecked = (item.Header as string) == index;
+                if (o is MenuItem item) item.IsChecked = (item.Header as string) == trackId;
             });
-            _player.SubtitleTrack = index;
+            _player.SubtitleTrack = trackId;
         }
 
         private void AudioDevice_Click(object sender, RoutedEventArgs e)
@@ -530,14 +530,14 @@ namespace belreren.Pages.VideoPlayer
 
             if (selection == null || selection.IsChecked) return;
 
-            string index = selection.Uid;
+            string deviceName = selection.Uid;
             _ = AudioDeviceMenu.Items.ForEachEnumerable(o =>
             {
-                if (o is MenuItem item) item.IsChecked = item.Uid == index;
+                if (o is MenuItem item) item.IsChecked = item.Uid == deviceName;
             });
    
-            AppSettings.ConfigMng.Instance.AudioDevice = index;
-            _player.AudioDevice = index;
+            AppSettings.ConfigMng.Instance.AudioDevice = deviceName;
+            _player.AudioDevice = deviceName;
         }
 
         private void TrackInfoClear()
@@ -547,8 +547,8 @@ namespace belreren.Pages.VideoPlayer
             {
                 for (int i = 0; i < count; i++)
                 {
-                    var mn = VideoTrackMenu.Items[i] as MenuItem;
-                    if(mn != null) mn.Click -= VideoTrack_Click;
+                    var menuItem = VideoTrackMenu.Items[i] as MenuItem;
+                    if(menuItem != null) menuItem.Click -= VideoTrack_Click;
                 }
                 VideoTrackMenu.Items.Clear();   
                 VideoTrackMenu.IsEnabled = false;
@@ -559,8 +559,8 @@ namespace belreren.Pages.VideoPlayer
             {
                 for (int i = 0; i < count; i++)
                 {
-                    var mn = AudioTrackMenu.Items[i] as MenuItem;
-                    if (mn != null) mn.Click -= AudioTrack_Click;
+                    var menuItem = AudioTrackMenu.Items[i] as MenuItem;
+                    if (menuItem != null) menuItem.Click -= AudioTrack_Click;
                 }
                 AudioTrackMenu.Items.Clear();
                 AudioTrackMenu.IsEnabled = false;
@@ -571,8 +571,8 @@ namespace belreren.Pages.VideoPlayer
             if (count > 0)
             {
                 for(int i = 0; i < count; i++) {
-                    var mn = SubTrackMenu.Items[i] as MenuItem;
-                    if(mn != null) mn.Click -= SubTrack_Click;
+                    var menuItem = SubTrackMenu.Items[i] as MenuItem;
+                    if(menuItem != null) menuItem.Click -= SubTrack_Click;
                 }
 
                 SubTrackMenu.Items.Clear();
@@ -610,8 +610,8 @@ namespace belreren.Pages.VideoPlayer
             await Task.Run(() =>
             {
 
-                System.Net.WebException v_e = e.ErrorException as System.Net.WebException;
-                if (v_e != null && v_e.Status == System.Net.WebExceptionStatus.ProtocolError)
+                System.Net.WebException webException = e.ErrorException as System.Net.WebException;
+                if (webException != null && webException.Status == System.Net.WebExceptionStatus.ProtocolError)
                 {
                     belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(() => StopButton_Click(null, new RoutedEventArgs()));
 
