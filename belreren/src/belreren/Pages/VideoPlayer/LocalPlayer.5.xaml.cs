@@ -315,13 +315,13 @@ namespace belreren.Pages.VideoPlayer
 							{
 								// For catch-up, the programme is found by matching its stop
 								// timestamp against the cached list of the day shown in the timetable.
-								if (isArchived && this._epgDictionary.TryGetValue(play.Id, out var exists))
+								if (isArchived && this._epgDictionary.TryGetValue(play.Id, out var cachedEpg))
 								{
-									var now = exists.Value.TryGetValue(this.EpgTimeTableView.SelectedEpgData, out var day) ? day?.FirstOrDefaultEnumerable(item => item.Timestamp() == play.StopTimeTimestamp) : null;
+									var programme = cachedEpg.Value.TryGetValue(this.EpgTimeTableView.SelectedEpgData, out var day) ? day?.FirstOrDefaultEnumerable(item => item.Timestamp() == play.StopTimeTimestamp) : null;
 
-									if (now != null)
+									if (programme != null)
 									{
-										this._epgItemTemp = new MagEpgItem() { name = now.name, descr = now.descr, t_time = now.t_time, t_time_to = now.t_time_to, time = now.time, time_to = now.time_to };
+										this._epgItemTemp = new MagEpgItem() { name = programme.name, descr = programme.descr, t_time = programme.t_time, t_time_to = programme.t_time_to, time = programme.time, time_to = programme.time_to };
 									}
 								}
 

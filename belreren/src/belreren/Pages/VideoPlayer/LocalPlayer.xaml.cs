@@ -252,11 +252,11 @@ namespace belreren.Pages.VideoPlayer
                         ? "Mozilla/5.0 (QtEmbedded; U; Linux; C) AppleWebKit/533.3 (KHTML, like Gecko) MAG200 stbapp ver: 2 rev: 250 Safari/533.3"
                         : "VLC";
 
-                var pUserAgent = account.PlayerUserAgent.TrimFast();
+                var playerUserAgent = account.PlayerUserAgent.TrimFast();
                 // The player user agent is separate from the portal one and falls back to "libmpv"
                 // when empty.
-                _playerUserAgent = !pUserAgent.IsEmpty()
-                    ? pUserAgent.FastReplace("%20", " ").FastReplace("%2520", " ")
+                _playerUserAgent = !playerUserAgent.IsEmpty()
+                    ? playerUserAgent.FastReplace("%20", " ").FastReplace("%2520", " ")
                     : "libmpv";
 
                 AccountInfo = data.AccountInfo;
@@ -290,26 +290,26 @@ namespace belreren.Pages.VideoPlayer
                             // add a second copy.
                             if (_liveDict.Count > 0 && !_liveDict.ContainsKey(allCategoryString))
                             {
-                                var l = new List<M3UEntry>(1024);
+                                var allEntries = new List<M3UEntry>(1024);
 
                                 // Indexes are renumbered from 1 across all categories in enumeration
                                 // order. For example, categories of 3 and 2 entries get 1..5.
                                 // The entries are shared objects, so the new Index also shows in
                                 // their original category lists.
                                 var allId = 1;
-                                _liveDict.ForEach(x =>
+                                _liveDict.ForEach(category =>
                                 {
-                                    foreach (var xValue in x.Value)
+                                    foreach (var entry in category.Value)
                                     {
-                                        xValue.Index = allId;
-                                        l.Add(xValue);
+                                        entry.Index = allId;
+                                        allEntries.Add(entry);
                                         allId += 1;
                                     }
                                 });
                                 // The combined list is added only after ForEach has finished, so
                                 // the dictionary is not changed while it is being enumerated and
                                 // the new category is not counted into itself.
-                                _liveDict.Add(allCategoryString, new List<M3UEntry>(l));
+                                _liveDict.Add(allCategoryString, new List<M3UEntry>(allEntries));
                             }
 
                             InitializeLiveGenres(data.Entry);
@@ -429,11 +429,11 @@ namespace belreren.Pages.VideoPlayer
                     // A local dictionary holding only the entryString key is treated as a single
                     // entry. Its first item is kept in _entryArgLine and the playlist is not
                     // filled. If that list is empty, nothing is loaded.
-                    if (_liveDict.Count == 1 && _liveDict.TryGetValue(entryString, out var posibleEntry))
+                    if (_liveDict.Count == 1 && _liveDict.TryGetValue(entryString, out var singleEntry))
                     {
-                        if (posibleEntry.Count > 0)
+                        if (singleEntry.Count > 0)
                         {
-                            _entryArgLine = posibleEntry[0];
+                            _entryArgLine = singleEntry[0];
                             // This entry is given the not-available image as its logo.
                             _entryArgLine.Logo = _notAvailableBitmapLogo;
                         }

@@ -643,16 +643,16 @@ namespace belreren.Pages.VideoPlayer
 
             // The portal's id wins; a playlist entry, which has none, goes by its address. It is
             // the key in the favourites store, Database's MagChannel records (id, cmd).
-            var hashCode = (entry.Id.IsEmpty() ? entry.Url : entry.Id).Trim();
-            var item = (await Database.ReadFavoritesFromFileAsync(AccountName.GetSafeFileName('_')))?.FindAll(channel => channel.id == hashCode || channel.cmd == hashCode);
+            var favoriteKey = (entry.Id.IsEmpty() ? entry.Url : entry.Id).Trim();
+            var stored = (await Database.ReadFavoritesFromFileAsync(AccountName.GetSafeFileName('_')))?.FindAll(channel => channel.id == favoriteKey || channel.cmd == favoriteKey);
 
             // No stored record means this click adds the favourite; otherwise it removes it.
-            if (item == null || item.Count == 0)
+            if (stored == null || stored.Count == 0)
             {
                 // When the source is not an ISafeCollection or is empty, the entry is put into the
                 // source directly on the UI thread and the view refreshed; otherwise it goes
                 // through the view's add and commit.
-                if (FavoriteSourceCollectionView.SourceCollection is not ISafeCollection item2 || item2.TryGetLatestCountFaster() == 0)
+                if (FavoriteSourceCollectionView.SourceCollection is not ISafeCollection safeCollection || safeCollection.TryGetLatestCountFaster() == 0)
                 {
                     DispatchIfNecessary(() => FavoriteSourceCollectionView.SourceCollection.Add(entry));
                     DispatchIfNecessary(() => FavoriteSourceCollectionView.RaiseRefresh());
@@ -675,7 +675,7 @@ namespace belreren.Pages.VideoPlayer
                 {
                     // The stored favourite is found by its key: the entry clicked may be the live
                     // list's copy of it.
-                    var favorite = _favoriteCollectionEntry.FirstOrDefaultEnumerable(f => f.Id == hashCode || f.Url == hashCode);
+                    var favorite = _favoriteCollectionEntry.FirstOrDefaultEnumerable(f => f.Id == favoriteKey || f.Url == favoriteKey);
                     if (favorite != null)
                     {
                         _favoriteSourceCollectionView.Remove(favorite);
