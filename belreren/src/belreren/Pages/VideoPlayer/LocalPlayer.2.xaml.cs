@@ -319,10 +319,10 @@ namespace belreren.Pages.VideoPlayer
 
 
             // PreviewKeyDown for fast switching channels
-            LiveDataGrid.PreviewMouseDoubleClick += (LiveDataGrid_PreviewMouseDoubleClick);
-            VodDataGrid.PreviewMouseDoubleClick += (VodDataGrid_PreviewMouseDoubleClick);
-            SeriesDataGrid.PreviewMouseDoubleClick += (SeriesDataGrid_PreviewMouseDoubleClick);
-            FavoriteDataGrid.PreviewMouseDoubleClick +=  (FavoriteDataGrid_PreviewMouseDoubleClick);
+            LiveDataGrid.PreviewMouseDoubleClick += LiveDataGrid_PreviewMouseDoubleClick;
+            VodDataGrid.PreviewMouseDoubleClick += VodDataGrid_PreviewMouseDoubleClick;
+            SeriesDataGrid.PreviewMouseDoubleClick += SeriesDataGrid_PreviewMouseDoubleClick;
+            FavoriteDataGrid.PreviewMouseDoubleClick +=  FavoriteDataGrid_PreviewMouseDoubleClick;
 
         
 
@@ -341,7 +341,7 @@ namespace belreren.Pages.VideoPlayer
 
             EpgTimeTableView.SelectedItem += EpgTimeTableView_OnSelectedItem;
    
-            EpgTimeTableView.CancelClick += (CancelTimeTable_OnClick);
+            EpgTimeTableView.CancelClick += CancelTimeTable_OnClick;
 
 
   
@@ -423,15 +423,15 @@ namespace belreren.Pages.VideoPlayer
             {
                 if (LoadingOnTop.Children.Count > 0)
                 {
-                    UIElement ue = LoadingOnTop.Children[LoadingOnTop.Children.Count - 1];
-                    if (ue is FrameworkElement fe)
+                    UIElement topElement = LoadingOnTop.Children[LoadingOnTop.Children.Count - 1];
+                    if (topElement is FrameworkElement overlay)
                     {
                         Storyboard sb = _sbOpacityDown.Clone();
                         sb.Completed += delegate
                         {
-                            FinishedRemove(fe);
+                            FinishedRemove(overlay);
                         };
-                        sb.Begin(fe);
+                        sb.Begin(overlay);
                     }
                 }
                 PlayerPage.Focus();
@@ -443,9 +443,9 @@ namespace belreren.Pages.VideoPlayer
             
         }
 
-        private void FinishedRemove(UIElement ue)
+        private void FinishedRemove(UIElement overlay)
         {
-            LoadingOnTop.Children.Remove(ue);
+            LoadingOnTop.Children.Remove(overlay);
             LoadingOnTop.Visibility = Visibility.Collapsed;
             PlayerPage.Focus();
         }

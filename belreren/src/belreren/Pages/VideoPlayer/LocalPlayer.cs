@@ -207,8 +207,8 @@ namespace belreren.Pages.VideoPlayer
                         {
                             // The label is the date two days back, for example 2024-05-10 when
                             // today is 2024-05-12 in UTC.
-                            var maybeString = now.AddDays(-2).ToString("yyyy-MM-dd");
-                            EpgTimeTableView.AfterYesterdayName = maybeString;
+                            var dayName = now.AddDays(-2).ToString("yyyy-MM-dd");
+                            EpgTimeTableView.AfterYesterdayName = dayName;
                             EpgTimeTableView.AfterYesterdayVisibility = Visibility.Visible;
                         }
                         else
@@ -219,8 +219,8 @@ namespace belreren.Pages.VideoPlayer
 
                         if (epg.Value.ContainsKey("old_yesterday"))
                         {
-                            var maybeString = now.AddDays(-3).ToString("yyyy-MM-dd");
-                            EpgTimeTableView.OldYesterdayName = maybeString;
+                            var dayName = now.AddDays(-3).ToString("yyyy-MM-dd");
+                            EpgTimeTableView.OldYesterdayName = dayName;
                             EpgTimeTableView.OldYesterdayVisibility = Visibility.Visible;
                         }
                         else

@@ -293,7 +293,7 @@ public partial class LocalPlayer : INotifyPropertyChanged
         {
             // Favourites play only with exactly one row selected. The other lists accept any
             // non-empty selection.
-            if (sender is DataGrid dg && dg.SelectedItems.Count == 1)
+            if (sender is DataGrid grid && grid.SelectedItems.Count == 1)
             {
                 if (FavoriteSourceCollectionView.CurrentItem is M3UEntry m3uEntry)
                 {
@@ -321,7 +321,7 @@ public partial class LocalPlayer : INotifyPropertyChanged
     {
         try
         {
-            if (sender is DataGrid dg && dg.SelectedItems.Count > 0)
+            if (sender is DataGrid grid && grid.SelectedItems.Count > 0)
             {
                 if (LiveSourceCollectionView.CurrentItem is M3UEntry m3UEntry)
                 {
@@ -346,7 +346,7 @@ public partial class LocalPlayer : INotifyPropertyChanged
     {
         try
         {
-            if (sender is DataGrid dg && dg.SelectedItems.Count > 0)
+            if (sender is DataGrid grid && grid.SelectedItems.Count > 0)
             {
                 if (VodSourceCollectionView.CurrentItem is M3UEntry m3UEntry)
                 {
@@ -372,7 +372,7 @@ public partial class LocalPlayer : INotifyPropertyChanged
     {
         try
         {
-            if (sender is DataGrid dg && dg.SelectedItems.Count > 0)
+            if (sender is DataGrid grid && grid.SelectedItems.Count > 0)
             {
                 if (SeriesSourceCollectionView.CurrentItem is M3UEntry m3UEntry)
                 {
