@@ -110,7 +110,7 @@ namespace belreren.Pages.VideoPlayer
 					}
 
 					this._playCancelToken = playCancelToken = new();
-					PlayEntry tvArchivePlayItem = null;
+					PlayEntry playEntry = null;
 					string url = null;
 
 					switch (this.AccountType)
@@ -138,17 +138,17 @@ namespace belreren.Pages.VideoPlayer
 								// with StreamUpdateLink and the request is retried once. If the
 								// retry is also null, url stays null and nothing below it is
 								// loaded.
-								tvArchivePlayItem = await MagClient.GetStreamTvArchiveLink(UrlTypeEnum.TvArchive, play.Url, string.Empty, play.Id, play.Protocol, this._playCancelToken.Token);
+								playEntry = await MagClient.GetStreamTvArchiveLink(UrlTypeEnum.TvArchive, play.Url, string.Empty, play.Id, play.Protocol, this._playCancelToken.Token);
 
-								if (tvArchivePlayItem == null)
+								if (playEntry == null)
 								{
 									await MagClient.StreamUpdateLink(this._playCancelToken.Token);
-									tvArchivePlayItem = await MagClient.GetStreamTvArchiveLink(UrlTypeEnum.TvArchive, play.Url, string.Empty, play.Id, play.Protocol, this._playCancelToken.Token);
+									playEntry = await MagClient.GetStreamTvArchiveLink(UrlTypeEnum.TvArchive, play.Url, string.Empty, play.Id, play.Protocol, this._playCancelToken.Token);
 								}
 
-								if (tvArchivePlayItem != null)
+								if (playEntry != null)
 								{
-									url = tvArchivePlayItem.Link;
+									url = playEntry.Link;
 								}
 							}
 							else
@@ -161,17 +161,17 @@ namespace belreren.Pages.VideoPlayer
 									// falls back to the handshake address.
 									case UrlTypeEnum.Live when play.UseHttpTmpLink != 0 || play.Url.IndexOfAnyArray(new string[] { "is_tmp_ffmpeg_url_used=", "ffmpeg_burl=", "deflect" }) != -1:
 									{
-										tvArchivePlayItem = await MagClient.GetStreamLink(UrlTypeEnum.Live, play.Url, "ffmpeg", play.Id, play.Protocol, this._playCancelToken.Token);
+										playEntry = await MagClient.GetStreamLink(UrlTypeEnum.Live, play.Url, "ffmpeg", play.Id, play.Protocol, this._playCancelToken.Token);
 
-										if (tvArchivePlayItem != null)
+										if (playEntry != null)
 										{
-											url = tvArchivePlayItem.Link;
+											url = playEntry.Link;
 											break;
 										}
 
 										await MagClient.StreamUpdateLink(this._playCancelToken.Token);
-										tvArchivePlayItem = await MagClient.GetStreamLink(UrlTypeEnum.Live, play.Url, "ffmpeg", play.Id, play.Protocol, this._playCancelToken.Token);
-										url = tvArchivePlayItem != null ? tvArchivePlayItem.Link : MagClient.Handshake(play.Url);
+										playEntry = await MagClient.GetStreamLink(UrlTypeEnum.Live, play.Url, "ffmpeg", play.Id, play.Protocol, this._playCancelToken.Token);
+										url = playEntry != null ? playEntry.Link : MagClient.Handshake(play.Url);
 
 										break;
 									}
@@ -182,7 +182,7 @@ namespace belreren.Pages.VideoPlayer
 
 										if (epg != null && epg.Count > 0)
 										{
-											tvArchivePlayItem = new PlayEntry(url, epg);
+											playEntry = new PlayEntry(url, epg);
 										}
 
 										break;
@@ -193,20 +193,20 @@ namespace belreren.Pages.VideoPlayer
 										// portal request and go straight to the handshake address.
 										if (!play.Protocol.StartsWithQuick("ffmpeg"))
 										{
-											tvArchivePlayItem = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Vod, play.Url, play.GenreId, play.Id, play.Protocol, this._playCancelToken.Token);
+											playEntry = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Vod, play.Url, play.GenreId, play.Id, play.Protocol, this._playCancelToken.Token);
 
-											if (tvArchivePlayItem != null)
+											if (playEntry != null)
 											{
-												url = tvArchivePlayItem.Link;
+												url = playEntry.Link;
 												break;
 											}
 
 											await MagClient.StreamUpdateLink(this._playCancelToken.Token);
-											tvArchivePlayItem = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Vod, play.Url, play.GenreId, play.Id, play.Protocol, this._playCancelToken.Token);
+											playEntry = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Vod, play.Url, play.GenreId, play.Id, play.Protocol, this._playCancelToken.Token);
 
-											if (tvArchivePlayItem != null)
+											if (playEntry != null)
 											{
-												url = tvArchivePlayItem.Link;
+												url = playEntry.Link;
 											}
 
 											break;
@@ -221,20 +221,20 @@ namespace belreren.Pages.VideoPlayer
 										{
 											// For series, play.Id is passed in both id positions,
 											// where films pass GenreId first.
-											tvArchivePlayItem = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Series, play.Url, play.Id, play.Id, play.Protocol, this._playCancelToken.Token);
+											playEntry = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Series, play.Url, play.Id, play.Id, play.Protocol, this._playCancelToken.Token);
 
-											if (tvArchivePlayItem != null)
+											if (playEntry != null)
 											{
-												url = tvArchivePlayItem.Link;
+												url = playEntry.Link;
 												break;
 											}
 
 											await MagClient.StreamUpdateLink(this._playCancelToken.Token);
-											tvArchivePlayItem = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Series, play.Url, play.Id, play.Id, play.Protocol, this._playCancelToken.Token);
+											playEntry = await MagClient.GetFilmOrSeriesLink(UrlTypeEnum.Series, play.Url, play.Id, play.Id, play.Protocol, this._playCancelToken.Token);
 
-											if (tvArchivePlayItem != null)
+											if (playEntry != null)
 											{
-												url = tvArchivePlayItem.Link;
+												url = playEntry.Link;
 											}
 
 											break;
@@ -311,7 +311,7 @@ namespace belreren.Pages.VideoPlayer
 
 						if (play.UrlType == UrlTypeEnum.Live || isArchived)
 						{
-							if (tvArchivePlayItem?.Epg != null && tvArchivePlayItem.Epg.Count > 0)
+							if (playEntry?.Epg != null && playEntry.Epg.Count > 0)
 							{
 								// For catch-up, the programme is found by matching its stop
 								// timestamp against the cached list of the day shown in the timetable.
@@ -330,15 +330,15 @@ namespace belreren.Pages.VideoPlayer
 									long nowtimestamp = UnixtimeExtensions.UnixTimestamp();
 									// This picks the programme running at the current Unix time.
 									// If none matches, the first listing is used.
-									this._epgItemTemp = tvArchivePlayItem.EpgFirstOrDefault(item => item.start_timestamp <= nowtimestamp && item.stop_timestamp > nowtimestamp);
+									this._epgItemTemp = playEntry.EpgFirstOrDefault(item => item.start_timestamp <= nowtimestamp && item.stop_timestamp > nowtimestamp);
 
 									if (this._epgItemTemp == null)
 									{
-										this._epgItemTemp = tvArchivePlayItem.Epg[0];
+										this._epgItemTemp = playEntry.Epg[0];
 									}
 								}
 
-								this.EpgListItems.ReplaceRange(tvArchivePlayItem.Epg);
+								this.EpgListItems.ReplaceRange(playEntry.Epg);
 							}
 							else if (this.AccountType == PortalType.UserPass)
 							{
