@@ -134,7 +134,7 @@ namespace belreren.Controls.OpenDialog
 
         private void ChooseButton_OnClick(object sender, RoutedEventArgs e)
         {
-            VistaOpenFileDialog vofd = new VistaOpenFileDialog
+            VistaOpenFileDialog openFileDialog = new VistaOpenFileDialog
             {
                 Multiselect = false,
                 Title = "SelectPlaylistFile",
@@ -148,7 +148,7 @@ namespace belreren.Controls.OpenDialog
                     // The dialog opens in the folder of the current location. GetDirectoryName
                     // throws on a path with invalid characters, such as some web addresses, and
                     // the empty catch then lets the dialog open at its default folder.
-                    vofd.FileName = Path.GetDirectoryName(tbLocation.Text);
+                    openFileDialog.FileName = Path.GetDirectoryName(tbLocation.Text);
                 }
                 catch
                 {
@@ -156,9 +156,9 @@ namespace belreren.Controls.OpenDialog
             }
             // ShowDialog returns bool?, so only an explicit true replaces the location. Cancelling
             // keeps the typed text.
-            if (vofd.ShowDialog(AppSettings.Main) == true)
+            if (openFileDialog.ShowDialog(AppSettings.Main) == true)
             {
-                tbLocation.Text = vofd.FileName;
+                tbLocation.Text = openFileDialog.FileName;
             }
         }
 
@@ -231,25 +231,25 @@ namespace belreren.Controls.OpenDialog
 
         private void PosterButton_OnClick(object sender, RoutedEventArgs e)
         {
-            VistaOpenFileDialog vofd = new VistaOpenFileDialog
+            VistaOpenFileDialog openFileDialog = new VistaOpenFileDialog
             {
                 Multiselect = false,
                 Title = "SelectPosterFile",
                 RestoreDirectory = true,
                 Filter = "SupportedImage(*.jpeg;*.jpg;*.png;*.gif;*.bmp;*.tif;*.tiff;*.ico)|*.jpeg;*.jpg;*.png;*.gif;*.bmp;*.tif;*.tiff;*.ico|"
             };
-            if (vofd.ShowDialog(AppSettings.Main) == true)
+            if (openFileDialog.ShowDialog(AppSettings.Main) == true)
             {
-                PosterPath = vofd.FileName;
+                PosterPath = openFileDialog.FileName;
                 // Same off-thread load and UI-thread hand-off as in the constructor. The chosen
                 // path is stored before loading, so it is kept even if the load does not finish;
                 // a poster chosen or reset since then keeps the screen.
                 Task.Run(async () =>
                  {
-                     ImageSource posterBitmapImage = await vofd.FileName.LoadImage();
+                     ImageSource posterBitmapImage = await openFileDialog.FileName.LoadImage();
                      DispatcherHelper.InvokeOnUI(() =>
                      {
-                         if (!PosterPath.EqualsFast(vofd.FileName)) return;
+                         if (!PosterPath.EqualsFast(openFileDialog.FileName)) return;
                          PosterImage.Source = posterBitmapImage;
                          PosterImage.Visibility = Visibility.Visible;
                          ViewboxPoster.Visibility = Visibility.Collapsed;
