@@ -192,13 +192,13 @@ namespace belreren.Controls.Subtitles
                 // dispatcher.
                 belreren.Helpers.DispatcherHelper.InvokeOnUI(() => SubtitleList.Clear());
 
-                var tempList = await SearchSuppliers(query);
+                var entries = await SearchSuppliers(query);
 
-                if (tempList == null)
+                if (entries == null)
                 {
                     StatusText = LanguageManager.GetLanguageValue(LanguageKey.ServerMayBeOffline);
                 }
-                else if (tempList.Count == 0)
+                else if (entries.Count == 0)
                 {
                     StatusText = LanguageManager.GetLanguageValue(LanguageKey.NoSubtitlesFound);
                 }
@@ -206,17 +206,14 @@ namespace belreren.Controls.Subtitles
                 {
                     await belreren.Helpers.DispatcherHelper.RunAsyncOnUI(() =>
                     {
-                        SubtitleList.AddRange(tempList);
+                        SubtitleList.AddRange(entries);
 
                         //Sort out downloadable files
-                        var list = SubtitleList;
                         // Holds SyncRoot while enumerating, so code that takes the same lock
                         // cannot change the list while each entry fetches its file content.
-                        var locker = SubtitleList.SyncRoot;
-
-                        lock (locker)
+                        lock (SubtitleList.SyncRoot)
                         {
-                            list.ForEachEnumerable(x => x.FetchFileContent());
+                            SubtitleList.ForEachEnumerable(x => x.FetchFileContent());
                         }
                     });
 
@@ -237,7 +234,7 @@ namespace belreren.Controls.Subtitles
         /// </summary>
         private async Task<List<SubtitleEntry>> SearchSuppliers(string query)
         {
-            var tempList = new List<SubtitleEntry>();
+            var entries = new List<SubtitleEntry>();
 
             var selectedCode = SelectedLanguage?.Code;
             // No selection or the unknown-language placeholder sends an empty code instead of a
@@ -247,38 +244,38 @@ namespace belreren.Controls.Subtitles
                 selectedCode = StringExtensions.Empty;
             }
 
-            IEnumerable<Subtitle> os;
+            IEnumerable<Subtitle> subtitles;
 
             // The client lives only for this one query call.
-            using (OsdbClient osdb = new OsdbClient())
+            using (OsdbClient client = new OsdbClient())
             {
-                os = await osdb.SearchSubtitlesFromQueryAsync(selectedCode, query);
+                subtitles = await client.SearchSubtitlesFromQueryAsync(selectedCode, query);
             }
 
             // Null (no answer from the server) is passed on, so the status can say so.
-            if (os == null)
+            if (subtitles == null)
             {
                 return null;
             }
 
             // BucketLinks gets its own list copy; Directory joins the same links for display, so
             // two links give "link1, link2".
-            os.ForEachEnumerable(d =>
+            subtitles.ForEachEnumerable(subtitle =>
             {
                 //Add to list for opensubtitles
-                tempList.Add(new SubtitleEntry(query)
+                entries.Add(new SubtitleEntry(query)
                 {
-                    BucketLinks = new List<string>(d.BucketLinks),
-                    Directory = string.Join(", ", d.BucketLinks),
-                    FileName = d.FileName,
-                    LanguageName = d.SubLanguageName,
-                    SubtitleUrl = d.DownloadLink,
-                    ZipDownloadLink = d.ZipDownloadLink,
+                    BucketLinks = new List<string>(subtitle.BucketLinks),
+                    Directory = string.Join(", ", subtitle.BucketLinks),
+                    FileName = subtitle.FileName,
+                    LanguageName = subtitle.SubLanguageName,
+                    SubtitleUrl = subtitle.DownloadLink,
+                    ZipDownloadLink = subtitle.ZipDownloadLink,
                     DownloadCompleteAction = OnDownloaded
                 });
             });
 
-            return tempList;
+            return entries;
         }
 
         /// <summary>
