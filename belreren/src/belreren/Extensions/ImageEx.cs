@@ -6,37 +6,37 @@ namespace belreren.Extensions
         /// Recognises BMP, PNG, JPEG, GIF and TIFF by their leading bytes; any other content,
         /// including text, returns false.
         /// </summary>
-        public static bool IsKnownImage(byte b1, byte b2, byte b3)
+        public static bool IsKnownImage(byte first, byte second, byte third)
         {
-            switch (b1)
+            switch (first)
             {
                 case 0x42: //BMP
-                    if (b2 == 0x4D)
+                    if (second == 0x4D)
                         return true;
                     break;
 
                 case 0x89: //PNG
-                    if (b2 == 0x50 && b3 == 0x4E)
+                    if (second == 0x50 && third == 0x4E)
                         return true;
                     break;
 
                 case 0xff: //JPG
-                    if (b2 == 0xD9 || (b2 == 0xD8 && b3 == 0xFF))
+                    if (second == 0xD9 || (second == 0xD8 && third == 0xFF))
                         return true;
                     break;
 
                 case 0x47: //GIF
-                    if (b2 == 0x49 && b3 == 0x46)
+                    if (second == 0x49 && third == 0x46)
                         return true;
                     break;
 
                 case 0x49: //TIFF
-                    if (b2 == 0x49 && b3 == 0x2A)
+                    if (second == 0x49 && third == 0x2A)
                         return true;
                     break;
 
                 case 0x4D: //TIFF
-                    if (b2 == 0x4D && (b3 == 0x00 || b3 == 0x2A))
+                    if (second == 0x4D && (third == 0x00 || third == 0x2A))
                         return true;
                     break;
             }
