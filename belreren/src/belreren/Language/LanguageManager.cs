@@ -21,17 +21,17 @@ namespace belreren.Language
 		{
 			BaseDirectoryUri = new Uri(AppSettings.BaseDirectory);
 			Languages = new List<string>(2);
-			var languageFileInfo = new DirectoryInfo(Path.Combine(AppSettings.BaseDirectory, "Languages"));
-			if (languageFileInfo.Exists)
+			var languageFolder = new DirectoryInfo(Path.Combine(AppSettings.BaseDirectory, "Languages"));
+			if (languageFolder.Exists)
 			{
-				FileInfo[] langFileInfo = languageFileInfo.GetFiles("*.xaml", SearchOption.TopDirectoryOnly);
+				FileInfo[] languageFiles = languageFolder.GetFiles("*.xaml", SearchOption.TopDirectoryOnly);
 				// With no folder or no files, Languages stays empty, so every SetAppLanguage call
 				// ends on the en-us fallback.
-				if (langFileInfo.Length == 0)
+				if (languageFiles.Length == 0)
 				{
 					return;
 				}
-				foreach (FileInfo fileInfo in langFileInfo)
+				foreach (FileInfo fileInfo in languageFiles)
 				{
 					var lang = fileInfo.Name.SafeNameWithoutExtension().TrimFast();
 					if (!lang.IsEmpty())
@@ -76,10 +76,9 @@ namespace belreren.Language
 			// loaded and saved as the setting.
 			if (!isChanged)
 			{
-                string url = "Languages/en-us.xaml";
                 ResourceDictionary resource = new ResourceDictionary
                 {
-                    Source = new Uri(url, UriKind.RelativeOrAbsolute)
+                    Source = new Uri("Languages/en-us.xaml", UriKind.RelativeOrAbsolute)
                 };
                 ChangeLanguage(oldLang, resource);
                 AppSettings.ConfigMng.Instance.Language = "en-us";
@@ -95,12 +94,12 @@ namespace belreren.Language
 			bool isExist = false;
 			try
 			{
-				foreach (var rd in resource.MergedDictionaries)
+				foreach (var dictionary in resource.MergedDictionaries)
 				{
-					var path = rd?.Source?.OriginalString;
+					var path = dictionary?.Source?.OriginalString;
 					if (path != null && path.FastContains(oldResourceString))
 					{
-						resourceDictionary = rd;
+						resourceDictionary = dictionary;
 						isExist = true;
 						break;
 					}
