@@ -6,23 +6,23 @@ namespace belreren.Scheduling
   {
     public ScheduledAction Action { get; set; }
 
-    public System.Guid OperaionId { get; set; }
+    public System.Guid OperationId { get; set; }
 
     public DateTime ActionTime { get; set; }
 
-    public string ReAt { get; set; }
+    public string StartAt { get; set; }
 
     public string StopAt { get; set; }
 
     /// <summary>
-    /// Start entries show ReAt and stop entries show StopAt; any other action shows only its fixed
+    /// Start entries show StartAt and stop entries show StopAt; any other action shows only its fixed
     /// text.
     /// </summary>
     public override string ToString()
     {
       switch (Action)
       {
-        case ScheduledAction.StartRecording: return LocalizedText.alh(-147264738) + ReAt;
+        case ScheduledAction.StartRecording: return LocalizedText.alh(-147264738) + StartAt;
         case ScheduledAction.StopRecording: return LocalizedText.alh(-147319755) + StopAt;
         default: return LocalizedText.alh(-147286930);
       }

@@ -22,16 +22,16 @@ public static class SchedulerService
 		Guid guid = Guid.NewGuid();
 		Schedules.Add(new ScheduleEntry
 		{
-			OperaionId = guid,
+			OperationId = guid,
 			Action = ScheduledAction.StartRecording,
 			ActionTime = startRecording,
-			ReAt = startRecording.ToString(CultureInfo.InvariantCulture)
+			StartAt = startRecording.ToString(CultureInfo.InvariantCulture)
 		});
 		if (endRecording.HasValue)
 		{
 			Schedules.Add(new ScheduleEntry
 			{
-				OperaionId = guid,
+				OperationId = guid,
 				Action = ScheduledAction.StopRecording,
 				ActionTime = endRecording.Value,
 				StopAt = endRecording.Value.ToString(CultureInfo.InvariantCulture)
@@ -41,7 +41,7 @@ public static class SchedulerService
 
 	public static int RemoveOperation(Guid operationId)
 	{
-		return Schedules.RemoveAll((ScheduleEntry p) => p.OperaionId == operationId);
+		return Schedules.RemoveAll((ScheduleEntry p) => p.OperationId == operationId);
 	}
 
 	public static int RemoveAction(ScheduledAction scheduledAction)
