@@ -7,14 +7,14 @@ namespace belreren.Controls.OpenDialog
         public AccountDialogResult(AccountButtonResult result, Account account)
         {
             this.Result = result;
-            this.Acc = account;
+            this.Account = account;
         }
 
         public AccountButtonResult Result { get; }
         /// <summary>
         /// Settable, unlike Result.
         /// </summary>
-        public Account Acc { get; set; }
+        public Account Account { get; set; }
 
         /// <summary>
         /// Shallow copy: the new result shares the same Account instance, so changes inside the
@@ -22,7 +22,7 @@ namespace belreren.Controls.OpenDialog
         /// </summary>
         public AccountDialogResult Clone()
         {
-            return new AccountDialogResult(Result, Acc);
+            return new AccountDialogResult(Result, Account);
         }
     }
 
