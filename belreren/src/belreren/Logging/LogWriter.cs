@@ -27,27 +27,27 @@ namespace belreren.Logging
 				var date = System.DateTime.Now;
 				// The date gives one file per local day.
 				var path = System.IO.Path.Combine(_baseDirectory, "Logs", "SFLog" + date.ToString("yyyyMMdd") + ".txt");
-				System.IO.FileStream fs;
+				System.IO.FileStream stream;
 				if (!System.IO.File.Exists(path))
 				{
-					fs = LogStreamFactory.Create(path);
+					stream = LogStreamFactory.Create(path);
 				}
 				else
 				{
 					isAppend = true;
-					fs = LogStreamFactory.Append(path);
+					stream = LogStreamFactory.Append(path);
 				}
-				using (var m_streamWriter = new System.IO.StreamWriter(fs))
+				using (var writer = new System.IO.StreamWriter(stream))
 				{
 					if (!isAppend)
 					{
-						m_streamWriter.WriteLine("Log file created:{0}", date);
-						m_streamWriter.WriteLine(@"-------------------------------");
-						m_streamWriter.WriteLine();
+						writer.WriteLine("Log file created:{0}", date);
+						writer.WriteLine(@"-------------------------------");
+						writer.WriteLine();
 					}
-					m_streamWriter.WriteLine("Log Info {0}", date);
-					m_streamWriter.WriteLine(logMessage);
-					m_streamWriter.WriteLine(@"-------------------------------");
+					writer.WriteLine("Log Info {0}", date);
+					writer.WriteLine(logMessage);
+					writer.WriteLine(@"-------------------------------");
 				}
 			}
 			catch { }
