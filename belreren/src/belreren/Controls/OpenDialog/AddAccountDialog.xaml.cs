@@ -88,10 +88,10 @@ namespace belreren.Controls.OpenDialog
                     // touched on the UI thread.
                     Task.Run(async () =>
                     {
-                        var backgroundImg = await PosterPath.LoadImage();
+                        var poster = await PosterPath.LoadImage();
                         DispatcherHelper.InvokeOnUI(() =>
                         {
-                            PosterImage.Source = backgroundImg;
+                            PosterImage.Source = poster;
                             PosterImage.Visibility = Visibility.Visible;
                             ViewboxPoster.Visibility = Visibility.Collapsed;
                         });
@@ -207,27 +207,27 @@ namespace belreren.Controls.OpenDialog
             
             var macAddress = MacUnmask.Text;
 
-            string tips = null;
+            string message = null;
             // The checks run in order (name, portal address, MAC) and only the first failure is
-            // reported. tips stays null when all three pass.
+            // reported. message stays null when all three pass.
             if (tbName.Text.IsEmpty())
             {
-                tips = LanguageManager.GetLanguageValue("Play_Tips_ShowMac_ChangeChannelGroup_Name");
+                message = LanguageManager.GetLanguageValue("Play_Tips_ShowMac_ChangeChannelGroup_Name");
             }
             else if (!tbAddress.Text.IsValidPortal())
             {
-                tips = LanguageManager.GetLanguageValue("Play_Tips_ShowMac_ChangeChannelGroup_Url");
+                message = LanguageManager.GetLanguageValue("Play_Tips_ShowMac_ChangeChannelGroup_Url");
             }
             else if (!macAddress.IsValidMac())
             {
-                tips = LanguageManager.GetLanguageValue("Play_Tips_ShowMac_ChangeChannelGroup_Mac");
+                message = LanguageManager.GetLanguageValue("Play_Tips_ShowMac_ChangeChannelGroup_Mac");
             }
-            if (!tips.IsEmpty())
+            if (!message.IsEmpty())
             {
                 // The message is shown through DataContext, Yes is hidden and No is relabelled.
                 // The early return means no account is built and OkClick is not raised.
                 DispatcherHelper.CheckInvokeOnUI(() => {
-                    DataContext = tips;
+                    DataContext = message;
                     YesNo.Visibility = Visibility.Visible;
                     No.Content = LanguageManager.GetLanguageValue("Global_OK");
                     Yes.Visibility = Visibility.Hidden;
@@ -342,12 +342,12 @@ namespace belreren.Controls.OpenDialog
                 PosterPath = openFileDialog.FileName;
                 Task.Run(async () =>
                 {
-                    var backgroundImg = await openFileDialog.FileName.LoadImage();
+                    var poster = await openFileDialog.FileName.LoadImage();
                     DispatcherHelper.InvokeOnUI(() =>
                     {
                         // A poster chosen or reset since then keeps the screen.
                         if (!PosterPath.EqualsFast(openFileDialog.FileName)) return;
-                        PosterImage.Source = backgroundImg;
+                        PosterImage.Source = poster;
                         PosterImage.Visibility = Visibility.Visible;
                         ViewboxPoster.Visibility = Visibility.Collapsed;
                     });
