@@ -19,10 +19,10 @@ namespace belreren.Extensions
 
         public static string GetCaptureFilePath(this string folderPath, string prefix, string extension)
         {
-            var dt = DateTime.UtcNow;
+            var now = DateTime.UtcNow;
             // Fields are not zero-padded, so 09:05:03.007 UTC gives "9-5-3-7" and names do not
             // sort by time.
-            var fileName = $"{dt.Year}-{dt.Month}-{dt.Day}-{dt.Hour}-{dt.Minute}-{dt.Second}-{dt.Millisecond}";
+            var fileName = $"{now.Year}-{now.Month}-{now.Day}-{now.Hour}-{now.Minute}-{now.Second}-{now.Millisecond}";
             if (!Directory.Exists(folderPath))
             {
                 Directory.CreateDirectory(folderPath);
