@@ -41,12 +41,12 @@ public static class SchedulerService
 
 	public static int RemoveOperation(Guid operationId)
 	{
-		return Schedules.RemoveAll((ScheduleEntry p) => p.OperationId == operationId);
+		return Schedules.RemoveAll((ScheduleEntry entry) => entry.OperationId == operationId);
 	}
 
 	public static int RemoveAction(ScheduledAction scheduledAction)
 	{
-		return Schedules.RemoveAll((ScheduleEntry p) => p.Action == scheduledAction);
+		return Schedules.RemoveAll((ScheduleEntry entry) => entry.Action == scheduledAction);
 	}
 
 	public static List<ScheduleEntry> GetAllSchedules()
@@ -56,10 +56,10 @@ public static class SchedulerService
 		if (Schedules.Count > 0)
 		{
 			// Sorts a copy so the order of the live list is left as it is.
-			List<ScheduleEntry> list = new List<ScheduleEntry>(Schedules.Count);
-			list.AddRange(Schedules);
-			list.Sort((ScheduleEntry x, ScheduleEntry y) => x.ActionTime.CompareTo(y.ActionTime));
-			return list;
+			List<ScheduleEntry> copy = new List<ScheduleEntry>(Schedules.Count);
+			copy.AddRange(Schedules);
+			copy.Sort((ScheduleEntry x, ScheduleEntry y) => x.ActionTime.CompareTo(y.ActionTime));
+			return copy;
 		}
 		return null;
 	}
