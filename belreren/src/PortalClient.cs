@@ -14,10 +14,10 @@ using belreren.M3U.Models;
 using belreren.M3U.Xtream;
 using belreren.M3U.Xtream.Entities;
 
-public sealed partial class PortalClient : d
+public sealed partial class PortalClient : IPortalClient
 {
-	private static d instance;
-	public static d GetInstance()
+	private static IPortalClient instance;
+	public static IPortalClient GetInstance()
 	{
 		var current = instance;
 		// Created on first call and reused afterwards.

@@ -10,7 +10,7 @@ using belreren.M3U.Xtream.Entities;
 /// <summary>
 /// The Xtream client, PortalClient, as its callers reach it through PortalClient.GetInstance().
 /// </summary>
-public interface d
+public interface IPortalClient
 {
 	/// <summary>GET sends the parameters in the query string; POST sends them as a form.</summary>
 	HttpRequestMethods RequestMethod { get; set; }
