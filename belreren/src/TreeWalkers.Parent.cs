@@ -7,7 +7,7 @@ public static partial class TreeWalkers
     /// The visual parent, or the logical parent where there is none (content elements, and
     /// elements outside a visual tree).
     /// </summary>
-    private static DependencyObject dke(DependencyObject element)
+    private static DependencyObject GetVisualOrLogicalParent(DependencyObject element)
     {
         var parent = element is Visual ? VisualTreeHelper.GetParent(element) : null;
         return parent ?? LogicalTreeHelper.GetParent(element);

@@ -9,12 +9,12 @@ public static partial class TreeWalkers
     private static IEnumerable<DependencyObject> Ancestors(DependencyObject element)
     {
         DependencyObject current;
-        // The element itself is skipped; enumeration starts at the first result of dke.
-        current = dke(element);
+        // The element itself is skipped; enumeration starts at the first result of GetVisualOrLogicalParent.
+        current = GetVisualOrLogicalParent(element);
         while (current != null)
         {
             yield return current;
-            current = dke(current);
+            current = GetVisualOrLogicalParent(current);
         }
     }
 
@@ -24,13 +24,13 @@ public static partial class TreeWalkers
     private static IEnumerable<DependencyObject> AncestorChain(DependencyObject element)
     {
         DependencyObject current;
-        // Unlike Ancestors, a null element raises ArgumentNullException instead of reaching dke.
+        // Unlike Ancestors, a null element raises ArgumentNullException instead of reaching GetVisualOrLogicalParent.
         if (element == null)
         {
             throw new ArgumentNullException(LocalizedText.alh(1357504329));
         }
         current = element;
-        while ((current = dke(current)) != null)
+        while ((current = GetVisualOrLogicalParent(current)) != null)
         {
             yield return current;
         }
