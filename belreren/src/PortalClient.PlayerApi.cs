@@ -169,7 +169,7 @@ public sealed partial class PortalClient
 	}
 
 	/// <summary>
-	/// A series is a folder: no URL; its Id opens its episodes. Flag numbers the entries from 1.
+	/// A series is a folder: no URL; its Id opens its episodes. NextIndex numbers the entries from 1.
 	/// </summary>
 	private sealed partial class SeriesGroupingState
 	{
@@ -177,7 +177,7 @@ public sealed partial class PortalClient
 		{
 			Entries.Add(new M3UEntry
 			{
-				Index = Flag++,
+				Index = NextIndex++,
 				Title = series.name,
 				Id = series.series_id.ToString(),
 				LogoUrl = series.cover,
@@ -189,7 +189,7 @@ public sealed partial class PortalClient
 	}
 
 	/// <summary>
-	/// The episodes of every season in one list, numbered from 1 (Flag) across the seasons.
+	/// The episodes of every season in one list, numbered from 1 (NextIndex) across the seasons.
 	/// </summary>
 	private sealed partial class SeriesEpisodeState
 	{
@@ -205,7 +205,7 @@ public sealed partial class PortalClient
 			var id = episode.id.ToString();
 			Entries.Add(new M3UEntry
 			{
-				Index = Flag++,
+				Index = NextIndex++,
 				Title = episode.title,
 				Id = id,
 				Url = GetInstance().BuildUrl(id, UrlTypeEnum.Series, "series", episode.container_extension),

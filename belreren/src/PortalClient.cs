@@ -19,10 +19,8 @@ public sealed partial class PortalClient : IPortalClient
 	private static IPortalClient instance;
 	public static IPortalClient GetInstance()
 	{
-		var current = instance;
 		// Created on first call and reused afterwards.
-		var result = current ?? (instance = new PortalClient());
-		return result;
+		return instance ?? (instance = new PortalClient());
 	}
 
 	private string baseUrl;
@@ -48,12 +46,12 @@ public sealed partial class PortalClient : IPortalClient
 		{
 			// Cleared first so a new value replaces the earlier headers instead of merging with
 			// them.
-			if (((ICollection<KeyValuePair<string, string>>)headerValues).Count > 0) ((ICollection<KeyValuePair<string, string>>)headerValues).Clear();
+			if (headerValues.Count > 0) headerValues.Clear();
 			headers = value.TrimFast();
 			if (!headers.IsEmpty())
 			{
 				var parsedHeaders = headers.ParseHttpHeaders();
-				if (parsedHeaders.Count > 0) headerValues.AddRange((IEnumerable<KeyValuePair<string, string>>)parsedHeaders);
+				if (parsedHeaders.Count > 0) headerValues.AddRange(parsedHeaders);
 			}
 		}
 	}
@@ -257,7 +255,7 @@ public sealed partial class PortalClient : IPortalClient
 			var series = await LoadSeriesAsync(categoryId, token);
 			if (series != null && series.Count > 0)
 			{
-				state.Flag = 1;
+				state.NextIndex = 1;
 				state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
 				// Series covers are always shown, ignoring the logo setting used elsewhere.
 				state.LogoVisibility = Visibility.Visible;
@@ -283,7 +281,7 @@ public sealed partial class PortalClient : IPortalClient
 			XtreamSeriesInfo seriesInfo = await LoadSeriesInfoAsync(seriesId, state.Token);
 			if (seriesInfo?.episodes != null && seriesInfo.episodes.Count > 0)
 			{
-				state.Flag = 1;
+				state.NextIndex = 1;
 				state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
 				state.LogoVisibility = !belreren.AppSettings.ConfigMng.Instance.IsLogo ? Visibility.Collapsed : Visibility.Visible;
 				state.Entries = new List<M3UEntry>(seriesInfo.episodes.Count);
@@ -351,7 +349,7 @@ public sealed partial class PortalClient : IPortalClient
 				client.UserAgent = UserAgent;
 				client.Referer = baseUrl;
 				client.HttpProxy = HttpProxy;
-				if (((ICollection<KeyValuePair<string, string>>)headerValues).Count > 0) client.AddHeader((IEnumerable<KeyValuePair<string, string>>)headerValues);
+				if (headerValues.Count > 0) client.AddHeader(headerValues);
 				if (cookies.Count > 0) client.AddCookie(cookies);
 				var noParameters = parameters.IsEmpty();
 				// POST is used only when the method is not GET and there are parameters; every
@@ -404,7 +402,7 @@ public sealed partial class PortalClient : IPortalClient
 	private sealed partial class SeriesGroupingState
 	{
 		public List<M3UEntry> Entries;
-		public int Flag;
+		public int NextIndex;
 		public double LogoSize;
 		public Visibility LogoVisibility;
 	}
@@ -413,7 +411,7 @@ public sealed partial class PortalClient : IPortalClient
 	{
 		public List<M3UEntry> Entries;
 		public CancellationToken Token;
-		public int Flag;
+		public int NextIndex;
 		public double LogoSize;
 		public Visibility LogoVisibility;
 		public Action<XtreamSeriesEpisode> EpisodeAction;
