@@ -44,14 +44,14 @@ public class Database
     /// <summary>
     /// Adds the account asynchronous.
     /// </summary>
-    /// <param name="accounts">The account.</param>
-    public static async Task AddAccountAsync(Account accounts)
+    /// <param name="account">The account.</param>
+    public static async Task AddAccountAsync(Account account)
     {
         // Runs on a worker thread and mutates the shared static list with no locking, so
         // overlapping add, edit and remove calls can race.
         await Task.Run(() =>
         {
-            _dataAccount.Add(accounts);
+            _dataAccount.Add(account);
             WriteAccountsToFile(_dataAccount);
         });
     }
@@ -197,7 +197,7 @@ public class Database
     {
         // Favourites live directly in the config folder under the caller's file name. Null means
         // there is nothing to load.
-        var readSavedAccount = await Task.Run<List<MagChannel>?>(() =>
+        return await Task.Run<List<MagChannel>?>(() =>
         {
             var directoryPath = AppSettings.ConfigMng.ConfigDir;
             if (!Directory.Exists(directoryPath))
@@ -224,8 +224,6 @@ public class Database
 
             return null;
         });
-
-        return readSavedAccount;
     }
 
     /// <summary>

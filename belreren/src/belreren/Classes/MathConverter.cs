@@ -35,21 +35,21 @@ namespace belreren.Classes
 
             try
             {
-                var d1 = ToDouble(value);
-                var d2 = ToDouble(parameter);
+                var left = ToDouble(value);
+                var right = ToDouble(parameter);
 
                 switch (operation)
                 {
                     case MathOperation.Add:
-                        return d1 + d2;
+                        return left + right;
                     case MathOperation.Divide:
                         // A zero or negative divisor yields DoNothing, so value 10 with parameter
                         // 0 keeps the old target value. Value 10 with parameter 4 gives 2.5.
-                        return d2 > 0 ? d1 / d2 : Binding.DoNothing;
+                        return right > 0 ? left / right : Binding.DoNothing;
                     case MathOperation.Multiply:
-                        return d1 * d2;
+                        return left * right;
                     case MathOperation.Subtract:
-                        return d1 - d2;
+                        return left - right;
                 }
             }
             catch

@@ -310,8 +310,8 @@ namespace belreren.M3U
                 {
                     // The UTC tick count is appended to the name, so each save creates a new file
                     // under media/ instead of overwriting.
-                    var nFileName = """media/""".CreateSubDirFile(string.Concat(fileName.GetFileName(), DateTime.UtcNow.Ticks, """.m3u"""), true);
-                    using var fileWrite = new FileStream(nFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+                    var filePath = """media/""".CreateSubDirFile(string.Concat(fileName.GetFileName(), DateTime.UtcNow.Ticks, """.m3u"""), true);
+                    using var fileWrite = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
                     var writer = new BinaryWriter(fileWrite, Encoding.UTF8);
                     // The playlist header line is written once before all entries, flattened
                     // across every group.
