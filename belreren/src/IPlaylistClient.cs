@@ -59,16 +59,16 @@ public interface IPlaylistClient
   void SetPassword(string value);
 
   /// <summary>
-  /// The GetOutputFolder
+  /// The GetDeviceId
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetOutputFolder();
+  string GetDeviceId();
 
   /// <summary>
-  /// The SetOutputFolder
+  /// The SetDeviceId
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetOutputFolder(string value);
+  void SetDeviceId(string value);
 
   /// <summary>
   /// The GetUserAgent
@@ -83,40 +83,40 @@ public interface IPlaylistClient
   void SetUserAgent(string value);
 
   /// <summary>
-  /// The GetDeviceName
+  /// The GetStbModel
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetDeviceName();
+  string GetStbModel();
 
   /// <summary>
-  /// The SetDeviceName
+  /// The SetStbModel
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetDeviceName(string value);
+  void SetStbModel(string value);
 
   /// <summary>
-  /// The GetCategoryName
+  /// The GetTimeZone
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetCategoryName();
+  string GetTimeZone();
 
   /// <summary>
-  /// The SetCategoryName
+  /// The SetTimeZone
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetCategoryName(string value);
+  void SetTimeZone(string value);
 
   /// <summary>
-  /// The GetStreamFormat
+  /// The GetSignature
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetStreamFormat();
+  string GetSignature();
 
   /// <summary>
-  /// The SetStreamFormat
+  /// The SetSignature
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetStreamFormat(string value);
+  void SetSignature(string value);
 
   /// <summary>
   /// The GetProxyAddress
@@ -131,16 +131,16 @@ public interface IPlaylistClient
   void SetProxyAddress(string value);
 
   /// <summary>
-  /// The GetApiVersion
+  /// The GetFirmware
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetApiVersion();
+  string GetFirmware();
 
   /// <summary>
-  /// The SetApiVersion
+  /// The SetFirmware
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetApiVersion(string value);
+  void SetFirmware(string value);
 
   /// <summary>
   /// The GetLanguageCode
@@ -155,40 +155,40 @@ public interface IPlaylistClient
   void SetLanguageCode(string value);
 
   /// <summary>
-  /// The GetPlaylistName
+  /// The GetAccountName
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetPlaylistName();
+  string GetAccountName();
 
   /// <summary>
-  /// The SetPlaylistName
+  /// The SetAccountName
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetPlaylistName(string value);
+  void SetAccountName(string value);
 
   /// <summary>
-  /// The GetContentType
+  /// The GetHeaders
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetContentType();
+  string GetHeaders();
 
   /// <summary>
-  /// The SetContentType
+  /// The SetHeaders
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetContentType(string value);
+  void SetHeaders(string value);
 
   /// <summary>
-  /// The GetOutputPath
+  /// The GetDeviceId2
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetOutputPath();
+  string GetDeviceId2();
 
   /// <summary>
-  /// The SetOutputPath
+  /// The SetDeviceId2
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetOutputPath(string value);
+  void SetDeviceId2(string value);
 
   /// <summary>
   /// The GetReferrer
@@ -203,16 +203,16 @@ public interface IPlaylistClient
   void SetReferrer(string value);
 
   /// <summary>
-  /// The GetCacheKey
+  /// The GetCookie
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetCacheKey();
+  string GetCookie();
 
   /// <summary>
-  /// The SetCacheKey
+  /// The SetCookie
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetCacheKey(string value);
+  void SetCookie(string value);
 
   /// <summary>
   /// The SetCredentialsPair

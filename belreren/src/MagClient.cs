@@ -18,12 +18,10 @@ using belreren.M3U.Xtream.Entities;
 /// come wrapped in {"js": ...}; a refused request (no token, expired token, unknown box) reads as
 /// null.
 /// The IPlaylistClient settings hold the account's fields (SetAccount): ServerAddress the portal
-/// URL, Username and Password the MAC and the serial number, OutputFolder and OutputPath the two
-/// device ids, StreamFormat the signature, DeviceName the STB model, ApiVersion the firmware,
-/// CategoryName the time zone, LanguageCode the portal language, ProxyAddress the HTTP proxy,
-/// ContentType extra header lines, CacheKey extra cookies, Referrer the Referer (the portal URL
-/// when empty), PlaylistName the account name. An empty serial, device id or signature is derived
-/// from the MAC, as a box derives them.
+/// URL, Username and Password the MAC and the serial number, LanguageCode the portal language,
+/// ProxyAddress the HTTP proxy, Headers extra header lines, Cookie extra cookies, Referrer the
+/// Referer (the portal URL when empty). An empty serial, device id or signature is derived from
+/// the MAC, as a box derives them.
 /// </summary>
 public sealed class MagClient : IPlaylistClient
 {
@@ -64,16 +62,16 @@ public sealed class MagClient : IPlaylistClient
 	{
 		SetServerAddress(account.Address.TrimFast());
 		SetCredentialsPair(account.Mac.TrimFast().FastToUpper(), account.SerialNumber.TrimFast());
-		SetOutputFolder(account.DeviceID.TrimFast());
-		SetOutputPath(account.DeviceID2.TrimFast());
-		SetDeviceName(account.StbModel.TrimFast());
-		SetApiVersion(account.Firmware.TrimFast());
-		SetCategoryName(account.TimeZone.TrimFast());
+		SetDeviceId(account.DeviceID.TrimFast());
+		SetDeviceId2(account.DeviceID2.TrimFast());
+		SetStbModel(account.StbModel.TrimFast());
+		SetFirmware(account.Firmware.TrimFast());
+		SetTimeZone(account.TimeZone.TrimFast());
 		SetUserAgent(account.UserAgent.TrimFast());
 		SetProxyAddress(account.HttpProxy.TrimFast());
-		SetContentType(account.Headers);
-		SetCacheKey(account.Cookie.TrimFast());
-		SetPlaylistName(account.Name);
+		SetHeaders(account.Headers);
+		SetCookie(account.Cookie.TrimFast());
+		SetAccountName(account.Name);
 		// The dialogs store "GET" or "POST"; only a leading G means GET.
 		SetRequestMethod(account.RequestMethod.IsNotEmpty() && account.RequestMethod[0] == 'G' ? HttpRequestMethods.GET : HttpRequestMethods.POST);
 	}
@@ -100,29 +98,29 @@ public sealed class MagClient : IPlaylistClient
 		SetPassword(password);
 	}
 
-	public string GetOutputFolder() { return deviceId; }
+	public string GetDeviceId() { return deviceId; }
 
-	public void SetOutputFolder(string value) { deviceId = value; }
+	public void SetDeviceId(string value) { deviceId = value; }
 
-	public string GetOutputPath() { return deviceId2; }
+	public string GetDeviceId2() { return deviceId2; }
 
-	public void SetOutputPath(string value) { deviceId2 = value; }
+	public void SetDeviceId2(string value) { deviceId2 = value; }
 
-	public string GetStreamFormat() { return signature; }
+	public string GetSignature() { return signature; }
 
-	public void SetStreamFormat(string value) { signature = value; }
+	public void SetSignature(string value) { signature = value; }
 
-	public string GetDeviceName() { return stbModel; }
+	public string GetStbModel() { return stbModel; }
 
-	public void SetDeviceName(string value) { stbModel = value; }
+	public void SetStbModel(string value) { stbModel = value; }
 
-	public string GetApiVersion() { return firmware; }
+	public string GetFirmware() { return firmware; }
 
-	public void SetApiVersion(string value) { firmware = value; }
+	public void SetFirmware(string value) { firmware = value; }
 
-	public string GetCategoryName() { return timeZone; }
+	public string GetTimeZone() { return timeZone; }
 
-	public void SetCategoryName(string value) { timeZone = value; }
+	public void SetTimeZone(string value) { timeZone = value; }
 
 	public string GetLanguageCode() { return language; }
 
@@ -136,21 +134,21 @@ public sealed class MagClient : IPlaylistClient
 
 	public void SetProxyAddress(string value) { httpProxy = value; }
 
-	public string GetContentType() { return headers; }
+	public string GetHeaders() { return headers; }
 
-	public void SetContentType(string value) { headers = value; }
+	public void SetHeaders(string value) { headers = value; }
 
-	public string GetCacheKey() { return cookie; }
+	public string GetCookie() { return cookie; }
 
-	public void SetCacheKey(string value) { cookie = value; }
+	public void SetCookie(string value) { cookie = value; }
 
 	public string GetReferrer() { return referrer; }
 
 	public void SetReferrer(string value) { referrer = value; }
 
-	public string GetPlaylistName() { return accountName; }
+	public string GetAccountName() { return accountName; }
 
-	public void SetPlaylistName(string value) { accountName = value; }
+	public void SetAccountName(string value) { accountName = value; }
 
 	private string SerialNumber => serialNumber.IfEmpty(Hash.Md5Hash(mac, 13, 'A', string.Empty));
 
