@@ -233,13 +233,13 @@ public interface IPlaylistClient
   /// The ResolvePlayEntryAsync
   /// </summary>
   /// <param name="type">The type<see cref="UrlTypeEnum"/></param>
-  /// <param name="id">The id<see cref="string"/></param>
-  /// <param name="strType">The strType<see cref="string"/></param>
-  /// <param name="extension">The extension<see cref="string"/></param>
-  /// <param name="recording">The recording<see cref="string"/></param>
+  /// <param name="cmd">The cmd<see cref="string"/></param>
+  /// <param name="series">The series<see cref="string"/></param>
+  /// <param name="channelId">The channelId<see cref="string"/></param>
+  /// <param name="protocol">The protocol<see cref="string"/></param>
   /// <param name="ct">The ct<see cref="CancellationToken"/></param>
   /// <returns>The <see cref="Task{PlayEntry}"/></returns>
-  Task<PlayEntry> ResolvePlayEntryAsync(UrlTypeEnum type, string id, string strType, string extension, string recording, CancellationToken ct);
+  Task<PlayEntry> ResolvePlayEntryAsync(UrlTypeEnum type, string cmd, string series, string channelId, string protocol, CancellationToken ct);
 
   /// <summary>
   /// The LoadPlaylistPageAsync
@@ -253,13 +253,13 @@ public interface IPlaylistClient
   /// <summary>
   /// The LoadFilteredPlaylistAsync
   /// </summary>
-  /// <param name="action">The action<see cref="string"/></param>
-  /// <param name="tvStreamId">The tvStreamId<see cref="string"/></param>
+  /// <param name="module">The module<see cref="string"/></param>
+  /// <param name="categoryId">The categoryId<see cref="string"/></param>
   /// <param name="filter">The filter<see cref="string"/></param>
   /// <param name="limit">The limit<see cref="int"/></param>
   /// <param name="ct">The ct<see cref="CancellationToken"/></param>
   /// <returns>The <see cref="Task{PlaylistData}"/></returns>
-  Task<PlaylistData> LoadFilteredPlaylistAsync(string action, string tvStreamId, string filter, int limit, CancellationToken ct);
+  Task<PlaylistData> LoadFilteredPlaylistAsync(string module, string categoryId, string filter, int limit, CancellationToken ct);
 
   /// <summary>
   /// The LoadPlaylistByIdAsync

@@ -290,11 +290,11 @@ public sealed class MagClient : IPlaylistClient
 	}
 
 	/// <summary>
-	/// The entries of a list module (action: itv, vod or series) in a genre or category
-	/// (tvStreamId) whose names hold filter, up to limit pages (0: all), as the player lists them:
+	/// The entries of a list module (itv, vod or series) in a genre or category
+	/// (categoryId) whose names hold filter, up to limit pages (0: all), as the player lists them:
 	/// Url is the item's portal command, Id its id (a series keeps its episode numbers in Series).
 	/// </summary>
-	public async Task<PlaylistData> LoadFilteredPlaylistAsync(string action, string tvStreamId, string filter, int limit, CancellationToken ct)
+	public async Task<PlaylistData> LoadFilteredPlaylistAsync(string module, string categoryId, string filter, int limit, CancellationToken ct)
 	{
 		var entries = new List<M3UEntry>();
 		var logoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
@@ -305,16 +305,16 @@ public sealed class MagClient : IPlaylistClient
 			entries.Add(entry);
 			return entry;
 		}
-		switch (action)
+		switch (module)
 		{
 			case "itv":
-				foreach (var channel in await GetListAsync<MagChannel>(action, tvStreamId, filter, limit, ct))
+				foreach (var channel in await GetListAsync<MagChannel>(module, categoryId, filter, limit, ct))
 				{
 					Add(channel.name, channel.cmd, channel.logo, channel.id, channel.tv_genre_id, UrlTypeEnum.Live).UseHttpTmpLink = channel.use_http_tmp_link;
 				}
 				break;
 			case "series":
-				foreach (var series in await GetListAsync<MagSeries>(action, tvStreamId, filter, limit, ct))
+				foreach (var series in await GetListAsync<MagSeries>(module, categoryId, filter, limit, ct))
 				{
 					var entry = Add(series.name, series.cmd, series.screenshot_uri, series.id, series.category_id, UrlTypeEnum.Series);
 					entry.Description = series.description;
@@ -324,7 +324,7 @@ public sealed class MagClient : IPlaylistClient
 				}
 				break;
 			default:
-				foreach (var vod in await GetListAsync<MagVod>(action, tvStreamId, filter, limit, ct))
+				foreach (var vod in await GetListAsync<MagVod>(module, categoryId, filter, limit, ct))
 				{
 					var entry = Add(vod.name, vod.cmd, vod.screenshot_uri, vod.id, vod.category_id, UrlTypeEnum.Vod);
 					entry.Description = vod.description;
