@@ -346,7 +346,7 @@ public sealed class MagClient : IPlaylistClient
 	/// The playable address of a portal command: "ffmpeg http://host/ch/1" gives
 	/// "http://host/ch/1"; a command without the player word before it is an address already.
 	/// </summary>
-	public static string Handshake(string cmd)
+	public static string GetUrlFromCommand(string cmd)
 	{
 		var value = cmd.TrimFast();
 		var index = value.IsNotEmpty() ? value.IndexOfQuick(' ') : -1;
@@ -388,7 +388,7 @@ public sealed class MagClient : IPlaylistClient
 		var link = await RequestAsync<MagChannel>(StringExtensions.FastConcat(new[] { "type=", module, "&action=create_link&cmd=", Escape(cmd), "&series=", type == UrlTypeEnum.Series ? Escape(series) : string.Empty, "&forced_storage=0&disable_ad=0&download=0" }), ct);
 		if (link == null || link.cmd.IsEmpty()) return null;
 		var epg = type == UrlTypeEnum.Live || type == UrlTypeEnum.TvArchive ? await GetShortEpgAsync(channelId, ct) : null;
-		return new PlayEntry(Handshake(link.cmd), epg);
+		return new PlayEntry(GetUrlFromCommand(link.cmd), epg);
 	}
 
 	/// <summary>

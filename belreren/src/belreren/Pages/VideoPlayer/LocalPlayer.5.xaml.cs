@@ -171,13 +171,13 @@ namespace belreren.Pages.VideoPlayer
 
 										await MagClient.StreamUpdateLink(this._playCancelToken.Token);
 										tvArchivePlayItem = await MagClient.GetStreamLink(UrlTypeEnum.Live, play.Url, "ffmpeg", play.Id, play.Protocol, this._playCancelToken.Token);
-										url = tvArchivePlayItem != null ? tvArchivePlayItem.Link : MagClient.Handshake(play.Url);
+										url = tvArchivePlayItem != null ? tvArchivePlayItem.Link : MagClient.GetUrlFromCommand(play.Url);
 
 										break;
 									}
 									case UrlTypeEnum.Live:
 									{
-										url = MagClient.Handshake(play.Url);
+										url = MagClient.GetUrlFromCommand(play.Url);
 										var epg = await MagClient.GetEpgInfo(play.Id, this._playCancelToken.Token);
 
 										if (epg != null && epg.Count > 0)
@@ -212,7 +212,7 @@ namespace belreren.Pages.VideoPlayer
 											break;
 										}
 
-										url = MagClient.Handshake(play.Url);
+										url = MagClient.GetUrlFromCommand(play.Url);
 										break;
 									}
 									case UrlTypeEnum.Series when !play.Url.IsHttp():
@@ -240,12 +240,12 @@ namespace belreren.Pages.VideoPlayer
 											break;
 										}
 
-										url = MagClient.Handshake(play.Url);
+										url = MagClient.GetUrlFromCommand(play.Url);
 										break;
 									}
 									default:
 									{
-										url = MagClient.Handshake(play.Url);
+										url = MagClient.GetUrlFromCommand(play.Url);
 										break;
 									}
 								}
