@@ -143,26 +143,26 @@ namespace belreren.M3U
                 var currentGroup = dict[DefaultGroup] = new List<M3UEntry>();
                 // Entries without a group go to the most recently created group, not necessarily
                 // the default one, because currentGroup moves each time a new group name appears.
-                void addAction(M3UEntry xEntry)
+                void addAction(M3UEntry parsedEntry)
                 {
                     AppSettings.TotalChannels++;
-                    if (xEntry.Group.IsEmpty())
+                    if (parsedEntry.Group.IsEmpty())
                     {
-                        currentGroup.Add(xEntry);
+                        currentGroup.Add(parsedEntry);
                     }
-                    else if (dict.TryGetValue(xEntry.Group, out var value))
+                    else if (dict.TryGetValue(parsedEntry.Group, out var value))
                     {
                         // A group can hold a null list (the seeded default does), so the list is
                         // created on first use instead of throwing.
-                        value ??= dict[xEntry.Group] = new List<M3UEntry>();
-                        value.Add(xEntry);
+                        value ??= dict[parsedEntry.Group] = new List<M3UEntry>();
+                        value.Add(parsedEntry);
                     }
                     else
                     {
                         // A first-seen group becomes the current group, so later untagged entries
                         // are filed under it.
-                        currentGroup = new List<M3UEntry> { xEntry };
-                        dict[xEntry.Group] = currentGroup;
+                        currentGroup = new List<M3UEntry> { parsedEntry };
+                        dict[parsedEntry.Group] = currentGroup;
                     }
                 }
                 foreach (var lineSpan in stream.EnumerateLines())
