@@ -320,8 +320,7 @@ public sealed partial class PortalClient : IPortalClient
 			// Drops programmes that have already ended; the one now airing stays.
 			listings.epg_listings.RemoveAll(item => item.stop_timestamp < cutoff);
 			// Newest start first, so the latest programme leads the list.
-			Comparison<XtreamEpgItems> comparison = delegate (XtreamEpgItems first, XtreamEpgItems second) { return second.start_timestamp.CompareTo(first.start_timestamp); };
-			listings.epg_listings.Sort(comparison);
+			listings.epg_listings.Sort(delegate (XtreamEpgItems first, XtreamEpgItems second) { return second.start_timestamp.CompareTo(first.start_timestamp); });
 		}
 		return listings;
 	}
