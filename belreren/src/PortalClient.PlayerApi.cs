@@ -62,12 +62,12 @@ public sealed partial class PortalClient
 		return RequestPlayerApiAsync<List<XtreamChannels>>(Url, "get_live_streams&category_id=" + categoryId, token);
 	}
 
-	private Task<List<XtreamChannels>> LoadStreamsAsync(CancellationToken token)
+	private Task<List<XtreamChannels>> LoadVodStreamsAsync(CancellationToken token)
 	{
 		return RequestPlayerApiAsync<List<XtreamChannels>>(Url, "get_vod_streams", token);
 	}
 
-	private Task<List<XtreamChannels>> LoadStreamsAsync(string categoryId, CancellationToken token)
+	private Task<List<XtreamChannels>> LoadVodStreamsAsync(string categoryId, CancellationToken token)
 	{
 		return RequestPlayerApiAsync<List<XtreamChannels>>(Url, "get_vod_streams&category_id=" + categoryId, token);
 	}
@@ -152,7 +152,7 @@ public sealed partial class PortalClient
 		}
 	}
 
-	private sealed partial class LogoPlaylistState
+	private sealed partial class VodPlaylistState
 	{
 		public void AddEntry(XtreamChannels stream, int index)
 		{
@@ -160,7 +160,7 @@ public sealed partial class PortalClient
 		}
 	}
 
-	private sealed partial class CategoryGroupingState
+	private sealed partial class VodGroupingState
 	{
 		public void AddEntry(XtreamChannels stream)
 		{

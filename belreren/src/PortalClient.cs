@@ -189,12 +189,12 @@ public sealed partial class PortalClient : IPortalClient
 		return new PlaylistData(null, state.Channels, null, null, null, PortalType.UserPass, null, null);
 	}
 
-	public async Task<ISafeDictionary<string, List<M3UEntry>>> LoadCategoryGroupsAsync(CancellationToken token)
+	public async Task<ISafeDictionary<string, List<M3UEntry>>> LoadVodGroupsAsync(CancellationToken token)
 	{
-		var state = new CategoryGroupingState();
+		var state = new VodGroupingState();
 		if (Url.IsEmpty()) return null;
 		state.Groups = null;
-		var streams = await LoadStreamsAsync(token);
+		var streams = await LoadVodStreamsAsync(token);
 		if (streams != null && streams.Count > 0)
 		{
 			state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
@@ -208,14 +208,14 @@ public sealed partial class PortalClient : IPortalClient
 
 	public async Task<PlaylistData> LoadPlaylistFromUrlAsync(string categoryId, CancellationToken token)
 	{
-		var state = new LogoPlaylistState();
+		var state = new VodPlaylistState();
 		if (Url.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
 		state.Entries = null;
 		try
 		{
 			List<XtreamChannels> streams;
-			if (categoryId.IsNotEmpty()) streams = await LoadStreamsAsync(categoryId, token);
-			else streams = await LoadStreamsAsync(token);
+			if (categoryId.IsNotEmpty()) streams = await LoadVodStreamsAsync(categoryId, token);
+			else streams = await LoadVodStreamsAsync(token);
 			if (streams != null && streams.Count > 0)
 			{
 				state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
@@ -383,14 +383,14 @@ public sealed partial class PortalClient : IPortalClient
 		public Visibility LogoVisibility;
 	}
 
-	private sealed partial class LogoPlaylistState
+	private sealed partial class VodPlaylistState
 	{
 		public List<M3UEntry> Entries;
 		public double LogoSize;
 		public Visibility LogoVisibility;
 	}
 
-	private sealed partial class CategoryGroupingState
+	private sealed partial class VodGroupingState
 	{
 		public ISafeDictionary<string, List<M3UEntry>> Groups;
 		public ISafeDictionary<string, int> CategoryCounts;
