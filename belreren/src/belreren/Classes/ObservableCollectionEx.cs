@@ -38,7 +38,7 @@ namespace belreren.Classes {
 
             // Suppresses notifications so the Clear and the Adds below raise nothing; a single
             // Reset is raised at the end instead.
-            IsObserving = true;
+            SuppressNotifications = true;
 
             IList<T> items = Items;
             items.Clear();
@@ -49,7 +49,7 @@ namespace belreren.Classes {
 
             // Must be cleared before the three notifications below, or they would be suppressed
             // too.
-            IsObserving = false;
+            SuppressNotifications = false;
 
             OnPropertyChanged(new PropertyChangedEventArgs(_countString));
             OnPropertyChanged(new PropertyChangedEventArgs(_indexerName));
@@ -59,14 +59,14 @@ namespace belreren.Classes {
         public void AddRange(IEnumerable<T> collection) {
 
             // Added silently, then announced with one Reset, as in ReplaceRange.
-            IsObserving = true;
+            SuppressNotifications = true;
 
             IList<T> items = Items;
             foreach (T item in collection) {
                 items.Add(item);
             }
 
-            IsObserving = false;
+            SuppressNotifications = false;
 
             OnPropertyChanged(new PropertyChangedEventArgs(_countString));
             OnPropertyChanged(new PropertyChangedEventArgs(_indexerName));
@@ -76,9 +76,9 @@ namespace belreren.Classes {
         public object SyncRoot => ((System.Collections.ICollection)this).SyncRoot;
 
         public void CopyTo(IList<T> list) {
-            IList<T> itms = Items;
-            if (itms.Count > 0) {
-                using (IEnumerator<T> enumerator = itms.GetEnumerator()) {
+            IList<T> items = Items;
+            if (items.Count > 0) {
+                using (IEnumerator<T> enumerator = items.GetEnumerator()) {
                     while (enumerator.MoveNext()) {
                         list.Add(enumerator.Current);
                     }
@@ -90,12 +90,12 @@ namespace belreren.Classes {
         #region Event Handling
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e) {
-            if (!IsObserving)
+            if (!SuppressNotifications)
                 base.OnCollectionChanged(e);
         }
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e) {
-            if (!IsObserving)
+            if (!SuppressNotifications)
                 base.OnPropertyChanged(e);
         }
         #endregion Event Handling
@@ -106,7 +106,7 @@ namespace belreren.Classes {
         /// While true, OnCollectionChanged and OnPropertyChanged drop every event, so changes made
         /// directly to Items stay silent.
         /// </summary>
-        protected volatile bool IsObserving = false;
+        protected volatile bool SuppressNotifications = false;
         /// <summary>
         /// Event name passed to OnPropertyChanged for the item count after ReplaceRange.
         /// </summary>
