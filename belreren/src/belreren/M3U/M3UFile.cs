@@ -332,7 +332,7 @@ namespace belreren.M3U
         {
             try
             {
-                var mag = await GetTextFromWebAsync(url, userAgent, ct);
+                var mag = await GetPlayerApiAsync(url, userAgent, ct);
                 // Null is returned when the response is empty, fails to deserialize, or has no
                 // user_info.
                 return mag?.user_info;
@@ -345,7 +345,7 @@ namespace belreren.M3U
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private async Task<MagPlayerApi> GetTextFromWebAsync(string url, string userAgent, CancellationToken ct)
+        private async Task<MagPlayerApi> GetPlayerApiAsync(string url, string userAgent, CancellationToken ct)
         {
             try
             {
