@@ -31,10 +31,10 @@ public interface IPortalClient
 	Task<ISafeDictionary<string, List<M3UEntry>>> LoadChannelGroupsAsync(CancellationToken token);
 
 	/// <summary>The live channels of one category, or of all when categoryId is empty.</summary>
-	Task<PlaylistData> LoadPlaylistByUrlAsync(string categoryId, CancellationToken token);
+	Task<PlaylistData> LoadLivePlaylistAsync(string categoryId, CancellationToken token);
 
 	/// <summary>The films of one category, or of all when categoryId is empty.</summary>
-	Task<PlaylistData> LoadPlaylistFromUrlAsync(string categoryId, CancellationToken token);
+	Task<PlaylistData> LoadVodPlaylistAsync(string categoryId, CancellationToken token);
 
 	/// <summary>Type 1: the series of a category; type 2: the episodes of a series.</summary>
 	Task<PlaylistData> LoadPlaylistByCategoryAsync(string id, int playlistType, CancellationToken token);

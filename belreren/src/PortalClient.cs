@@ -164,7 +164,7 @@ public sealed partial class PortalClient : IPortalClient
 		return state.Groups;
 	}
 
-	public async Task<PlaylistData> LoadPlaylistByUrlAsync(string categoryId, CancellationToken token)
+	public async Task<PlaylistData> LoadLivePlaylistAsync(string categoryId, CancellationToken token)
 	{
 		var state = new ChannelPlaylistState();
 		if (Url.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
@@ -206,7 +206,7 @@ public sealed partial class PortalClient : IPortalClient
 		return state.Groups;
 	}
 
-	public async Task<PlaylistData> LoadPlaylistFromUrlAsync(string categoryId, CancellationToken token)
+	public async Task<PlaylistData> LoadVodPlaylistAsync(string categoryId, CancellationToken token)
 	{
 		var state = new VodPlaylistState();
 		if (Url.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);

@@ -402,7 +402,7 @@ namespace belreren.Pages.VideoPlayer
                     PlaylistData playlist = null;
                     if (bsa.AccountType == PortalType.UserPass)
                     {
-                        playlist = await PortalClient.GetInstance().LoadPlaylistByUrlAsync(bsc, token);
+                        playlist = await PortalClient.GetInstance().LoadLivePlaylistAsync(bsc, token);
                     }
                     else if (bsa.AccountType == PortalType.Mac)
                     {

@@ -126,7 +126,7 @@ namespace belreren.Pages.VideoPlayer
 					{
 						// _magCancelToken must be non-null here, because its Token is read without
 						// a check.
-						playlistAwaiter = PortalClient.GetInstance().LoadPlaylistFromUrlAsync(context.can, context.cak._magCancelToken.Token).GetAwaiter();
+						playlistAwaiter = PortalClient.GetInstance().LoadVodPlaylistAsync(context.can, context.cak._magCancelToken.Token).GetAwaiter();
 						state = 1;
 					}
 					else
