@@ -59,16 +59,16 @@ public interface IPlaylistClient
   void SetPassword(string value);
 
   /// <summary>
-  /// The GetOutputFolder
+  /// The GetDeviceId
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetOutputFolder();
+  string GetDeviceId();
 
   /// <summary>
-  /// The SetOutputFolder
+  /// The SetDeviceId
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetOutputFolder(string value);
+  void SetDeviceId(string value);
 
   /// <summary>
   /// The GetUserAgent
@@ -83,40 +83,40 @@ public interface IPlaylistClient
   void SetUserAgent(string value);
 
   /// <summary>
-  /// The GetDeviceName
+  /// The GetStbModel
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetDeviceName();
+  string GetStbModel();
 
   /// <summary>
-  /// The SetDeviceName
+  /// The SetStbModel
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetDeviceName(string value);
+  void SetStbModel(string value);
 
   /// <summary>
-  /// The GetCategoryName
+  /// The GetTimeZone
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetCategoryName();
+  string GetTimeZone();
 
   /// <summary>
-  /// The SetCategoryName
+  /// The SetTimeZone
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetCategoryName(string value);
+  void SetTimeZone(string value);
 
   /// <summary>
-  /// The GetStreamFormat
+  /// The GetSignature
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetStreamFormat();
+  string GetSignature();
 
   /// <summary>
-  /// The SetStreamFormat
+  /// The SetSignature
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetStreamFormat(string value);
+  void SetSignature(string value);
 
   /// <summary>
   /// The GetProxyAddress
@@ -131,16 +131,16 @@ public interface IPlaylistClient
   void SetProxyAddress(string value);
 
   /// <summary>
-  /// The GetApiVersion
+  /// The GetFirmware
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetApiVersion();
+  string GetFirmware();
 
   /// <summary>
-  /// The SetApiVersion
+  /// The SetFirmware
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetApiVersion(string value);
+  void SetFirmware(string value);
 
   /// <summary>
   /// The GetLanguageCode
@@ -155,40 +155,40 @@ public interface IPlaylistClient
   void SetLanguageCode(string value);
 
   /// <summary>
-  /// The GetPlaylistName
+  /// The GetAccountName
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetPlaylistName();
+  string GetAccountName();
 
   /// <summary>
-  /// The SetPlaylistName
+  /// The SetAccountName
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetPlaylistName(string value);
+  void SetAccountName(string value);
 
   /// <summary>
-  /// The GetContentType
+  /// The GetHeaders
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetContentType();
+  string GetHeaders();
 
   /// <summary>
-  /// The SetContentType
+  /// The SetHeaders
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetContentType(string value);
+  void SetHeaders(string value);
 
   /// <summary>
-  /// The GetOutputPath
+  /// The GetDeviceId2
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetOutputPath();
+  string GetDeviceId2();
 
   /// <summary>
-  /// The SetOutputPath
+  /// The SetDeviceId2
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetOutputPath(string value);
+  void SetDeviceId2(string value);
 
   /// <summary>
   /// The GetReferrer
@@ -203,16 +203,16 @@ public interface IPlaylistClient
   void SetReferrer(string value);
 
   /// <summary>
-  /// The GetCacheKey
+  /// The GetCookie
   /// </summary>
   /// <returns>The <see cref="string"/></returns>
-  string GetCacheKey();
+  string GetCookie();
 
   /// <summary>
-  /// The SetCacheKey
+  /// The SetCookie
   /// </summary>
   /// <param name="value">The value<see cref="string"/></param>
-  void SetCacheKey(string value);
+  void SetCookie(string value);
 
   /// <summary>
   /// The SetCredentialsPair
@@ -233,13 +233,13 @@ public interface IPlaylistClient
   /// The ResolvePlayEntryAsync
   /// </summary>
   /// <param name="type">The type<see cref="UrlTypeEnum"/></param>
-  /// <param name="id">The id<see cref="string"/></param>
-  /// <param name="strType">The strType<see cref="string"/></param>
-  /// <param name="extension">The extension<see cref="string"/></param>
-  /// <param name="recording">The recording<see cref="string"/></param>
+  /// <param name="cmd">The cmd<see cref="string"/></param>
+  /// <param name="series">The series<see cref="string"/></param>
+  /// <param name="channelId">The channelId<see cref="string"/></param>
+  /// <param name="protocol">The protocol<see cref="string"/></param>
   /// <param name="ct">The ct<see cref="CancellationToken"/></param>
   /// <returns>The <see cref="Task{PlayEntry}"/></returns>
-  Task<PlayEntry> ResolvePlayEntryAsync(UrlTypeEnum type, string id, string strType, string extension, string recording, CancellationToken ct);
+  Task<PlayEntry> ResolvePlayEntryAsync(UrlTypeEnum type, string cmd, string series, string channelId, string protocol, CancellationToken ct);
 
   /// <summary>
   /// The LoadPlaylistPageAsync
@@ -253,13 +253,13 @@ public interface IPlaylistClient
   /// <summary>
   /// The LoadFilteredPlaylistAsync
   /// </summary>
-  /// <param name="action">The action<see cref="string"/></param>
-  /// <param name="tvStreamId">The tvStreamId<see cref="string"/></param>
+  /// <param name="module">The module<see cref="string"/></param>
+  /// <param name="categoryId">The categoryId<see cref="string"/></param>
   /// <param name="filter">The filter<see cref="string"/></param>
   /// <param name="limit">The limit<see cref="int"/></param>
   /// <param name="ct">The ct<see cref="CancellationToken"/></param>
   /// <returns>The <see cref="Task{PlaylistData}"/></returns>
-  Task<PlaylistData> LoadFilteredPlaylistAsync(string action, string tvStreamId, string filter, int limit, CancellationToken ct);
+  Task<PlaylistData> LoadFilteredPlaylistAsync(string module, string categoryId, string filter, int limit, CancellationToken ct);
 
   /// <summary>
   /// The LoadPlaylistByIdAsync

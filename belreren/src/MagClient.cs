@@ -18,12 +18,10 @@ using belreren.M3U.Xtream.Entities;
 /// come wrapped in {"js": ...}; a refused request (no token, expired token, unknown box) reads as
 /// null.
 /// The IPlaylistClient settings hold the account's fields (SetAccount): ServerAddress the portal
-/// URL, Username and Password the MAC and the serial number, OutputFolder and OutputPath the two
-/// device ids, StreamFormat the signature, DeviceName the STB model, ApiVersion the firmware,
-/// CategoryName the time zone, LanguageCode the portal language, ProxyAddress the HTTP proxy,
-/// ContentType extra header lines, CacheKey extra cookies, Referrer the Referer (the portal URL
-/// when empty), PlaylistName the account name. An empty serial, device id or signature is derived
-/// from the MAC, as a box derives them.
+/// URL, Username and Password the MAC and the serial number, LanguageCode the portal language,
+/// ProxyAddress the HTTP proxy, Headers extra header lines, Cookie extra cookies, Referrer the
+/// Referer (the portal URL when empty). An empty serial, device id or signature is derived from
+/// the MAC, as a box derives them.
 /// </summary>
 public sealed class MagClient : IPlaylistClient
 {
@@ -64,16 +62,16 @@ public sealed class MagClient : IPlaylistClient
 	{
 		SetServerAddress(account.Address.TrimFast());
 		SetCredentialsPair(account.Mac.TrimFast().FastToUpper(), account.SerialNumber.TrimFast());
-		SetOutputFolder(account.DeviceID.TrimFast());
-		SetOutputPath(account.DeviceID2.TrimFast());
-		SetDeviceName(account.StbModel.TrimFast());
-		SetApiVersion(account.Firmware.TrimFast());
-		SetCategoryName(account.TimeZone.TrimFast());
+		SetDeviceId(account.DeviceID.TrimFast());
+		SetDeviceId2(account.DeviceID2.TrimFast());
+		SetStbModel(account.StbModel.TrimFast());
+		SetFirmware(account.Firmware.TrimFast());
+		SetTimeZone(account.TimeZone.TrimFast());
 		SetUserAgent(account.UserAgent.TrimFast());
 		SetProxyAddress(account.HttpProxy.TrimFast());
-		SetContentType(account.Headers);
-		SetCacheKey(account.Cookie.TrimFast());
-		SetPlaylistName(account.Name);
+		SetHeaders(account.Headers);
+		SetCookie(account.Cookie.TrimFast());
+		SetAccountName(account.Name);
 		// The dialogs store "GET" or "POST"; only a leading G means GET.
 		SetRequestMethod(account.RequestMethod.IsNotEmpty() && account.RequestMethod[0] == 'G' ? HttpRequestMethods.GET : HttpRequestMethods.POST);
 	}
@@ -100,29 +98,29 @@ public sealed class MagClient : IPlaylistClient
 		SetPassword(password);
 	}
 
-	public string GetOutputFolder() { return deviceId; }
+	public string GetDeviceId() { return deviceId; }
 
-	public void SetOutputFolder(string value) { deviceId = value; }
+	public void SetDeviceId(string value) { deviceId = value; }
 
-	public string GetOutputPath() { return deviceId2; }
+	public string GetDeviceId2() { return deviceId2; }
 
-	public void SetOutputPath(string value) { deviceId2 = value; }
+	public void SetDeviceId2(string value) { deviceId2 = value; }
 
-	public string GetStreamFormat() { return signature; }
+	public string GetSignature() { return signature; }
 
-	public void SetStreamFormat(string value) { signature = value; }
+	public void SetSignature(string value) { signature = value; }
 
-	public string GetDeviceName() { return stbModel; }
+	public string GetStbModel() { return stbModel; }
 
-	public void SetDeviceName(string value) { stbModel = value; }
+	public void SetStbModel(string value) { stbModel = value; }
 
-	public string GetApiVersion() { return firmware; }
+	public string GetFirmware() { return firmware; }
 
-	public void SetApiVersion(string value) { firmware = value; }
+	public void SetFirmware(string value) { firmware = value; }
 
-	public string GetCategoryName() { return timeZone; }
+	public string GetTimeZone() { return timeZone; }
 
-	public void SetCategoryName(string value) { timeZone = value; }
+	public void SetTimeZone(string value) { timeZone = value; }
 
 	public string GetLanguageCode() { return language; }
 
@@ -136,21 +134,21 @@ public sealed class MagClient : IPlaylistClient
 
 	public void SetProxyAddress(string value) { httpProxy = value; }
 
-	public string GetContentType() { return headers; }
+	public string GetHeaders() { return headers; }
 
-	public void SetContentType(string value) { headers = value; }
+	public void SetHeaders(string value) { headers = value; }
 
-	public string GetCacheKey() { return cookie; }
+	public string GetCookie() { return cookie; }
 
-	public void SetCacheKey(string value) { cookie = value; }
+	public void SetCookie(string value) { cookie = value; }
 
 	public string GetReferrer() { return referrer; }
 
 	public void SetReferrer(string value) { referrer = value; }
 
-	public string GetPlaylistName() { return accountName; }
+	public string GetAccountName() { return accountName; }
 
-	public void SetPlaylistName(string value) { accountName = value; }
+	public void SetAccountName(string value) { accountName = value; }
 
 	private string SerialNumber => serialNumber.IfEmpty(Hash.Md5Hash(mac, 13, 'A', string.Empty));
 
@@ -292,11 +290,11 @@ public sealed class MagClient : IPlaylistClient
 	}
 
 	/// <summary>
-	/// The entries of a list module (action: itv, vod or series) in a genre or category
-	/// (tvStreamId) whose names hold filter, up to limit pages (0: all), as the player lists them:
+	/// The entries of a list module (itv, vod or series) in a genre or category
+	/// (categoryId) whose names hold filter, up to limit pages (0: all), as the player lists them:
 	/// Url is the item's portal command, Id its id (a series keeps its episode numbers in Series).
 	/// </summary>
-	public async Task<PlaylistData> LoadFilteredPlaylistAsync(string action, string tvStreamId, string filter, int limit, CancellationToken ct)
+	public async Task<PlaylistData> LoadFilteredPlaylistAsync(string module, string categoryId, string filter, int limit, CancellationToken ct)
 	{
 		var entries = new List<M3UEntry>();
 		var logoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
@@ -307,16 +305,16 @@ public sealed class MagClient : IPlaylistClient
 			entries.Add(entry);
 			return entry;
 		}
-		switch (action)
+		switch (module)
 		{
 			case "itv":
-				foreach (var channel in await GetListAsync<MagChannel>(action, tvStreamId, filter, limit, ct))
+				foreach (var channel in await GetListAsync<MagChannel>(module, categoryId, filter, limit, ct))
 				{
 					Add(channel.name, channel.cmd, channel.logo, channel.id, channel.tv_genre_id, UrlTypeEnum.Live).UseHttpTmpLink = channel.use_http_tmp_link;
 				}
 				break;
 			case "series":
-				foreach (var series in await GetListAsync<MagSeries>(action, tvStreamId, filter, limit, ct))
+				foreach (var series in await GetListAsync<MagSeries>(module, categoryId, filter, limit, ct))
 				{
 					var entry = Add(series.name, series.cmd, series.screenshot_uri, series.id, series.category_id, UrlTypeEnum.Series);
 					entry.Description = series.description;
@@ -326,7 +324,7 @@ public sealed class MagClient : IPlaylistClient
 				}
 				break;
 			default:
-				foreach (var vod in await GetListAsync<MagVod>(action, tvStreamId, filter, limit, ct))
+				foreach (var vod in await GetListAsync<MagVod>(module, categoryId, filter, limit, ct))
 				{
 					var entry = Add(vod.name, vod.cmd, vod.screenshot_uri, vod.id, vod.category_id, UrlTypeEnum.Vod);
 					entry.Description = vod.description;
@@ -348,7 +346,7 @@ public sealed class MagClient : IPlaylistClient
 	/// The playable address of a portal command: "ffmpeg http://host/ch/1" gives
 	/// "http://host/ch/1"; a command without the player word before it is an address already.
 	/// </summary>
-	public static string Handshake(string cmd)
+	public static string GetUrlFromCommand(string cmd)
 	{
 		var value = cmd.TrimFast();
 		var index = value.IsNotEmpty() ? value.IndexOfQuick(' ') : -1;
@@ -390,7 +388,7 @@ public sealed class MagClient : IPlaylistClient
 		var link = await RequestAsync<MagChannel>(StringExtensions.FastConcat(new[] { "type=", module, "&action=create_link&cmd=", Escape(cmd), "&series=", type == UrlTypeEnum.Series ? Escape(series) : string.Empty, "&forced_storage=0&disable_ad=0&download=0" }), ct);
 		if (link == null || link.cmd.IsEmpty()) return null;
 		var epg = type == UrlTypeEnum.Live || type == UrlTypeEnum.TvArchive ? await GetShortEpgAsync(channelId, ct) : null;
-		return new PlayEntry(Handshake(link.cmd), epg);
+		return new PlayEntry(GetUrlFromCommand(link.cmd), epg);
 	}
 
 	/// <summary>

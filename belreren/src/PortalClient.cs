@@ -14,15 +14,13 @@ using belreren.M3U.Models;
 using belreren.M3U.Xtream;
 using belreren.M3U.Xtream.Entities;
 
-public sealed partial class PortalClient : d
+public sealed partial class PortalClient : IPortalClient
 {
-	private static d instance;
-	public static d GetInstance()
+	private static IPortalClient instance;
+	public static IPortalClient GetInstance()
 	{
-		var current = instance;
 		// Created on first call and reused afterwards.
-		var result = current ?? (instance = new PortalClient());
-		return result;
+		return instance ?? (instance = new PortalClient());
 	}
 
 	private string baseUrl;
@@ -48,12 +46,12 @@ public sealed partial class PortalClient : d
 		{
 			// Cleared first so a new value replaces the earlier headers instead of merging with
 			// them.
-			if (((ICollection<KeyValuePair<string, string>>)headerValues).Count > 0) ((ICollection<KeyValuePair<string, string>>)headerValues).Clear();
+			if (headerValues.Count > 0) headerValues.Clear();
 			headers = value.TrimFast();
 			if (!headers.IsEmpty())
 			{
 				var parsedHeaders = headers.ParseHttpHeaders();
-				if (parsedHeaders.Count > 0) headerValues.AddRange((IEnumerable<KeyValuePair<string, string>>)parsedHeaders);
+				if (parsedHeaders.Count > 0) headerValues.AddRange(parsedHeaders);
 			}
 		}
 	}
@@ -166,7 +164,7 @@ public sealed partial class PortalClient : d
 		return state.Groups;
 	}
 
-	public async Task<PlaylistData> LoadPlaylistByUrlAsync(string categoryId, CancellationToken token)
+	public async Task<PlaylistData> LoadLivePlaylistAsync(string categoryId, CancellationToken token)
 	{
 		var state = new ChannelPlaylistState();
 		if (Url.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
@@ -191,12 +189,12 @@ public sealed partial class PortalClient : d
 		return new PlaylistData(null, state.Channels, null, null, null, PortalType.UserPass, null, null);
 	}
 
-	public async Task<ISafeDictionary<string, List<M3UEntry>>> LoadCategoryGroupsAsync(CancellationToken token)
+	public async Task<ISafeDictionary<string, List<M3UEntry>>> LoadVodGroupsAsync(CancellationToken token)
 	{
-		var state = new CategoryGroupingState();
+		var state = new VodGroupingState();
 		if (Url.IsEmpty()) return null;
 		state.Groups = null;
-		var streams = await LoadStreamsAsync(token);
+		var streams = await LoadVodStreamsAsync(token);
 		if (streams != null && streams.Count > 0)
 		{
 			state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
@@ -208,16 +206,16 @@ public sealed partial class PortalClient : d
 		return state.Groups;
 	}
 
-	public async Task<PlaylistData> LoadPlaylistFromUrlAsync(string categoryId, CancellationToken token)
+	public async Task<PlaylistData> LoadVodPlaylistAsync(string categoryId, CancellationToken token)
 	{
-		var state = new LogoPlaylistState();
+		var state = new VodPlaylistState();
 		if (Url.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
 		state.Entries = null;
 		try
 		{
 			List<XtreamChannels> streams;
-			if (categoryId.IsNotEmpty()) streams = await LoadStreamsAsync(categoryId, token);
-			else streams = await LoadStreamsAsync(token);
+			if (categoryId.IsNotEmpty()) streams = await LoadVodStreamsAsync(categoryId, token);
+			else streams = await LoadVodStreamsAsync(token);
 			if (streams != null && streams.Count > 0)
 			{
 				state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
@@ -257,7 +255,7 @@ public sealed partial class PortalClient : d
 			var series = await LoadSeriesAsync(categoryId, token);
 			if (series != null && series.Count > 0)
 			{
-				state.Flag = 1;
+				state.NextIndex = 1;
 				state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
 				// Series covers are always shown, ignoring the logo setting used elsewhere.
 				state.LogoVisibility = Visibility.Visible;
@@ -283,7 +281,7 @@ public sealed partial class PortalClient : d
 			XtreamSeriesInfo seriesInfo = await LoadSeriesInfoAsync(seriesId, state.Token);
 			if (seriesInfo?.episodes != null && seriesInfo.episodes.Count > 0)
 			{
-				state.Flag = 1;
+				state.NextIndex = 1;
 				state.LogoSize = belreren.AppSettings.ConfigMng.Instance.LogoSize;
 				state.LogoVisibility = !belreren.AppSettings.ConfigMng.Instance.IsLogo ? Visibility.Collapsed : Visibility.Visible;
 				state.Entries = new List<M3UEntry>(seriesInfo.episodes.Count);
@@ -322,8 +320,7 @@ public sealed partial class PortalClient : d
 			// Drops programmes that have already ended; the one now airing stays.
 			listings.epg_listings.RemoveAll(item => item.stop_timestamp < cutoff);
 			// Newest start first, so the latest programme leads the list.
-			Comparison<XtreamEpgItems> comparison = delegate (XtreamEpgItems first, XtreamEpgItems second) { return second.start_timestamp.CompareTo(first.start_timestamp); };
-			listings.epg_listings.Sort(comparison);
+			listings.epg_listings.Sort(delegate (XtreamEpgItems first, XtreamEpgItems second) { return second.start_timestamp.CompareTo(first.start_timestamp); });
 		}
 		return listings;
 	}
@@ -351,7 +348,7 @@ public sealed partial class PortalClient : d
 				client.UserAgent = UserAgent;
 				client.Referer = baseUrl;
 				client.HttpProxy = HttpProxy;
-				if (((ICollection<KeyValuePair<string, string>>)headerValues).Count > 0) client.AddHeader((IEnumerable<KeyValuePair<string, string>>)headerValues);
+				if (headerValues.Count > 0) client.AddHeader(headerValues);
 				if (cookies.Count > 0) client.AddCookie(cookies);
 				var noParameters = parameters.IsEmpty();
 				// POST is used only when the method is not GET and there are parameters; every
@@ -386,14 +383,14 @@ public sealed partial class PortalClient : d
 		public Visibility LogoVisibility;
 	}
 
-	private sealed partial class LogoPlaylistState
+	private sealed partial class VodPlaylistState
 	{
 		public List<M3UEntry> Entries;
 		public double LogoSize;
 		public Visibility LogoVisibility;
 	}
 
-	private sealed partial class CategoryGroupingState
+	private sealed partial class VodGroupingState
 	{
 		public ISafeDictionary<string, List<M3UEntry>> Groups;
 		public ISafeDictionary<string, int> CategoryCounts;
@@ -404,7 +401,7 @@ public sealed partial class PortalClient : d
 	private sealed partial class SeriesGroupingState
 	{
 		public List<M3UEntry> Entries;
-		public int Flag;
+		public int NextIndex;
 		public double LogoSize;
 		public Visibility LogoVisibility;
 	}
@@ -413,7 +410,7 @@ public sealed partial class PortalClient : d
 	{
 		public List<M3UEntry> Entries;
 		public CancellationToken Token;
-		public int Flag;
+		public int NextIndex;
 		public double LogoSize;
 		public Visibility LogoVisibility;
 		public Action<XtreamSeriesEpisode> EpisodeAction;

@@ -143,26 +143,26 @@ namespace belreren.M3U
                 var currentGroup = dict[DefaultGroup] = new List<M3UEntry>();
                 // Entries without a group go to the most recently created group, not necessarily
                 // the default one, because currentGroup moves each time a new group name appears.
-                void addAction(M3UEntry xEntry)
+                void addAction(M3UEntry parsedEntry)
                 {
                     AppSettings.TotalChannels++;
-                    if (xEntry.Group.IsEmpty())
+                    if (parsedEntry.Group.IsEmpty())
                     {
-                        currentGroup.Add(xEntry);
+                        currentGroup.Add(parsedEntry);
                     }
-                    else if (dict.TryGetValue(xEntry.Group, out var value))
+                    else if (dict.TryGetValue(parsedEntry.Group, out var value))
                     {
                         // A group can hold a null list (the seeded default does), so the list is
                         // created on first use instead of throwing.
-                        value ??= dict[xEntry.Group] = new List<M3UEntry>();
-                        value.Add(xEntry);
+                        value ??= dict[parsedEntry.Group] = new List<M3UEntry>();
+                        value.Add(parsedEntry);
                     }
                     else
                     {
                         // A first-seen group becomes the current group, so later untagged entries
                         // are filed under it.
-                        currentGroup = new List<M3UEntry> { xEntry };
-                        dict[xEntry.Group] = currentGroup;
+                        currentGroup = new List<M3UEntry> { parsedEntry };
+                        dict[parsedEntry.Group] = currentGroup;
                     }
                 }
                 foreach (var lineSpan in stream.EnumerateLines())
@@ -310,8 +310,8 @@ namespace belreren.M3U
                 {
                     // The UTC tick count is appended to the name, so each save creates a new file
                     // under media/ instead of overwriting.
-                    var nFileName = """media/""".CreateSubDirFile(string.Concat(fileName.GetFileName(), DateTime.UtcNow.Ticks, """.m3u"""), true);
-                    using var fileWrite = new FileStream(nFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+                    var filePath = """media/""".CreateSubDirFile(string.Concat(fileName.GetFileName(), DateTime.UtcNow.Ticks, """.m3u"""), true);
+                    using var fileWrite = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
                     var writer = new BinaryWriter(fileWrite, Encoding.UTF8);
                     // The playlist header line is written once before all entries, flattened
                     // across every group.
@@ -332,7 +332,7 @@ namespace belreren.M3U
         {
             try
             {
-                var mag = await GetTextFromWebAsync(url, userAgent, ct);
+                var mag = await GetPlayerApiAsync(url, userAgent, ct);
                 // Null is returned when the response is empty, fails to deserialize, or has no
                 // user_info.
                 return mag?.user_info;
@@ -345,7 +345,7 @@ namespace belreren.M3U
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private async Task<MagPlayerApi> GetTextFromWebAsync(string url, string userAgent, CancellationToken ct)
+        private async Task<MagPlayerApi> GetPlayerApiAsync(string url, string userAgent, CancellationToken ct)
         {
             try
             {

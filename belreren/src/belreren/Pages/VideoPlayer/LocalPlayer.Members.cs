@@ -402,7 +402,7 @@ namespace belreren.Pages.VideoPlayer
                     PlaylistData playlist = null;
                     if (Owner.AccountType == PortalType.UserPass)
                     {
-                        playlist = await PortalClient.GetInstance().LoadPlaylistByUrlAsync(CategoryId, token);
+                        playlist = await PortalClient.GetInstance().LoadLivePlaylistAsync(CategoryId, token);
                     }
                     else if (Owner.AccountType == PortalType.Mac)
                     {

@@ -62,12 +62,12 @@ public sealed partial class PortalClient
 		return RequestPlayerApiAsync<List<XtreamChannels>>(Url, "get_live_streams&category_id=" + categoryId, token);
 	}
 
-	private Task<List<XtreamChannels>> LoadStreamsAsync(CancellationToken token)
+	private Task<List<XtreamChannels>> LoadVodStreamsAsync(CancellationToken token)
 	{
 		return RequestPlayerApiAsync<List<XtreamChannels>>(Url, "get_vod_streams", token);
 	}
 
-	private Task<List<XtreamChannels>> LoadStreamsAsync(string categoryId, CancellationToken token)
+	private Task<List<XtreamChannels>> LoadVodStreamsAsync(string categoryId, CancellationToken token)
 	{
 		return RequestPlayerApiAsync<List<XtreamChannels>>(Url, "get_vod_streams&category_id=" + categoryId, token);
 	}
@@ -152,7 +152,7 @@ public sealed partial class PortalClient
 		}
 	}
 
-	private sealed partial class LogoPlaylistState
+	private sealed partial class VodPlaylistState
 	{
 		public void AddEntry(XtreamChannels stream, int index)
 		{
@@ -160,7 +160,7 @@ public sealed partial class PortalClient
 		}
 	}
 
-	private sealed partial class CategoryGroupingState
+	private sealed partial class VodGroupingState
 	{
 		public void AddEntry(XtreamChannels stream)
 		{
@@ -169,7 +169,7 @@ public sealed partial class PortalClient
 	}
 
 	/// <summary>
-	/// A series is a folder: no URL; its Id opens its episodes. Flag numbers the entries from 1.
+	/// A series is a folder: no URL; its Id opens its episodes. NextIndex numbers the entries from 1.
 	/// </summary>
 	private sealed partial class SeriesGroupingState
 	{
@@ -177,7 +177,7 @@ public sealed partial class PortalClient
 		{
 			Entries.Add(new M3UEntry
 			{
-				Index = Flag++,
+				Index = NextIndex++,
 				Title = series.name,
 				Id = series.series_id.ToString(),
 				LogoUrl = series.cover,
@@ -189,7 +189,7 @@ public sealed partial class PortalClient
 	}
 
 	/// <summary>
-	/// The episodes of every season in one list, numbered from 1 (Flag) across the seasons.
+	/// The episodes of every season in one list, numbered from 1 (NextIndex) across the seasons.
 	/// </summary>
 	private sealed partial class SeriesEpisodeState
 	{
@@ -205,7 +205,7 @@ public sealed partial class PortalClient
 			var id = episode.id.ToString();
 			Entries.Add(new M3UEntry
 			{
-				Index = Flag++,
+				Index = NextIndex++,
 				Title = episode.title,
 				Id = id,
 				Url = GetInstance().BuildUrl(id, UrlTypeEnum.Series, "series", episode.container_extension),
