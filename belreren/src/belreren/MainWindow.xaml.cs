@@ -89,11 +89,11 @@ namespace belreren
         {
             if (editedAccount == null)
             {
-                await Database.AddAccountAsync(args.Acc);
+                await Database.AddAccountAsync(args.Account);
             }
             else
             {
-                await Database.EditAccountAsync(editedAccount, args.Acc);
+                await Database.EditAccountAsync(editedAccount, args.Account);
             }
             ShowAccounts();
         }

@@ -11,11 +11,11 @@ namespace belreren.Events
     {
         public AccountEventArgs(Account account, FrameworkElement element = null)
         {
-            Acc = account;
+            Account = account;
             Element = element;
         }
 
-        public Account Acc { get; private set; }
+        public Account Account { get; private set; }
 
         public FrameworkElement Element { get; private set; }
     }

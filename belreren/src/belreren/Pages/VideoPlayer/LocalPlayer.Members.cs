@@ -482,7 +482,7 @@ namespace belreren.Pages.VideoPlayer
             }
 
             /// <summary>
-            /// Level Mode of the series: 1 the series of a category, then a series' episodes
+            /// Mode is the series level: 1 the series of a category, then a series' episodes
             /// (Xtream: level 2). A MAG portal lists its series' seasons at level 2 and the chosen
             /// season's episodes at 3: its client gives a series with its episode numbers
             /// (Series), so the series is its one season.

@@ -116,9 +116,9 @@ namespace belreren.Pages.VideoPlayer
 			internal void ApplyLiveState()
 			{
 				// The VOD tab stays disabled while the live view is shown.
-				this.Owner.DroppedFile.FileDrop.Player.BackLiveCategory.Visibility = (this.LiveVisible ? Visibility.Visible : Visibility.Collapsed);
-				this.Owner.DroppedFile.FileDrop.Player.VodTabItem.IsEnabled = false;
-				this.Owner.DroppedFile.FileDrop.Player.LiveSourceCollectionView.Refresh();
+				this.Owner.DroppedFile.Context.Player.BackLiveCategory.Visibility = (this.LiveVisible ? Visibility.Visible : Visibility.Collapsed);
+				this.Owner.DroppedFile.Context.Player.VodTabItem.IsEnabled = false;
+				this.Owner.DroppedFile.Context.Player.LiveSourceCollectionView.Refresh();
 			}
 
 			public bool LiveVisible;
