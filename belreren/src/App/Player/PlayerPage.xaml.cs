@@ -93,7 +93,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		}
 		int digitalClockAlignment = AppConfig.PlayerSettings.Instance.DigitalClockAlignment;
 		// The check marks move only when both the saved and the new index fall inside the four
-		// corner items. The old index has to be read before line 93 overwrites it.
+		// corner items. The old index has to be read before the save below overwrites it.
 		if (DigitalClock.ContextMenu != null && digitalClockAlignment < 4 && newAlignment < 4)
 		{
 			((MenuItem)DigitalClock.ContextMenu.Items[digitalClockAlignment]).IsChecked = false;
@@ -170,7 +170,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		idleTimer?.Stop();
 		overlayTimer?.Stop();
 		infoTimer?.Stop();
-		// Repeat mode and current entry are reset before the settings are saved on line 161.
+		// Repeat mode and current entry are reset before the settings are saved below.
 		SetRepeatMode(RepeatMode2.None);
 		SetCurrentEntry(null);
 		AppConfig.PlayerSettings.SaveConfig();
