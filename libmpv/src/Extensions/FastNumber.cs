@@ -33,7 +33,7 @@ namespace libmpv.Extensions
         public static int ParseInt(this string json) => FastIntParse(json.TrimFast('"', ' '));
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static int? ParseNullableInt(this string json) => json.EqualsFast("null") ? (int?)null : FastIntParse(json.TrimFast('"', ' '));
+        public static int? ParseNullableInt(this string json) => json.EqualsFast("null") ? null : FastIntParse(json.TrimFast('"', ' '));
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static uint ParseUInt(this string json) => FastUIntParse(json.TrimFast('"', ' '));
@@ -68,56 +68,50 @@ namespace libmpv.Extensions
 
             bool isNegative = false;
 
-            int* output = stackalloc int[1];
-            char* invariant = input;
+            char* cursor = input;
 
-            while (*invariant != '\0' && (!invariant->IsDigit() && *invariant != '-'))
+            while (*cursor != '\0' && (!cursor->IsDigit() && *cursor != '-'))
             {
-                invariant++;
+                cursor++;
             }
 
             // Only one '-' directly before the first digit makes the value negative. "-" on its
             // own gives 0.
-            if (*invariant == '-')
+            if (*cursor == '-')
             {
                 isNegative = true;
-                invariant++;
+                cursor++;
             }
 
-            while (*invariant != '\0' && invariant->IsDigit())
+            while (*cursor != '\0' && cursor->IsDigit())
             {
                 // Digits accumulate left to right, for example "305" becomes 3, 30, 305.
-                number = number * 10 + (*invariant - '0');
+                number = number * 10 + (*cursor - '0');
 
-                invariant++;
+                cursor++;
             }
 
-            *output = isNegative ? number * -1 : number;
-
-            return *output;
+            return isNegative ? number * -1 : number;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         unsafe static uint FastUIntParse(char* input)
         {
             uint number = 0;
-            uint* output = stackalloc uint[1];
-            char* invariant = input;
-            while (*invariant != '\0' && !invariant->IsDigit())
+            char* cursor = input;
+            while (*cursor != '\0' && !cursor->IsDigit())
             {
-                invariant++;
+                cursor++;
             }
 
-            while (*invariant != '\0' && invariant->IsDigit())
+            while (*cursor != '\0' && cursor->IsDigit())
             {
-                number = number * 10 + (uint)(*invariant - '0');
+                number = number * 10 + (uint)(*cursor - '0');
 
-                invariant++;
+                cursor++;
             }
 
-            *output = number;
-
-            return *output;
+            return number;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -127,52 +121,46 @@ namespace libmpv.Extensions
 
             bool isNegative = false;
 
-            long* output = stackalloc long[1];
-            char* invariant = input;
-            while (*invariant != '\0' && (!invariant->IsDigit() && *invariant != '-'))
+            char* cursor = input;
+            while (*cursor != '\0' && (!cursor->IsDigit() && *cursor != '-'))
             {
-                invariant++;
+                cursor++;
             }
 
-            if (*invariant == '-')
+            if (*cursor == '-')
             {
                 isNegative = true;
-                invariant++;
+                cursor++;
             }
 
-            while (*invariant != '\0' && invariant->IsDigit())
+            while (*cursor != '\0' && cursor->IsDigit())
             {
-                number = number * 10 + (*invariant - '0');
+                number = number * 10 + (*cursor - '0');
 
-                invariant++;
+                cursor++;
             }
 
-            *output = isNegative ? number * -1 : number;
-
-            return *output;
+            return isNegative ? number * -1 : number;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         unsafe static ulong FastULongParse(char* input)
         {
             ulong number = 0;
-            ulong* output = stackalloc ulong[1];
-            char* invariant = input;
-            while (*invariant != '\0' && !invariant->IsDigit())
+            char* cursor = input;
+            while (*cursor != '\0' && !cursor->IsDigit())
             {
-                invariant++;
+                cursor++;
             }
 
-            while (*invariant != '\0' && invariant->IsDigit())
+            while (*cursor != '\0' && cursor->IsDigit())
             {
-                number = number * 10 + (ulong)(*invariant - '0');
+                number = number * 10 + (ulong)(*cursor - '0');
 
-                invariant++;
+                cursor++;
             }
 
-            *output = number;
-
-            return *output;
+            return number;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -182,54 +170,48 @@ namespace libmpv.Extensions
 
             bool isNegative = false;
 
-            short* output = stackalloc short[1];
-            char* invariant = input;
-            while (*invariant != '\0' && (!invariant->IsDigit() && *invariant != '-'))
+            char* cursor = input;
+            while (*cursor != '\0' && (!cursor->IsDigit() && *cursor != '-'))
             {
-                invariant++;
+                cursor++;
             }
 
-            if (*invariant == '-')
+            if (*cursor == '-')
             {
                 isNegative = true;
-                invariant++;
+                cursor++;
             }
 
-            while (*invariant != '\0' && invariant->IsDigit())
+            while (*cursor != '\0' && cursor->IsDigit())
             {
                 // The cast is needed because short arithmetic is done in int. The narrowing
                 // happens on every digit.
-                number = (short)(number * 10 + (*invariant - '0'));
+                number = (short)(number * 10 + (*cursor - '0'));
 
-                invariant++;
+                cursor++;
             }
 
-            *output = (short)(isNegative ? number * -1 : number);
-
-            return *output;
+            return (short)(isNegative ? number * -1 : number);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         unsafe static ushort FastUShortParse(char* input)
         {
             ushort number = 0;
-            ushort* output = stackalloc ushort[1];
-            char* invariant = input;
-            while (*invariant != '\0' && !invariant->IsDigit())
+            char* cursor = input;
+            while (*cursor != '\0' && !cursor->IsDigit())
             {
-                invariant++;
+                cursor++;
             }
 
-            while (*invariant != '\0' && invariant->IsDigit())
+            while (*cursor != '\0' && cursor->IsDigit())
             {
-                number = (ushort)(number * 10 + (*invariant - '0'));
+                number = (ushort)(number * 10 + (*cursor - '0'));
 
-                invariant++;
+                cursor++;
             }
 
-            *output = number;
-
-            return *output;
+            return number;
         }
 
         /// <summary>
@@ -252,90 +234,90 @@ namespace libmpv.Extensions
         {
             double number = 0;
             bool isNegative = false;
-            double* output = stackalloc double[1];
+            double output;
             double decimalNumber;
-            char* invariant = input;
+            char* cursor = input;
             double divider;
 
             // '.' stops the skip as well, so a value that starts with a point keeps its fraction.
-            while (*invariant != '\0' && (!invariant->IsDigit() && *invariant != '-' && *invariant != '.'))
+            while (*cursor != '\0' && (!cursor->IsDigit() && *cursor != '-' && *cursor != '.'))
             {
-                invariant++;
+                cursor++;
             }
 
-            if (*invariant == '-')
+            if (*cursor == '-')
             {
                 isNegative = true;
-                invariant++;
+                cursor++;
             }
 
-            while (*invariant != '\0' && invariant->IsDigit())
+            while (*cursor != '\0' && cursor->IsDigit())
             {
-                number = number * 10 + (*invariant - '0');
+                number = number * 10 + (*cursor - '0');
 
-                invariant++;
+                cursor++;
             }
 
-            *output = isNegative ? number * -1 : number;
+            output = isNegative ? number * -1 : number;
 
-            if (*invariant != '\0' && *invariant == '.')
+            if (*cursor != '\0' && *cursor == '.')
             {
-                invariant++;
+                cursor++;
 
                 divider = 1;
                 decimalNumber = 0;
 
-                while (*invariant != '\0' && invariant->IsDigit())
+                while (*cursor != '\0' && cursor->IsDigit())
                 {
-                    decimalNumber = decimalNumber * 10 + (*invariant - '0');
+                    decimalNumber = decimalNumber * 10 + (*cursor - '0');
 
                     // The divider grows by one power of ten per fraction digit, so "07" gives 7 /
                     // 100 = 0.07.
                     divider *= 10;
 
-                    invariant++;
+                    cursor++;
                 }
 
                 // For "-1.25" the output is -1, then 25 / 100 is subtracted to give -1.25. Adding
                 // would give -0.75.
                 if (isNegative)
-                    *output -= decimalNumber / divider;
+                    output -= decimalNumber / divider;
                 else
-                    *output += decimalNumber / divider;
+                    output += decimalNumber / divider;
             }
 
-            if (*invariant != '\0')
+            if (*cursor != '\0')
             {
-                if (*invariant == 'e' || *invariant == 'E')
+                if (*cursor == 'e' || *cursor == 'E')
                 {
-                    invariant++;
+                    cursor++;
 
                     // isNegative is reused for the exponent sign. The mantissa sign has already
                     // been applied above.
-                    isNegative = *invariant == '-';
+                    isNegative = *cursor == '-';
 
-                    if (isNegative || *invariant == '+')
-                        invariant++;
+                    if (isNegative || *cursor == '+')
+                        cursor++;
 
                     decimalNumber = 0;
 
-                    while (*invariant != '\0' && invariant->IsDigit())
+                    while (*cursor != '\0' && cursor->IsDigit())
                     {
-                        decimalNumber = 10 * decimalNumber + (*invariant - '0');
+                        decimalNumber = 10 * decimalNumber + (*cursor - '0');
 
-                        invariant++;
+                        cursor++;
                     }
 
                     // "1.5e3" gives 1.5 * 1000 = 1500. "2e-2" gives 2 / 100 = 0.02. An 'e' with no
                     // digits after it gives an exponent of 0 and leaves the value unchanged.
                     if (isNegative)
-                        *output /= Pow(10, decimalNumber);
+                        output /= Pow(10, decimalNumber);
                     else
-                        *output *= Pow(10, decimalNumber);
+                        output *= Pow(10, decimalNumber);
                 }
             }
 
-            return *output;
+            return output;
         }
         #endregion
 
