@@ -103,20 +103,20 @@ public partial class LocalPlayer : INotifyPropertyChanged
         ToggleFullscreenState = _screenState == ScreenState.Fullscreen; //- Status displays fullscreen status
         if (ToggleFullscreenState)
         {
-            _logoWidth = AppSettings.Main.Width;
-            _logoHeight = AppSettings.Main.Height;
+            _playerWidth = AppSettings.Main.Width;
+            _playerHeight = AppSettings.Main.Height;
         }
         else
         {
             // Outside fullscreen the video is smaller than the window. For example, a 1280 x 720
             // window gives 1276 x 684.
-            _logoWidth = AppSettings.Main.Width - 4;
-            _logoHeight = AppSettings.Main.Height - 36;
+            _playerWidth = AppSettings.Main.Width - 4;
+            _playerHeight = AppSettings.Main.Height - 36;
         }
 
         // The cast to int drops any fractional part of the window size.
-        _player.Width = (int)_logoWidth;
-        _player.Height = (int)_logoHeight;
+        _player.Width = (int)_playerWidth;
+        _player.Height = (int)_playerHeight;
         Videoview?.Focus();
     }
 

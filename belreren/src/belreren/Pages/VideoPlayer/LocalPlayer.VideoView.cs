@@ -77,8 +77,8 @@ namespace belreren.Pages.VideoPlayer
                 VolumePlayer = _maxVolume;
             }
      
-            _logoWidth = AppSettings.Main.Width;
-            _logoHeight = AppSettings.Main.Height;
+            _playerWidth = AppSettings.Main.Width;
+            _playerHeight = AppSettings.Main.Height;
      
             var mpv = new MpvPlayer
             {
@@ -86,8 +86,8 @@ namespace belreren.Pages.VideoPlayer
                 Volume = _volumePlayer, 
                 AutoPlay = true, 
                 KeepOpen = KeepOpen.Yes, 
-                Width = (int)_logoWidth,
-                Height = (int)_logoHeight
+                Width = (int)_playerWidth,
+                Height = (int)_playerHeight
             };
 
 

@@ -105,8 +105,8 @@ namespace belreren.Pages.VideoPlayer
         private ScreenState _screenState;
         private int _threadCount;
         private double _videoZoom;
-        private double _logoWidth;
-        private double _logoHeight;
+        private double _playerWidth;
+        private double _playerHeight;
         private bool _isDroped;
         private volatile bool _isReturn;
         private readonly string _stbUserAgent;
