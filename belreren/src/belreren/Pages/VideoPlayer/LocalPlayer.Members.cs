@@ -361,7 +361,7 @@ namespace belreren.Pages.VideoPlayer
         /// <summary>
         /// What LiveItemSelected's state machine hands its background load.
         /// </summary>
-        private sealed class PageContext
+        private sealed class LiveLoadContext
         {
             public LocalPlayer Owner;
 

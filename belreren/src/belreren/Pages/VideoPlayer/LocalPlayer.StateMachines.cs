@@ -468,7 +468,7 @@ namespace belreren.Pages.VideoPlayer
 
 			private bool Start(LocalPlayer localPlayer)
 			{
-				this.Context = new LocalPlayer.PageContext();
+				this.Context = new LocalPlayer.LiveLoadContext();
 				this.Context.Owner = this.Owner;
 				this.Context.CategoryId = this.Genre;
 				if (localPlayer._logoCancelToken != null && !localPlayer._logoCancelToken.IsCancellationRequested)
@@ -626,7 +626,7 @@ namespace belreren.Pages.VideoPlayer
 
 			public string Genre;
 
-			private LocalPlayer.PageContext Context;
+			private LocalPlayer.LiveLoadContext Context;
 
 			public string GenreName;
 
