@@ -632,7 +632,7 @@ namespace belreren.Pages.VideoPlayer
 
         #region Menu
 
-        private void FilterEpgItem(XtreamEpgItems item)
+        private void AddEpgItem(XtreamEpgItems item)
         {
             new EpgItemBuilder { owner = this }.AddEpgItem(item);
         }

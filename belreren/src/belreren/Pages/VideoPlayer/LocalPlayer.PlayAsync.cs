@@ -349,7 +349,7 @@ namespace belreren.Pages.VideoPlayer
 								if (epgdata?.epg_listings != null && epgdata.epg_listings.Count > 0)
 								{
 									this.EpgListItems.Clear();
-									epgdata.epg_listings.ForEachEnumerable(this.FilterEpgItem, this._playCancelToken.Token);
+									epgdata.epg_listings.ForEachEnumerable(this.AddEpgItem, this._playCancelToken.Token);
 
 									if (this.EpgListItems.Count > 0)
 									{
