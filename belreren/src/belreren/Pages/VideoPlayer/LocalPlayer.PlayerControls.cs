@@ -137,25 +137,19 @@ public partial class LocalPlayer : INotifyPropertyChanged
         var programme = e.EpgDataTableItem;
         if (programme != null)
         {
-            // When the programme has no name, the current channel's title is used instead. With no
-            // current entry, the title is empty.
-            var title = programme.name.IsEmpty() ? CurrentEntry?.Title ?? string.Empty : programme.name;
-            var logoUrl = (CurrentEntry?.LogoUrl ?? string.Empty);
-            var logoSize = AppSettings.ConfigMng.Instance.LogoSize;
-            var logoVisibility = !IsLogoEnabled ? Visibility.Collapsed : Visibility.Visible;
-            // The index is one past the live list count, e.g. 251 for 250 live entries.
-            var index = _liveCollectionEntry.Count + 1;
-            // The archive address is made of three parts, with the programme id in the middle.
-            var archiveUrl = libmpv.Extensions.StringExtensions.FastConcat(new[] { LocalizedText.Get(-147265374), programme.id, LocalizedText.Get(-147265347) });
             PlayAsync(new M3UEntry
             {
-                Index = index,
-                Title = title,
-                Url = archiveUrl,
-                LogoUrl = logoUrl,
-                LogoSize = logoSize,
+                // The index is one past the live list count, e.g. 251 for 250 live entries.
+                Index = _liveCollectionEntry.Count + 1,
+                // When the programme has no name, the current channel's title is used instead. With no
+                // current entry, the title is empty.
+                Title = programme.name.IsEmpty() ? CurrentEntry?.Title ?? string.Empty : programme.name,
+                // The archive address is made of three parts, with the programme id in the middle.
+                Url = libmpv.Extensions.StringExtensions.FastConcat(new[] { LocalizedText.Get(-147265374), programme.id, LocalizedText.Get(-147265347) }),
+                LogoUrl = CurrentEntry?.LogoUrl ?? string.Empty,
+                LogoSize = AppSettings.ConfigMng.Instance.LogoSize,
                 Logo = _notAvailableBitmapLogo,
-                LogoVisible = logoVisibility,
+                LogoVisible = !IsLogoEnabled ? Visibility.Collapsed : Visibility.Visible,
                 Id = programme.ch_id,
                 Series = null,
                 StreamType = null,
