@@ -20,8 +20,8 @@ using static belreren.AppSettings;
 namespace belreren.Pages.VideoPlayer
 {
     /// <summary>
-    /// The members LocalPlayer calls that no file declared, and the closure classes its
-    /// other parts name without declaring.
+    /// The lists and their categories, the background loads that fill them, and the menu
+    /// commands.
     /// </summary>
     public partial class LocalPlayer
     {
