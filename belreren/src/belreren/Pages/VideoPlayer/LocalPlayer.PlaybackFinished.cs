@@ -1,4 +1,5 @@
 using belreren.Helpers;
+using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Controls;
@@ -13,7 +14,7 @@ namespace belreren.Pages.VideoPlayer
         /// between and exceptions are not returned to a caller.
         /// </summary>
         private async void HandlePlaybackFinished(object sender,
-                                                  SelectionChangedEventArgs e)
+                                                  EventArgs e)
         {
             // The reset is skipped while a URL is being opened, so a load in progress is not
             // cleared.
