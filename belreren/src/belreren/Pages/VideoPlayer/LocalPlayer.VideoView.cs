@@ -388,7 +388,7 @@ namespace belreren.Pages.VideoPlayer
                     VolumePlayer = e.Delta > 0 ? VolumePlayer + VolumePosInc : VolumePlayer - VolumePosInc;
 
                 } else {
-                    if(_player.IsMediaLoaded && _player.IsMediaLoaded) {
+                    if(_player.IsMediaLoaded) {
                         _videoZoom = e.Delta > 0
                             ? _videoZoom += 0.010
                             : _videoZoom -= 0.010;
