@@ -816,7 +816,7 @@ namespace belreren.Pages.VideoPlayer
                 (_player as IDisposable)?.Dispose();
             }
             _mouseMoveTimer?.Stop();
-            _clockTtimer?.Stop();
+            _clockTimer?.Stop();
             _recTimer?.Stop();
             if (_screenState != ScreenState.Normal)
             {

@@ -270,12 +270,12 @@ namespace belreren.Pages.VideoPlayer
                 // The clock is seeded with the current time so it shows right before the first
                 // timer tick.
                 OnClockTimerTick(this, EventArgs.Empty);
-                _clockTtimer.Start();
+                _clockTimer.Start();
                 GetStoryboardResource<Storyboard>("clock").Clone().Begin(DigClock);
             }
             else
             {
-                _clockTtimer.Stop();
+                _clockTimer.Stop();
                 _sbHideEpgControlOpacity.Clone().Begin(DigClock);
             }
         }

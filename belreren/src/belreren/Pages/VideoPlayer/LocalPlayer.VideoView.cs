@@ -240,8 +240,8 @@ namespace belreren.Pages.VideoPlayer
 
 
 
-            _clockTtimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromSeconds(1), IsEnabled=false };
-            _clockTtimer.Tick += OnClockTimerTick;
+            _clockTimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromSeconds(1), IsEnabled=false };
+            _clockTimer.Tick += OnClockTimerTick;
 
             if (AppSettings.ConfigMng.Instance.IsDigitalClock)
             {
@@ -255,7 +255,7 @@ namespace belreren.Pages.VideoPlayer
                 sb = sb.Clone();
                 sb.Begin(DigClock);
 
-                _clockTtimer.Start();
+                _clockTimer.Start();
              
             }
 

@@ -68,7 +68,7 @@ namespace belreren.Pages.VideoPlayer
         private DispatcherTimer _contentUpdate;
         private DispatcherTimer _positionUpdate;
         private DispatcherTimer _streamInfoTimer;
-        private DispatcherTimer _clockTtimer;
+        private DispatcherTimer _clockTimer;
         private DateTime _lastMouseMoveTime;
         private Point _lastMousePosition;
         private DispatcherTimer _mouseMoveTimer;
