@@ -421,7 +421,7 @@ namespace belreren.Pages.VideoPlayer
                     {
                         // A clone of the storyboard is started each time, so a new notice does not
                         // reuse a shared running instance.
-                        _sbAcountNotification.Clone().Begin(NotificationPlayerInfo);
+                        _sbAccountNotification.Clone().Begin(NotificationPlayerInfo);
                     }
                     else
                     {

@@ -89,7 +89,7 @@ namespace belreren.Pages.VideoPlayer
         private ISafeDictionary<string, List<M3UEntry>> _vodDict;
         private ISafeDictionary<string, List<M3UEntry>> _seriesDict;
         private Duration _thicknessDuration;
-        private readonly Storyboard _sbAcountNotification;
+        private readonly Storyboard _sbAccountNotification;
         private readonly Storyboard _sbShowNotification;
         private readonly Storyboard _sbOpacityDown;
         private readonly Storyboard _sbOpacityDownPlaylist;
@@ -194,7 +194,7 @@ namespace belreren.Pages.VideoPlayer
             _playerContextMenuSubtitle = LanguageManager.GetLanguageValue("playerContextMenuSubtitleKey");
             // Hidden by default so that only the Stalker path can make it visible.
             TimeTableButton.Visibility = Visibility.Hidden;
-            _sbAcountNotification = GetStoryboardResource<Storyboard>("sbAccountNotification");
+            _sbAccountNotification = GetStoryboardResource<Storyboard>("sbAccountNotification");
             _sbShowNotification = GetStoryboardResource<Storyboard>("storyboardShowNotification");
             _sbOpacityDown = GetStoryboardResource<Storyboard>("storyboardOpacityDown");
             _sbOpacityUp = GetStoryboardResource<Storyboard>("storyboardOpacityUp");
