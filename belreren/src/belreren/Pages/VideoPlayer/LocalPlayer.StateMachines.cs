@@ -371,7 +371,7 @@ namespace belreren.Pages.VideoPlayer
 				this.Player._magCancelToken = new CancellationTokenSource();
 				(dropContext.WaitPage = new PleaseWait()).CancelClick += dropContext.OnCancelClick;
 				this.Player.AddPage(dropContext.WaitPage);
-				this.Player._isDroped = true;
+				this.Player._isDropped = true;
 				this.Player.VodTabItem.Visibility = Visibility.Collapsed;
 				this.Player.SeriesTabItem.Visibility = Visibility.Collapsed;
 				this.Player.FavoriteTabItem.Visibility = Visibility.Collapsed;
@@ -574,7 +574,7 @@ namespace belreren.Pages.VideoPlayer
 				// These values are read on the UI thread before Task.Run, so the background work
 				// uses a snapshot.
 				this.Context.HasFavorites = (localPlayer._favoriteCollectionEntry.Count > 0);
-				this.Context.BackVisibility = (localPlayer._isDroped ? Visibility.Collapsed : Visibility.Visible);
+				this.Context.BackVisibility = (localPlayer._isDropped ? Visibility.Collapsed : Visibility.Visible);
 				TaskAwaiter taskAwaiter = Task.Run(this.Context.LoadAsync, localPlayer._magCancelToken.Token).GetAwaiter();
 				if (this.Suspend(ref taskAwaiter, 3))
 				{

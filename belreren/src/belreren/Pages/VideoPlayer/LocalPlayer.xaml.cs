@@ -107,7 +107,7 @@ namespace belreren.Pages.VideoPlayer
         private double _videoZoom;
         private double _logoWidth;
         private double _logoHeight;
-        private bool _isDroped;
+        private bool _isDropped;
         private volatile bool _isReturn;
         private readonly string _stbUserAgent;
         private string _playerUserAgent;
