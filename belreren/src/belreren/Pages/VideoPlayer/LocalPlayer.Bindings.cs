@@ -124,20 +124,20 @@ namespace belreren.Pages.VideoPlayer
             }
         }
 
-        private bool IsOpeneningUrl
+        private bool IsOpeningUrl
         {
             get
             {
                 lock (_openeningSyncLock)
                 {
-                    return _isOpeneningUrl;
+                    return _isOpeningUrl;
                 }
             }
             set
             {
                 lock (_openeningSyncLock)
                 {
-                    _isOpeneningUrl = value;
+                    _isOpeningUrl = value;
                 }
             }
         }

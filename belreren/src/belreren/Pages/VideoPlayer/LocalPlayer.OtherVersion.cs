@@ -33,7 +33,7 @@ namespace belreren.Pages.VideoPlayer
 
             // Events raised while a URL is being opened are ignored, so the start of a new stream
             // does not trigger a repeat.
-            if (IsOpeneningUrl)
+            if (IsOpeningUrl)
                 return;
 
             // Stopping the position timer keeps it from pushing progress from the stopped stream.

@@ -25,14 +25,14 @@ namespace belreren.Pages.VideoPlayer
 			// Re-entry guard: a call made while another is still opening returns at once and is
 			// not queued. The flag is cleared only in the finally block, so every path out of the
 			// method releases it.
-			if (this.IsOpeneningUrl)
+			if (this.IsOpeningUrl)
 			{
 				return;
 			}
 
 			this.IsRepeatEnabled = false;
 			this.IsBuffering = false;
-			this.IsOpeneningUrl = true;
+			this.IsOpeningUrl = true;
 			this.ItemSubDownload.IsEnabled = false;
 			this.AspectMenu.IsEnabled = false;
 			this.CropMenu.IsEnabled = false;
@@ -443,7 +443,7 @@ namespace belreren.Pages.VideoPlayer
 					this._playCancelToken = null;
 				}
 
-				this.IsOpeneningUrl = false;
+				this.IsOpeningUrl = false;
 			}
 		}
 	}

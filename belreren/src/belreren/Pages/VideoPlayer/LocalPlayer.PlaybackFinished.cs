@@ -18,7 +18,7 @@ namespace belreren.Pages.VideoPlayer
         {
             // The reset is skipped while a URL is being opened, so a load in progress is not
             // cleared.
-            if (!IsOpeneningUrl)
+            if (!IsOpeningUrl)
             {
                 // The position timer is stopped first so it does not keep updating while the
                 // player is reset.

@@ -114,7 +114,7 @@ namespace belreren.Pages.VideoPlayer
         private IMpvPlayer _player;
         private bool _isCaptureInProgress;
         private bool _isUserInfoOpen;
-        private bool _isOpeneningUrl;
+        private bool _isOpeningUrl;
         private ListCollectionView _liveSourceCollectionView;
         private ListCollectionView _vodSourceCollectionView;
         private ListCollectionView _seriesSourceCollectionView;
