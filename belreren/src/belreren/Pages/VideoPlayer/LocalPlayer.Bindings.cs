@@ -28,7 +28,7 @@ namespace belreren.Pages.VideoPlayer
         private int _modeSeries;
         private int _modeVod;
         private readonly object _screenshotSyncLock = new object();
-        private readonly object _openeningSyncLock = new object();
+        private readonly object _openingSyncLock = new object();
         private readonly object _userinfoSyncLock = new object();
         private Visibility _mediaLoadedVisibility;
         private double _durationPlayer;
@@ -124,20 +124,20 @@ namespace belreren.Pages.VideoPlayer
             }
         }
 
-        private bool IsOpeneningUrl
+        private bool IsOpeningUrl
         {
             get
             {
-                lock (_openeningSyncLock)
+                lock (_openingSyncLock)
                 {
-                    return _isOpeneningUrl;
+                    return _isOpeningUrl;
                 }
             }
             set
             {
-                lock (_openeningSyncLock)
+                lock (_openingSyncLock)
                 {
-                    _isOpeneningUrl = value;
+                    _isOpeningUrl = value;
                 }
             }
         }
@@ -421,7 +421,7 @@ namespace belreren.Pages.VideoPlayer
                     {
                         // A clone of the storyboard is started each time, so a new notice does not
                         // reuse a shared running instance.
-                        _sbAcountNotification.Clone().Begin(NotificationPlayerInfo);
+                        _sbAccountNotification.Clone().Begin(NotificationPlayerInfo);
                     }
                     else
                     {

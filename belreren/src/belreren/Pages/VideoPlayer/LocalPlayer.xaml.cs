@@ -68,7 +68,7 @@ namespace belreren.Pages.VideoPlayer
         private DispatcherTimer _contentUpdate;
         private DispatcherTimer _positionUpdate;
         private DispatcherTimer _streamInfoTimer;
-        private DispatcherTimer _clockTtimer;
+        private DispatcherTimer _clockTimer;
         private DateTime _lastMouseMoveTime;
         private Point _lastMousePosition;
         private DispatcherTimer _mouseMoveTimer;
@@ -89,7 +89,7 @@ namespace belreren.Pages.VideoPlayer
         private ISafeDictionary<string, List<M3UEntry>> _vodDict;
         private ISafeDictionary<string, List<M3UEntry>> _seriesDict;
         private Duration _thicknessDuration;
-        private readonly Storyboard _sbAcountNotification;
+        private readonly Storyboard _sbAccountNotification;
         private readonly Storyboard _sbShowNotification;
         private readonly Storyboard _sbOpacityDown;
         private readonly Storyboard _sbOpacityDownPlaylist;
@@ -107,14 +107,14 @@ namespace belreren.Pages.VideoPlayer
         private double _videoZoom;
         private double _playerWidth;
         private double _playerHeight;
-        private bool _isDroped;
+        private bool _isDropped;
         private volatile bool _isReturn;
         private readonly string _stbUserAgent;
         private string _playerUserAgent;
         private IMpvPlayer _player;
         private bool _isCaptureInProgress;
         private bool _isUserInfoOpen;
-        private bool _isOpeneningUrl;
+        private bool _isOpeningUrl;
         private ListCollectionView _liveSourceCollectionView;
         private ListCollectionView _vodSourceCollectionView;
         private ListCollectionView _seriesSourceCollectionView;
@@ -194,7 +194,7 @@ namespace belreren.Pages.VideoPlayer
             _playerContextMenuSubtitle = LanguageManager.GetLanguageValue("playerContextMenuSubtitleKey");
             // Hidden by default so that only the Stalker path can make it visible.
             TimeTableButton.Visibility = Visibility.Hidden;
-            _sbAcountNotification = GetStoryboardResource<Storyboard>("sbAccountNotification");
+            _sbAccountNotification = GetStoryboardResource<Storyboard>("sbAccountNotification");
             _sbShowNotification = GetStoryboardResource<Storyboard>("storyboardShowNotification");
             _sbOpacityDown = GetStoryboardResource<Storyboard>("storyboardOpacityDown");
             _sbOpacityUp = GetStoryboardResource<Storyboard>("storyboardOpacityUp");
