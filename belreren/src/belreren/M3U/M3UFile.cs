@@ -26,9 +26,9 @@ namespace belreren.M3U
     {
         private static readonly char TagIdentifier = '#';
         private static readonly char AttributeSeparator = ',';
-        private static readonly string OptUserAgent = """#EXTVLCOPT:http-user-agent""";
-        private static readonly string DefaultGroup = """AllChannels""";
-        public static readonly string GroupsName = """xtream-epg-settings-groups-v2""";
+        private static readonly string OptUserAgent = "#EXTVLCOPT:http-user-agent";
+        private static readonly string DefaultGroup = "AllChannels";
+        public static readonly string GroupsName = "xtream-epg-settings-groups-v2";
         private static IM3UFile _instance = null;
         private ISafeDictionary<string, string> _headers = new SafeDictionary<string, string>();
         private List<Cookie> _cookieList = new List<Cookie>();
@@ -92,7 +92,7 @@ namespace belreren.M3U
                 {
                     // A leading "Cookie:" prefix is stripped so a pasted header line parses;
                     // cookies are scoped to the playlist URL's host.
-                    var text = cookieString.FastReplace("""Cookie:""", string.Empty).TrimFast();
+                    var text = cookieString.FastReplace("Cookie:", string.Empty).TrimFast();
                     var host = new Uri(url).Host;
                     var cookies = text.GetHttpCookiesFromHeader(host);
                     if (cookies.Count > 0)
@@ -310,12 +310,12 @@ namespace belreren.M3U
                 {
                     // The UTC tick count is appended to the name, so each save creates a new file
                     // under media/ instead of overwriting.
-                    var filePath = """media/""".CreateSubDirFile(string.Concat(fileName.GetFileName(), DateTime.UtcNow.Ticks, """.m3u"""), true);
+                    var filePath = "media/".CreateSubDirFile(string.Concat(fileName.GetFileName(), DateTime.UtcNow.Ticks, ".m3u"), true);
                     using var fileWrite = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
                     var writer = new BinaryWriter(fileWrite, Encoding.UTF8);
                     // The playlist header line is written once before all entries, flattened
                     // across every group.
-                    writer.WriteLine($"""#{M3UTag.Header}""");
+                    writer.WriteLine($"#{M3UTag.Header}");
                     foreach (var entry in entries)
                     {
                         WriteEntry(writer, entry);
