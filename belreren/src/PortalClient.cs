@@ -150,7 +150,6 @@ public sealed partial class PortalClient : IPortalClient
 		// The count is reset before the Url check so a stale total never survives an early return.
 		belreren.AppSettings.TotalChannels = 0;
 		if (Url.IsEmpty()) return null;
-		state.Groups = null;
 		var channels = await LoadChannelsAsync(token);
 		if (channels != null && channels.Count > 0)
 		{
@@ -168,7 +167,6 @@ public sealed partial class PortalClient : IPortalClient
 	{
 		var state = new ChannelPlaylistState();
 		if (Url.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
-		state.Channels = null;
 		try
 		{
 			List<XtreamChannels> channels;
@@ -193,7 +191,6 @@ public sealed partial class PortalClient : IPortalClient
 	{
 		var state = new VodGroupingState();
 		if (Url.IsEmpty()) return null;
-		state.Groups = null;
 		var streams = await LoadVodStreamsAsync(token);
 		if (streams != null && streams.Count > 0)
 		{
@@ -210,7 +207,6 @@ public sealed partial class PortalClient : IPortalClient
 	{
 		var state = new VodPlaylistState();
 		if (Url.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
-		state.Entries = null;
 		try
 		{
 			List<XtreamChannels> streams;
@@ -249,7 +245,6 @@ public sealed partial class PortalClient : IPortalClient
 	{
 		var state = new SeriesGroupingState();
 		if (Url.IsEmpty() || categoryId.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
-		state.Entries = null;
 		try
 		{
 			var series = await LoadSeriesAsync(categoryId, token);
@@ -275,7 +270,6 @@ public sealed partial class PortalClient : IPortalClient
 		var state = new SeriesEpisodeState();
 		state.Token = token;
 		if (Url.IsEmpty() || seriesId.IsEmpty()) return new PlaylistData(null, null, null, null, null, PortalType.UserPass, null, null);
-		state.Entries = null;
 		try
 		{
 			XtreamSeriesInfo seriesInfo = await LoadSeriesInfoAsync(seriesId, state.Token);
