@@ -102,14 +102,14 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		AppConfig.PlayerSettings.Instance.DigitalClockAlignment = newAlignment;
 	}
 
-	private void CheckAspectRatioItem(string @selected)
+	private void CheckAspectRatioItem(string selected)
 	{
 		for (int i = 0; i < AspectRatioMenu.Items.Count; i++)
 		{
 			if (AspectRatioMenu.Items[i] is MenuItem menuItem)
 			{
 				string value = menuItem.Header.ToString();
-				menuItem.IsChecked = value == @selected;
+				menuItem.IsChecked = value == selected;
 			}
 		}
 	}
