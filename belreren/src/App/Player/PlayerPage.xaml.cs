@@ -621,7 +621,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged
 		if (AppConfig.PlayerSettings.Instance.IsDigitalClock)
 		{
 			// While recording, the busy indicator and schedule text move 40 px down to clear the
-			// clock. Line 592 restores them.
+			// clock. The else branch below restores them.
 			if (RecordMenu.IsChecked)
 			{
 				BusyIndicator.Margin = new Thickness(0.0, 95.0, 30.0, 0.0);
