@@ -84,12 +84,10 @@ namespace App.Player
                     break;
                 case 17:
                     ((global::System.Windows.Controls.MenuItem)target).Click += SetAspectRatio;
-                    // This button cycles the repeat mode.
                     break;
                 case 18:
                     ((global::System.Windows.Controls.MenuItem)target).Click += SetAspectRatio;
                     break;
-                // This button toggles the settings popup.
                 case 19:
                     ((global::System.Windows.Controls.MenuItem)target).Click += SetAspectRatio;
                     break;
@@ -313,6 +311,7 @@ namespace App.Player
                     FullscreenButton.Click += OnFullscreenClick;
                     break;
                 case 87:
+                    // This button cycles the repeat mode.
                     PreviousButton = (global::System.Windows.Controls.Button)target;
                     PreviousButton.Click += CycleRepeatMode;
                     break;
@@ -327,6 +326,7 @@ namespace App.Player
                     RecordIcon = (global::System.Windows.Shapes.Path)target;
                     break;
                 case 91:
+                    // This button toggles the settings popup.
                     PlaylistButton = (global::System.Windows.Controls.Button)target;
                     PlaylistButton.Click += ToggleSettingsPopup;
                     break;
