@@ -548,7 +548,7 @@ namespace Player
             {
                 this.importCancellation = new CancellationTokenSource();
                 CancelDialog cancelDialog = new CancelDialog();
-                cancelDialog.CancelClick += (RoutedEventHandler)((s, args) => this.importCancellation.Cancel());
+                cancelDialog.CancelClick += (s, args) => this.importCancellation.Cancel();
                 this.ShowDialogPage((Page)cancelDialog);
                 this.liveEntries.Clear();
                 Task.Run(async () =>
