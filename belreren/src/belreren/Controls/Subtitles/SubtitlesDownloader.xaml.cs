@@ -170,7 +170,7 @@ namespace belreren.Controls.Subtitles
             // runs on a pool thread.
             if (query.IsNotEmpty())
             {
-                await Task.Run(() => ProcessFileAsync(query));
+                await Task.Run(() => ProcessQueryAsync(query));
             }
         }
 
@@ -183,7 +183,7 @@ namespace belreren.Controls.Subtitles
         /// one as no matches, otherwise the results are listed and the status cleared. Any
         /// exception becomes the status text instead of propagating.
         /// </summary>
-        private async void ProcessFileAsync(string query)
+        private async void ProcessQueryAsync(string query)
         {
             try
             {
