@@ -546,7 +546,7 @@ namespace belreren.Pages.VideoPlayer
             
         }
 
-        // from LocalPlayer.MouseAndTracks.cs: a twin of LocalPlayer.InfoAndFavorites.cs's OnMediaLoaded
+        // A twin of the OnMediaLoaded in LocalPlayer.InfoAndFavorites.cs
         private void OnMediaLoaded()
         {
             _player.HideLogo();
@@ -581,7 +581,7 @@ namespace belreren.Pages.VideoPlayer
             Log.Write(@"MLoaded: " + _player.MediaTitle + @" | URL: " + _player.CurrentUrl + @" | ");
         }
 
-        // from LocalPlayer.Bindings.cs: PortalType.Live/Series, UrlTypeEnum.All, IsRandomEnabled, LoadXTreamWithFullData
+        // Needs what this version lacks: PortalType.Live/Series, UrlTypeEnum.All, IsRandomEnabled, LoadXTreamWithFullData
         public void InitializePlaylist(System.Collections.Generic.List<M3UEntry> data, bool isGroup, bool isFavorite = false, bool isInitialize = false)
         {
             // A null or empty list does nothing, so no background work is started and LastEntry is

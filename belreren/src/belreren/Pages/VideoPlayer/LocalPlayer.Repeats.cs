@@ -24,7 +24,6 @@ namespace belreren.Pages.VideoPlayer
     /// </summary>
     public partial class LocalPlayer
     {
-        // from LocalPlayer.Closures.cs
 	private class LogoFetchContext
 	{
 		public M3UEntry Entry;
@@ -46,7 +45,6 @@ namespace belreren.Pages.VideoPlayer
 		}
 	}
 
-        // from LocalPlayer.StateMachines.cs
 		private sealed class CategoryLoadContext
 		{
 			internal void ScheduleLoad()
@@ -82,7 +80,6 @@ namespace belreren.Pages.VideoPlayer
 			public global::System.Collections.IList Categories;
 		}
 
-        // from LocalPlayer.StateMachines.cs
 		private sealed class FavoritesSaveContext
 		{
 			internal async Task SaveFavoritesAsync()
@@ -110,7 +107,6 @@ namespace belreren.Pages.VideoPlayer
 			public LocalPlayer.FavoritesContext Owner;
 		}
 
-        // from LocalPlayer.StateMachines.cs
 		private sealed class LiveViewContext
 		{
 			internal void ApplyLiveState()
@@ -126,7 +122,6 @@ namespace belreren.Pages.VideoPlayer
 			public LocalPlayer.LiveContext Owner;
 		}
 
-        // from LocalPlayer.SeriesLoading.cs
         #region CLASSES: FavoriteLoader
         private sealed class FavoriteLoader
         {
@@ -184,7 +179,6 @@ namespace belreren.Pages.VideoPlayer
         }
         #endregion //CLASSES: FavoriteLoader
 
-        // from LocalPlayer.SeriesLoading.cs
         #region CLASSES: SeriesCategoryLoader
         private sealed class SeriesCategoryLoader
         {
